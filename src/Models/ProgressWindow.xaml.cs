@@ -1,0 +1,21 @@
+using GalaSoft.MvvmLight.Messaging;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace PCB_Client.Models
+{
+    public class MessengerInfo
+    {
+        public bool Result { get; set; }
+        public String Text { get; set; }
+    }
+    /// <summary>
+    /// 进度条
+    /// </summary>
+    public class ProgressBarInfo
+	{
+        public int Type { get; set; }
+        public string Txt { get; set; }
+	}
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace PCB_Client
+{
+    /// <summary>
+    /// This struct has no layout attribute and is internal, so it never crosses to native code;
+    /// data holds whatever object goes with the code.
+    /// </summary>
+    internal struct Result
+    {
+        public int code;
+        public object data;
+    }
+
+    //增益模式
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+    public struct VSNETGAINMODE
+    {
+        /// <summary>
+        /// The meaning of each int is decided by its numeric value, so the gain mode of 2 selects
+        /// automatic switching between low and high.
+        /// </summary>
+        public int m_gaintype;	// 0 通常模式  1 调试模式
+        public int m_gainmode;	// 0 low 1 high 2 auto
+    };
+
+    public enum VideoDecodeMode
+    {
+        DECODE_EVENT_MEMORY_DESTORT = 1,
+    };
+
+    //机芯自带版本
+    public struct VERSIONINFO
+    {
+        /// <summary>
+        /// The four strings are fixed 50-character buffers; a build time such as 2013-7-16 17:18:41
+        /// uses 18 of them.
+        /// </summary>
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+        public String pStrBSPVer;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+        public String pStrAPPVer;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+        public String pStrBSPBuildTime; /* 形如“2013-7-16 17:18:41”的字符串 */
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+        public String pStrAPPBuildTime; /* 形如“2013-7-16 17:18:41”的字符串 */
+    };
+
+    //自定义矩形结构体
+    public struct VSNETRECT
+    {
+        /// <summary>
+        /// VSNETRECT uses edge coordinates rather than a width and a height, so the width is right
+        /// minus left; for example left 10 and right 110 give 100.
+        /// </summary>
+        public Int32 left;
+        public Int32 top;
+        public Int32 right;
+        public Int32 bottom;
+    };
+}
