@@ -407,4 +407,53 @@ namespace PCB_Client
         ThumbnailOnly = 8,
         InCacheOnly = 16,
     };
+
+    //录像结束原因
+    public enum RecordResult
+    {
+        end = 0,
+        timeout = 1,
+        error = 2,
+    };
+
+    //本地录像状态(消息5001的lParam)
+    public enum LocalVideoMode
+    {
+        LOCAL_VIDEO_ASSISTANT_STATUS_NULL = 0,
+        LOCAL_VIDEO_ASSISTANT_STATUS_ERR_OVER_500M = 1,
+        LOCAL_VIDEO_ASSISTANT_STATUS_ERR_OVER_SECONDS = 2,
+        LOCAL_VIDEO_ASSISTANT_STATUS_ERR_OVER_FRAMENUMBER = 3,
+        LOCAL_VIDEO_EVENT_WRITE_FRAME = 4,
+    };
+
+    //温度信息类型
+    public enum IrTempEnum
+    {
+        Total = 0,
+        Mouse = 1,
+        Center = 2,
+        Region = 3,
+    };
+
+    //等温线报警类型，与 TS_THRESHOLD_TYPE 取值相同
+    public enum IsothermType
+    {
+        UNDER = 0,
+        BETWEEN = 1,
+        ABOVE = 2,
+        OUTSIDE = 3,
+    };
+
+    //测温区域形状
+    public enum RegionType
+    {
+        Rectangle = 0,
+        Ponit = 1,
+    };
+
+    //照片原始数据类型(IR_SDK_GetRawDataType)
+    public enum EnumRawDataType
+    {
+        EnumRawDataType_TempAndPseudoData = 0,
+    };
 }

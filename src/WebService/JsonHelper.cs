@@ -506,6 +506,61 @@ namespace PCB_Client.WebService
         public string visionName { get; set; }
     }
     /// <summary>
+    /// 接口返回：code 为 "200" 时成功，data 为数据的 json 文本
+    /// </summary>
+    public class ret
+    {
+        public string code { get; set; }
+
+        public string message { get; set; }
+
+        public string data { get; set; }
+    }
+
+    /// <summary>
+    /// 云端文件列表
+    /// </summary>
+    public class ret_data_listFiles
+    {
+        /// <summary>
+        /// 符合条件的文件总数
+        /// </summary>
+        public int total { get; set; }
+
+        /// <summary>
+        /// 当前页
+        /// </summary>
+        public List<ret_data_listFiles_listitem> list { get; set; }
+    }
+
+    /// <summary>
+    /// 云端文件
+    /// </summary>
+    public class ret_data_listFiles_listitem
+    {
+        public string fileBucket { get; set; }
+
+        public string fileName { get; set; }
+
+        /// <summary>
+        /// 缩略图文件名
+        /// </summary>
+        public string fileImgName { get; set; }
+
+        public string fileUrl { get; set; }
+
+        /// <summary>
+        /// 文件大小(字节)
+        /// </summary>
+        public long fileSize { get; set; }
+
+        /// <summary>
+        /// 创建时间戳(毫秒)
+        /// </summary>
+        public long createTime { get; set; }
+    }
+
+    /// <summary>
     /// 时间帮助类
     /// </summary>
     public class TimeHelper
