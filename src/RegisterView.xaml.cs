@@ -181,7 +181,7 @@ namespace PCB_Client
                 {
                     // Runs asynchronously; the reply arrives in RegisterBack and the loading
                     // overlay stays up until then.
-                    userServiceClient tmpClient = Singleton<WebClientModel>.Instance().Register(phoneTxt.Text, codeTxt.Text,passTxt.Password, RegisterBack);
+                    Singleton<WebClientModel>.Instance().Register(phoneTxt.Text, codeTxt.Text,passTxt.Password, RegisterBack);
                     loading.SetVisible(true, App.GetDynamicString("RegistringStr"));
                 }
             }
@@ -229,7 +229,7 @@ namespace PCB_Client
 
         void GetCodeBtn_Click(object sender, RoutedEventArgs e)
         {
-            userServiceClient tmpClient = Singleton<WebClientModel>.Instance().GetCode(phoneTxt.Text, getCodeBack);
+            Singleton<WebClientModel>.Instance().GetCode(phoneTxt.Text, getCodeBack);
         }
 
         /// <summary>

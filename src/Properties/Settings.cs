@@ -27,5 +27,21 @@ namespace PCB_Client.Properties
         {
             get { return ((string)(this["PCB_Client_CommonService_GetNotify"])); }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:5080/UserService")]
+        public string PCB_Client_UserService_UserWSImpl
+        {
+            get { return ((string)(this["PCB_Client_UserService_UserWSImpl"])); }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:5080/BusinessService")]
+        public string PCB_Client_BusinessService_BusinessWSImpl
+        {
+            get { return ((string)(this["PCB_Client_BusinessService_BusinessWSImpl"])); }
+        }
     }
 }

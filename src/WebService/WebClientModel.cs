@@ -5,7 +5,6 @@ using PCB_Client.BusinessService;
 using PCB_Client.Helpers;
 using PCB_Client.Models;
 using PCB_Client.UserService;
-using PCB.UI.Helpers;
 using System;
 using System.IO;
 
