@@ -456,4 +456,41 @@ namespace PCB_Client
     {
         EnumRawDataType_TempAndPseudoData = 0,
     };
+
+    //消息回调：wParam 1 为连接状态(lParam 0 已连接)，5001 本地录像状态，5002 解码错误
+    public delegate void MessageCallBack(int hHandle, int wParam, int lParam, IntPtr context);
+
+    //JPEG数据回调
+    public delegate void JpegDataCallBack(int hHandle, int m_ch, IntPtr pBuffer, int size, IntPtr userdata);
+
+    //叠加绘制回调
+    public delegate void Drawcallback(int hHandle, IntPtr hDc, IntPtr context);
+
+    //设备调色板
+    public enum DEV_PALETTE_MODE
+    {
+        DEV_PALETE_WHITEHOT = 0,
+        DEV_PALETE_FUSION = 1,
+        DEV_PALETE_RAINBOW = 2,
+    };
+
+    //融合显示模式
+    public enum EnumViewMode
+    {
+        EN_MODE_FUSION = 0,
+        EN_MODE_VIS = 1,
+    };
+
+    //抓拍文件类型
+    public enum FileType
+    {
+        EN_FT_ = 0,
+    };
+
+    //融合效果
+    public enum FusionEffect
+    {
+        FUSION_EFFECT_HOT = 0,
+        FUSION_EFFECT_CONTOUR = 1,
+    };
 }

@@ -60,4 +60,59 @@ namespace PCB_Client
         public Int32 right;
         public Int32 bottom;
     };
+
+    //客户端通道信息(VSNET_ClientStart)
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CHANNEL_CLIENTINFO
+    {
+        [MarshalAs(UnmanagedType.LPStr)]
+        public string m_sername;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public string m_username;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public string m_password;
+        public int m_buffnum;
+        public int m_tranType;
+        public byte m_ch;
+        public int m_nChmsgid;
+        public ushort m_playstart;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public string url;
+        public uint nColorKey;
+        public IntPtr m_hVideohWnd;
+        public IntPtr m_hChMsgWnd;
+        public IntPtr context;
+        public MessageCallBack messagecallback;
+    };
+
+    //设备整体参数(命令6读取，命令7设置)
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+    public struct WHOLEPARAM
+    {
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string m_servername;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
+        public byte[] m_phyAddr;
+        public VERSIONINFO m_version;
+    };
+
+    //测温区间
+    [StructLayout(LayoutKind.Sequential)]
+    public struct DEV_TEMP_SPAN
+    {
+        public int bAuto;
+        public float fTempMax;
+        public float fTempMin;
+    };
+
+    //设备测温环境参数
+    [StructLayout(LayoutKind.Sequential)]
+    public struct DEV_ENV_INFO
+    {
+        public float fEmissivity;
+        public float fDistance;
+        public float fReflTemp;
+        public float fAtmTemp;
+        public float fHumidity;
+    };
 }

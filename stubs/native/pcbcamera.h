@@ -1,0 +1,123 @@
+/*
+ * Shared by the plain stand-ins for the camera SDKs (NetClient.c, CamSearch.c, IrAnalysisSDK.c):
+ * the simulated camera's identity and the radiometric photo format that NetClient's capture
+ * writes and IrAnalysisSDK reads.
+ */
+#ifndef PCBCAMERA_H
+#define PCBCAMERA_H
+
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+
+/* The simulated camera answers at the address in PCB_CAMERA_IP (default 127.0.0.1). */
+static inline const char *pcb_camera_ip(void)
+{
+    const char *ip = getenv("PCB_CAMERA_IP");
+    return ip && *ip ? ip : "127.0.0.1";
+}
+
+static const unsigned char PCB_CAMERA_MAC[6] = { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0x5E };
+#define PCB_CAMERA_NAME "PCB-IR"
+#define PCB_CAMERA_USER "888888"
+#define PCB_CAMERA_PASS "888888"
+#define PCB_CAMERA_PORT 3000
+#define PCB_IR_WIDTH 640
+#define PCB_IR_HEIGHT 480
+
+/*
+ * Radiometric photo: "PCBIRPHO", uint32 version, uint32 block count, then blocks of
+ * { uint32 id, uint32 length, bytes }, little-endian. Block ids are the SDK_DATA_TYPE values.
+ * IR_IMG:  uint16 width, height, stride (pixels), then width*height uint16 raw values,
+ *          raw = temperature in degrees C * 10 + 1000.
+ * VIS_IMG: the visible image as a 24-bit BMP file.
+ * EXT_IMG: uint16 width, height, stride (bytes), then BGR24 rows (the picture as shown).
+ * TXTCMT, AUDIOCMT: the bytes. MEASURE: uint32 count, then per object the SDK_PSTOBJECT bytes,
+ * followed for polygon-like shapes by uint32 vertex count and the SDK_VERTEX list.
+ * CUSTOM_PALETTE: int32 count, then count COLOR_ITEMs. Every other block: the struct's bytes.
+ */
+#define PCB_PHOTO_MAGIC "PCBIRPHO"
+#define PCB_PHOTO_VERSION 1
+
+enum
+{
+    SDK_DATAID_IR_IMG = 1,
+    SDK_DATAID_VIS_IMG = 2,
+    SDK_DATAID_EXT_IMG = 3,
+    SDK_DATAID_ENV_INFO = 4,
+    SDK_DATAID_TXTCMT = 5,
+    SDK_DATAID_AUDIOCMT = 6,
+    SDK_DATAID_MEASURE = 7,
+    SDK_DATAID_PALETTE = 8,
+    SDK_DATAID_AGC = 9,
+    SDK_DATAID_FUSION = 10,
+    SDK_DATAID_CALIB_INFO = 11,
+    SDK_DATAID_SENSOR_INFO = 12,
+    SDK_DATAID_CAMERA_INFO = 13,
+    SDK_DATAID_GPS = 14,
+    SDK_DATAID_ISOTHERM_ALARM = 15,
+    SDK_DATAID_ISOTHERM_COLOR = 16,
+    SDK_DATAID_CUSTOM_PALETTE = 17,
+    SDK_DATAID_COUNT = 18
+};
+
+typedef struct { float fEmissivity, fWinTrans, fWinTemp, fWinRefl, fReflTemp, fAtmTrans, fAtmTemp,
+                 fBkgTemp, fDistance, fHumidity, fRangeSpanMin, fRangeSpanMax; } SDK_ENV_INFO;
+typedef struct { float mintemp, maxtemp; int isAuto; } SDK_AGC;
+typedef struct { unsigned char bMode; } SDK_PALETTE;
+typedef struct { float fR, fB, fF, fO; } SDK_CALIB_INFO;
+typedef struct
+{
+    float zoomFactor;
+    int16_t xpanVal, ypanVal, firstFusionX, lastFusionX, firstFusionY, lastFusionY;
+    unsigned char colorMode, useBlending, fusionMode, Reserved1;
+    float rotateDeg, blend;
+    int16_t bLevel, reserve3;
+    int32_t iIROffsetX;
+    int16_t pipTransparency;
+    unsigned char Reserved2[2];
+} SDK_FUSION;
+
+/* Default measuring conditions of a capture. */
+static const SDK_ENV_INFO PCB_DEFAULT_ENV = { 0.95f, 1.0f, 25.0f, 0.0f, 25.0f, 1.0f, 25.0f, 25.0f, 1.0f, 0.5f, -20.0f, 400.0f };
+
+/* Writes one block. */
+static inline void pcb_photo_block(FILE *f, uint32_t id, const void *data, uint32_t len)
+{
+    fwrite(&id, 4, 1, f);
+    fwrite(&len, 4, 1, f);
+    if (len)
+        fwrite(data, 1, len, f);
+}
+
+/* Writes the photo header; blocks follow. */
+static inline void pcb_photo_header(FILE *f, uint32_t blocks)
+{
+    uint32_t version = PCB_PHOTO_VERSION;
+    fwrite(PCB_PHOTO_MAGIC, 1, 8, f);
+    fwrite(&version, 4, 1, f);
+    fwrite(&blocks, 4, 1, f);
+}
+
+/* A 24-bit BMP file of a BGR24 image; the caller frees it. */
+static inline unsigned char *pcb_bmp(const unsigned char *bgr, int w, int h, int stride, uint32_t *len)
+{
+    int row = (w * 3 + 3) & ~3;
+    uint32_t size = 54 + (uint32_t)row * h;
+    unsigned char *b = calloc(1, size);
+    uint32_t v;
+    b[0] = 'B'; b[1] = 'M';
+    memcpy(b + 2, &size, 4);
+    v = 54; memcpy(b + 10, &v, 4);
+    v = 40; memcpy(b + 14, &v, 4);
+    memcpy(b + 18, &w, 4);
+    memcpy(b + 22, &h, 4);
+    b[26] = 1; b[28] = 24;
+    for (int y = 0; y < h; y++)
+        memcpy(b + 54 + (size_t)(h - 1 - y) * row, bgr + (size_t)y * stride, (size_t)w * 3);
+    *len = size;
+    return b;
+}
+
+#endif
