@@ -6,6 +6,47 @@ namespace PCB_Client
     #region 探测算法库
 
     /// <summary>
+    /// 数据类型(IR_SDK_DataOption)
+    /// </summary>
+    public enum SDK_DATA_TYPE
+    {
+        // 红外原始数据
+        SDK_DATAID_IR_IMG = 1,
+        // 可见光图像
+        SDK_DATAID_VIS_IMG = 2,
+        // 外部图像
+        SDK_DATAID_EXT_IMG = 3,
+        // 测温环境参数
+        SDK_DATAID_ENV_INFO = 4,
+        // 文本备注
+        SDK_DATAID_TXTCMT = 5,
+        // 语音备注
+        SDK_DATAID_AUDIOCMT = 6,
+        // 测温对象列表
+        SDK_DATAID_MEASURE = 7,
+        // 色板
+        SDK_DATAID_PALETTE = 8,
+        // 温宽
+        SDK_DATAID_AGC = 9,
+        // 融合参数
+        SDK_DATAID_FUSION = 10,
+        // 融像偏移
+        SDK_DATAID_CALIB_INFO = 11,
+        // 传感器参数
+        SDK_DATAID_SENSOR_INFO = 12,
+        // 相机信息
+        SDK_DATAID_CAMERA_INFO = 13,
+        // GPS信息
+        SDK_DATAID_GPS = 14,
+        // 等温线报警
+        SDK_DATAID_ISOTHERM_ALARM = 15,
+        // 等温线颜色
+        SDK_DATAID_ISOTHERM_COLOR = 16,
+        // 自定义色带
+        SDK_DATAID_CUSTOM_PALETTE = 17,
+    }
+
+    /// <summary>
     /// 图像数据指针结构体
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
@@ -323,6 +364,15 @@ namespace PCB_Client
         public ushort y2;
     };
 
+    /// <summary>
+    /// 测温对象的图形数据(按图形类型存放SDK_SPOT、SDK_BOX等)
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct SDK_OTHERS
+    {
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
+        public byte[] abData;
+    }
     /// <summary>
     /// 对象列表类型
     /// </summary>
@@ -668,6 +718,59 @@ namespace PCB_Client
         public int color_num;
         //颜色值
         public IntPtr color_list;
+    }
+    #endregion
+
+    #region 图像序列与色带
+    /// <summary>
+    /// 传感器温度
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct SDK_SENSOR_INFO
+    {
+        // 焦平面温度
+        public float fFpaTemp;
+        // 快门温度
+        public float fShutterTemp;
+        // 镜头温度
+        public float fLensTemp;
+        // 机壳温度
+        public float fHousingTemp;
+    }
+
+    /// <summary>
+    /// 可见光图像裁剪区域
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct IMG_ATTENTION
+    {
+        public ushort usX;
+        public ushort usY;
+        public ushort usWidth;
+        public ushort usHeight;
+    }
+
+    /// <summary>
+    /// 动态序列信息
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct IR_SEQUENCE_INFO
+    {
+        // 帧率
+        public int frame_rate;
+        // 帧数
+        public int frame_count;
+    }
+
+    /// <summary>
+    /// 色带颜色
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct COLOR_ITEM
+    {
+        public byte r;
+        public byte g;
+        public byte b;
     }
     #endregion
 }

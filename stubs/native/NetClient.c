@@ -19,7 +19,6 @@
  *    VSNET_ClientStartup (wParam 2, lParam percent), then restarts the camera.
  */
 #include "pcbcamera.h"
-#include <math.h>
 #include <pthread.h>
 #include <time.h>
 #include <unistd.h>
@@ -185,33 +184,6 @@ static int edge(int x, int y)
     return ((x == l || x == r) && y >= t && y <= b) || ((y == t || y == b) && x >= l && x <= r);
 }
 
-static void palette_rgb(int palette, int g, int *r, int *gr, int *b)
-{
-    if (palette == PALETTE_RAINBOW)
-    {
-        /* blue, cyan, green, yellow, red */
-        int s = g * 4, k = s % 256;
-        switch (s / 256)
-        {
-        case 0: *r = 0; *gr = k; *b = 255; break;
-        case 1: *r = 0; *gr = 255; *b = 255 - k; break;
-        case 2: *r = k; *gr = 255; *b = 0; break;
-        default: *r = 255; *gr = 255 - (s >= 1020 ? 255 : k); *b = 0; break;
-        }
-    }
-    else if (palette == PALETTE_FUSION)
-    {
-        /* black, purple, red, yellow, white */
-        *r = g < 128 ? g * 2 : 255;
-        *gr = g < 128 ? 0 : (g - 128) * 2;
-        *b = g < 64 ? g * 2 : g < 128 ? 255 - (g - 64) * 4 : g < 192 ? 0 : (g - 192) * 4;
-        if (*b < 0) *b = 0;
-        if (*b > 255) *b = 255;
-    }
-    else
-        *r = *gr = *b = g;
-}
-
 /* Renders the stream's frame (I420 and BGR24) from its temperatures and the device settings. */
 static void render(stream *s)
 {
@@ -236,7 +208,7 @@ static void render(stream *s)
             else
             {
                 double n = (s->temps[i] - lo) / (hi - lo);
-                palette_rgb(dev.palette, (int)(255 * (n < 0 ? 0 : n > 1 ? 1 : n)), &r, &g, &b);
+                pcb_palette(dev.palette == PALETTE_WHITEHOT ? PCB_PAL_WHITEHOT : dev.palette == PALETTE_FUSION ? PCB_PAL_IRON : PCB_PAL_RAINBOW, (int)(255 * (n < 0 ? 0 : n > 1 ? 1 : n)), &r, &g, &b);
             }
             yy = (77 * r + 150 * g + 29 * b) >> 8;
             if (!visible && s->fused && edge(x, y))
@@ -405,7 +377,7 @@ int VSNET_ClientCapture(int handle, int type, const char *filename)
         unsigned char *vis = malloc(sizeof s->bgr), *bmp;
         uint32_t bmp_len;
         for (int i = 0; i < W * H; i++)
-            raw[i] = (uint16_t)lrintf(s->temps[i] * 10 + 1000);
+            raw[i] = (uint16_t)lrintf(pcb_apparent(s->temps[i], &PCB_DEFAULT_ENV) * 10 + 1000);
         for (int y = 0; y < H; y++)
             for (int x = 0; x < W; x++)
                 memset(vis + (y * W + x) * 3, edge(x, y) ? 230 : 90, 3);

@@ -10,6 +10,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <math.h>
 
 /* The simulated camera answers at the address in PCB_CAMERA_IP (default 127.0.0.1). */
 static inline const char *pcb_camera_ip(void)
@@ -30,7 +31,7 @@ static const unsigned char PCB_CAMERA_MAC[6] = { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0
  * Radiometric photo: "PCBIRPHO", uint32 version, uint32 block count, then blocks of
  * { uint32 id, uint32 length, bytes }, little-endian. Block ids are the SDK_DATA_TYPE values.
  * IR_IMG:  uint16 width, height, stride (pixels), then width*height uint16 raw values,
- *          raw = temperature in degrees C * 10 + 1000.
+ *          raw = apparent temperature (pcb_apparent) in degrees C * 10 + 1000.
  * VIS_IMG: the visible image as a 24-bit BMP file.
  * EXT_IMG: uint16 width, height, stride (bytes), then BGR24 rows (the picture as shown).
  * TXTCMT, AUDIOCMT: the bytes. MEASURE: uint32 count, then per object the SDK_PSTOBJECT bytes,
@@ -81,6 +82,53 @@ typedef struct
 
 /* Default measuring conditions of a capture. */
 static const SDK_ENV_INFO PCB_DEFAULT_ENV = { 0.95f, 1.0f, 25.0f, 0.0f, 25.0f, 1.0f, 25.0f, 25.0f, 1.0f, 0.5f, -20.0f, 400.0f };
+
+/* Palettes as both stand-ins draw them: grey level 0-255 to RGB. */
+enum { PCB_PAL_WHITEHOT, PCB_PAL_IRON, PCB_PAL_RAINBOW };
+
+static inline void pcb_palette(int palette, int g, int *r, int *gr, int *b)
+{
+    if (palette == PCB_PAL_RAINBOW)
+    {
+        /* blue, cyan, green, yellow, red */
+        int s = g * 4, k = s % 256;
+        switch (s / 256)
+        {
+        case 0: *r = 0; *gr = k; *b = 255; break;
+        case 1: *r = 0; *gr = 255; *b = 255 - k; break;
+        case 2: *r = k; *gr = 255; *b = 0; break;
+        default: *r = 255; *gr = s >= 1020 ? 0 : 255 - k; *b = 0; break;
+        }
+    }
+    else if (palette == PCB_PAL_IRON)
+    {
+        /* black, purple, red, yellow, white */
+        *r = g < 128 ? g * 2 : 255;
+        *gr = g < 128 ? 0 : (g - 128) * 2;
+        *b = g < 64 ? g * 2 : g < 128 ? 255 - (g - 64) * 4 : g < 192 ? 0 : (g - 192) * 4;
+        if (*b < 0) *b = 0;
+        if (*b > 255) *b = 255;
+    }
+    else
+        *r = *gr = *b = g;
+}
+
+/*
+ * The raw value of a pixel holds its apparent (black-body) temperature. An object of emissivity e
+ * in surroundings at the reflected temperature Tr shows Ta^4 = e*T^4 + (1-e)*Tr^4 (kelvin).
+ */
+static inline float pcb_apparent(float t, const SDK_ENV_INFO *env)
+{
+    double k = t + 273.15, r = env->fReflTemp + 273.15, e = env->fEmissivity;
+    return (float)(pow(e * k * k * k * k + (1 - e) * r * r * r * r, 0.25) - 273.15);
+}
+
+static inline float pcb_object(float apparent, const SDK_ENV_INFO *env)
+{
+    double a = apparent + 273.15, r = env->fReflTemp + 273.15, e = env->fEmissivity > 0 ? env->fEmissivity : 1;
+    double v = (a * a * a * a - (1 - e) * r * r * r * r) / e;
+    return (float)((v > 0 ? pow(v, 0.25) : 0) - 273.15);
+}
 
 /* Writes one block. */
 static inline void pcb_photo_block(FILE *f, uint32_t id, const void *data, uint32_t len)

@@ -14,6 +14,7 @@ namespace PCB_Client.Tests
     /// Jobs 1-14, 41, 48 and 49 through NetClientAccessor, created and called as RealTimeViewModel
     /// does, and CamSearchHelper, against the camera stand-ins (stubs/native).
     /// </summary>
+    [Collection("camera")]
     public class DeviceTests : IDisposable
     {
         private readonly DeviceModel device = new DeviceModel { Url = "127.0.0.1", Port = 3000 };

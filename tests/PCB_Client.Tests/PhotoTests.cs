@@ -1,0 +1,242 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace PCB_Client.Tests
+{
+    /// <summary>
+    /// Captures one photo with the camera stand-in, as the live view does.
+    /// </summary>
+    public sealed class PhotoFixture
+    {
+        public readonly string File = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".JPG");
+
+        public PhotoFixture()
+        {
+            var connected = new ManualResetEventSlim();
+            MessageCallBack ir = (h, w, l, c) => { if (w == 1 && l == 0) connected.Set(); };
+            var accessor = new NetClientAccessor(new DeviceModel { Url = "127.0.0.1", Port = 3000 }, (h, w, l, c) => { }, ir,
+                (h, ch, buf, size, data) => { }, (y, u, v, sy, suv, w, h, c) => { }, (y, u, v, sy, suv, w, h, c) => { }, (t, w, h, c) => { });
+            for (int i = 0; i < 50 && !accessor.StartIrVideo(); i++)
+            {
+                Thread.Sleep(200);
+            }
+            Assert.True(connected.Wait(10000));
+            Thread.Sleep(300);
+            Assert.True(accessor.ClientCapture(File));
+            accessor.StopIrVideo();
+            GC.KeepAlive(ir);
+        }
+    }
+
+    /// <summary>
+    /// Jobs 20 and 23, and the palette, span and fusion of the photo view (7, 4, 8), through the
+    /// program's IrAnalysisSDK declarations (LCRSdkDll) called as LCRSdkWapper calls them. Under
+    /// Mono LCRSdkWapper itself cannot be loaded: it has a field of a PresentationCore type.
+    /// </summary>
+    [Collection("camera")]
+    public class PhotoTests : IClassFixture<PhotoFixture>
+    {
+        private const int W = 640, H = 480;
+        private readonly string photo;
+
+        public PhotoTests(PhotoFixture fixture)
+        {
+            photo = fixture.File;
+        }
+
+        /// <summary>Opens a file and selects frame 0, as LoadLcrFile does; returns the frame handle.</summary>
+        private static IntPtr Open(string file, out IntPtr fileHandle)
+        {
+            fileHandle = IntPtr.Zero;
+            Assert.True(LCRSdkDll.IR_SDK_FileFormatValid(file) > 0);
+            Assert.Equal(0, LCRSdkDll.IR_SDK_Read(file, ref fileHandle));
+            var seq = new IR_SEQUENCE_INFO();
+            Assert.Equal(0, LCRSdkDll.IR_SDK_IrSequenceInfo(fileHandle, ref seq));
+            Assert.Equal(1, seq.frame_count);
+            IntPtr frame = LCRSdkDll.IR_SDK_IrSequenceHandle(fileHandle, 0);
+            Assert.NotEqual(IntPtr.Zero, frame);
+            return frame;
+        }
+
+        private static void Close(IntPtr fileHandle)
+        {
+            Assert.Equal(0, LCRSdkDll.IR_SDK_Detory(ref fileHandle));
+            Assert.Equal(IntPtr.Zero, fileHandle);
+        }
+
+        /// <summary>As GetLcrDataOption.</summary>
+        private static T Get<T>(IntPtr frame, SDK_DATA_TYPE type)
+        {
+            var data = new SDK_DATA { enType = type };
+            Assert.Equal(0, LCRSdkDll.IR_SDK_DataOption(frame, ref data, 0));
+            Assert.Equal(type, data.enType);
+            return (T)Marshal.PtrToStructure(data.pvData, typeof(T));
+        }
+
+        /// <summary>As SetLcrDataOption.</summary>
+        private static void Set<T>(IntPtr frame, SDK_DATA_TYPE type, T value)
+        {
+            IntPtr buf = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(T)));
+            Marshal.StructureToPtr(value, buf, false);
+            var data = new SDK_DATA { enType = type, pvData = buf };
+            Assert.Equal(0, LCRSdkDll.IR_SDK_DataOption(frame, ref data, 1));
+            Marshal.FreeHGlobal(buf);
+        }
+
+        private static float[] Temperatures(IntPtr frame)
+        {
+            var temps = new float[W * H];
+            Assert.Equal(0, LCRSdkDll.IR_SDK_GetTemp(frame, (uint)temps.Length, temps));
+            return temps;
+        }
+
+        /// <summary>An image of the photo's size from one of the picture calls.</summary>
+        private static byte[] Picture(Func<SDK_EXT_IMG, SDK_EXT_IMG> draw)
+        {
+            var image = new byte[W * H * 3];
+            var handle = GCHandle.Alloc(image, GCHandleType.Pinned);
+            draw(new SDK_EXT_IMG { usWidth = W, usHeight = H, usStride = W * 3, pucData = handle.AddrOfPinnedObject() });
+            handle.Free();
+            return image;
+        }
+
+        [Fact]
+        public void OpenAPhotoAndReadItsTemperatures()
+        {
+            IntPtr frame = Open(photo, out IntPtr file);
+            var ir = Get<SDK_IR_IMG>(frame, SDK_DATA_TYPE.SDK_DATAID_IR_IMG);
+            Assert.Equal((W, H), (ir.usWidth, ir.usHeight));
+            float[] temps = Temperatures(frame);
+            Assert.InRange(temps.Max(), 80f, 92f);
+            Assert.InRange(temps.Min(), 5f, 15f);
+
+            // GetIrRaw, then GetTemperatureFromRaw with the photo's own conditions and with others.
+            var raws = new ushort[W * H];
+            var rawHandle = GCHandle.Alloc(raws, GCHandleType.Pinned);
+            ir.pusData = rawHandle.AddrOfPinnedObject();
+            Assert.Equal(0, LCRSdkDll.IR_SDK_GetRawData(frame, ref ir));
+            var pixel = new SDK_PIXEL { width = W, height = H, data = rawHandle.AddrOfPinnedObject() };
+            var env = Get<SDK_ENV_INFO>(frame, SDK_DATA_TYPE.SDK_DATAID_ENV_INFO);
+            env.fReflTemp = env.fWinTemp;
+            env.fWinRefl = 1.0f - env.fWinTrans;
+            var same = new float[W * H];
+            Assert.Equal(0, LCRSdkDll.IR_SDK_GetTempFromPixel(frame, ref pixel, ref env, same));
+            env.fEmissivity = 0.5f;
+            var lowEmissivity = new float[W * H];
+            Assert.Equal(0, LCRSdkDll.IR_SDK_GetTempFromPixel(frame, ref pixel, ref env, lowEmissivity));
+            rawHandle.Free();
+
+            int hottest = Array.IndexOf(temps, temps.Max());
+            Assert.Equal(temps[hottest], same[hottest], 2);
+            Assert.True(lowEmissivity[hottest] > temps[hottest] + 10);
+            Close(file);
+        }
+
+        [Fact]
+        public void NotesAndAnalysisAreSavedIntoThePhoto()
+        {
+            IntPtr frame = Open(photo, out IntPtr file);
+            byte[] note = Encoding.UTF8.GetBytes("Solder joint U3 runs hot");
+            var noteHandle = GCHandle.Alloc(note, GCHandleType.Pinned);
+            Set(frame, SDK_DATA_TYPE.SDK_DATAID_TXTCMT, new SDK_TXTCMT { uiLen = (uint)note.Length, pcTxtCmt = noteHandle.AddrOfPinnedObject() });
+            noteHandle.Free();
+            var box = new byte[32];
+            Buffer.BlockCopy(new ushort[] { 10, 20, 30, 40 }, 0, box, 0, 8);
+            var area = new SDK_PSTOBJECT
+            {
+                enType = SDK_SHAPE_TYPE.SDK_SHAPEID_BOX,
+                emiss = 0.9f,
+                stockData = new SDK_OTHERS { abData = box },
+                stLabel = new SDK_LABEL { acName = "U3", usX = 10, usY = 12 }
+            };
+            IntPtr objects = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_PSTOBJECT)));
+            Marshal.StructureToPtr(area, objects, false);
+            Set(frame, SDK_DATA_TYPE.SDK_DATAID_MEASURE, new SDK_MEASURE { uiNum = 1, pstObject = objects });
+            Marshal.FreeHGlobal(objects);
+            Set(frame, SDK_DATA_TYPE.SDK_DATAID_AGC, new SDK_AGC { mintemp = 20, maxtemp = 60, isAuto = 0 });
+            string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".JPG");
+            Assert.Equal(0, LCRSdkDll.IR_SDK_Write(frame, saved));
+            Close(file);
+
+            frame = Open(saved, out file);
+            var txt = Get<SDK_TXTCMT>(frame, SDK_DATA_TYPE.SDK_DATAID_TXTCMT);
+            var text = new byte[txt.uiLen];
+            Marshal.Copy(txt.pcTxtCmt, text, 0, text.Length);
+            Assert.Equal("Solder joint U3 runs hot", Encoding.UTF8.GetString(text));
+            var measure = Get<SDK_MEASURE>(frame, SDK_DATA_TYPE.SDK_DATAID_MEASURE);
+            Assert.Equal(1u, measure.uiNum);
+            var back = (SDK_PSTOBJECT)Marshal.PtrToStructure(measure.pstObject, typeof(SDK_PSTOBJECT));
+            Assert.Equal(SDK_SHAPE_TYPE.SDK_SHAPEID_BOX, back.enType);
+            Assert.Equal(box, back.stockData.abData);
+            Assert.Equal("U3", back.stLabel.acName);
+            Assert.Equal(60f, Get<SDK_AGC>(frame, SDK_DATA_TYPE.SDK_DATAID_AGC).maxtemp);
+            Assert.Equal(Temperatures(Open(photo, out IntPtr original)), Temperatures(frame));
+            Close(original);
+
+            string export = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dlt");
+            byte[] picture = Picture(img => { LCRSdkDll.IR_SDK_GetIRImage(frame, ref img); return img; });
+            var pictureHandle = GCHandle.Alloc(picture, GCHandleType.Pinned);
+            var ext = new SDK_EXT_IMG { usWidth = W, usHeight = H, usStride = W * 3, pucData = pictureHandle.AddrOfPinnedObject() };
+            Assert.Equal(0, LCRSdkDll.IR_SDK_ImageExport2DLT664(frame, ref ext, export, "20261213160000"));
+            pictureHandle.Free();
+            byte[] exported = File.ReadAllBytes(export);
+            Assert.Equal("BM", Encoding.ASCII.GetString(exported, 0, 2));
+            Assert.Equal("DLT66420261213160000", Encoding.ASCII.GetString(exported, 54 + W * H * 3, 20));
+            Close(file);
+        }
+
+        [Fact]
+        public void PaletteSpanAndFusionOfThePhoto()
+        {
+            IntPtr frame = Open(photo, out IntPtr file);
+            float[] temps = Temperatures(frame);
+            int hottest = Array.IndexOf(temps, temps.Max()), coldest = Array.IndexOf(temps, temps.Min());
+            Func<byte[]> irImage = () => Picture(img => { Assert.Equal(0, LCRSdkDll.IR_SDK_GetIRImage(frame, ref img)); return img; });
+
+            Set(frame, SDK_DATA_TYPE.SDK_DATAID_PALETTE, new SDK_PALETTE { bMode = 0 });
+            Set(frame, SDK_DATA_TYPE.SDK_DATAID_AGC, new SDK_AGC { mintemp = 0, maxtemp = 30, isAuto = 0 });
+            byte[] grey = irImage();
+            Assert.True(Enumerable.Range(0, W * H).All(i => grey[i * 3] == grey[i * 3 + 1] && grey[i * 3] == grey[i * 3 + 2]));
+            Assert.True(grey.Count(b => b == 255) > 3000);
+            Set(frame, SDK_DATA_TYPE.SDK_DATAID_PALETTE, new SDK_PALETTE { bMode = 3 });
+            byte[] rainbow = irImage();
+            Assert.Contains(Enumerable.Range(0, W * H), i => rainbow[i * 3] != rainbow[i * 3 + 2]);
+
+            // Hot fusion as GetHotFusionImage(0, 50) through ILCRAccess: IR above 50 C, visible below.
+            var threshold = new TEMP_SPAN_THRESHOLD { lower_limit = 0, upper_limit = 50, thres_type = TS_THRESHOLD_TYPE.THRES_TYPE_ABOVE };
+            byte[] hot = Picture(img => { Assert.Equal(0, LCRSdkDll.IR_SDK_ImageHotFusion(frame, ref threshold, IntPtr.Zero, ref img)); return img; });
+            Assert.Equal(new byte[] { 90, 90, 90 }, hot.Skip(coldest * 3).Take(3));
+            Assert.Equal(rainbow.Skip(hottest * 3).Take(3), hot.Skip(hottest * 3).Take(3));
+            uint visW = 0, visH = 0;
+            Assert.Equal(0, LCRSdkDll.IR_SDK_GetVISImageSize(frame, ref visW, ref visH));
+            Assert.Equal((640u, 480u), (visW, visH));
+            Picture(img => { Assert.Equal(0, LCRSdkDll.IR_SDK_NewImage(frame, ref img)); return img; });
+            Close(file);
+        }
+
+        [Fact]
+        public void NotAPhotoOrNoFileDoesNotOpen()
+        {
+            string text = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".JPG");
+            File.WriteAllText(text, "not a radiometric photo");
+            string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".JPG");
+            IntPtr handle = IntPtr.Zero;
+
+            Assert.Equal(0, LCRSdkDll.IR_SDK_FileFormatValid(text));
+            Assert.NotEqual(0, LCRSdkDll.IR_SDK_Read(text, ref handle));
+            Assert.True(LCRSdkDll.IR_SDK_FileFormatValid(missing) <= 0);
+            Assert.NotEqual(0, LCRSdkDll.IR_SDK_Read(missing, ref handle));
+
+            IntPtr frame = Open(photo, out IntPtr file);
+            var data = new SDK_DATA { enType = SDK_DATA_TYPE.SDK_DATAID_TXTCMT };
+            Assert.NotEqual(0, LCRSdkDll.IR_SDK_DataOption(frame, ref data, 0));
+            Assert.NotEqual(0, LCRSdkDll.IR_SDK_GetTemp(frame, 100, new float[100]));
+            Close(file);
+        }
+    }
+}
