@@ -13,7 +13,6 @@ using System.Windows.Media.Imaging;
 using GalaSoft.MvvmLight.Messaging;
 using PCB_Client.ChildWindow;
 using PCB_Client.Common;
-using PCB_Client.Enums;
 using PCB_Client.Helpers;
 using PCB_Client.Models;
 using PCB_Client.ViewModels;

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using PCB_Client.Models;
 using PCB_Client.Properties;
 using PCB_Client.UserService;
-using PCB_Client.ViewModel;
 using PCB_Client.WebService;
 using System;
 using System.Windows;

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using PCB_Client.Models;
 using log4net;
-using Log4NetDemo;
 using Renderer.Core;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using PCB.UI;
-using PCB_Client.Utility;
 using System;
 using System.Linq;
 using System.Windows;

@@ -16,7 +16,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Interop;
 using System.Windows.Input;
-using PCB_Client.UserControls;
 using System.Drawing;
 using System.Drawing.Imaging;
 

@@ -1,0 +1,4 @@
+using System.Windows;
+
+// CanvasDraw 控件的默认样式在 Themes/Generic.xaml
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
