@@ -698,7 +698,17 @@ namespace PCB_Client
         {
             if (state)
             {
+                // Device.MAC is known now: restore this device's parameters and areas first.
+                try
+                {
+                    OnLoadIrParamFile();
+                }
+                catch (Exception ex) { LogHelper.logerror.Error(ex.Message); }
                 DeviceVM.ResetIrParam();
+                if (DeviceVM.ServerAccessor.GetWholeParam(ref whole))
+                {
+                    Singleton<WebClientModel>.Instance().DeviceLogout(new deviceLogoutCompletedEventHandler(onDeviceLogoutAndLogin), DateTime.Now);
+                }
             }
             else
             {
@@ -859,6 +869,10 @@ namespace PCB_Client
                         //将在线状态的数据暂时存储在客户端本地中；
                         UserInfo.OnlineId = result.onlineId;
                         IsOnline = true; //设备联网在线状态
+                        if (LoginOnDeviceConnected)
+                        {
+                            LoginCachedUser();
+                        }
                     }
                     catch (Exception) { }
                 }
@@ -871,6 +885,21 @@ namespace PCB_Client
         public void UserAutoLogin()
         {
             LoginOnDeviceConnected = true;
+            UserInfo = GetUserCache();
+            if (IsOnline)
+            {
+                LoginCachedUser();
+            }
+        }
+        /// <summary>
+        /// 用缓存的账号密码登录；需要设备已在线(WebClientModel.mac)
+        /// </summary>
+        private void LoginCachedUser()
+        {
+            if (!string.IsNullOrEmpty(UserInfo.Phone) && !string.IsNullOrEmpty(UserInfo.Password))
+            {
+                Singleton<WebClientModel>.Instance().LoginByPass(UserInfo.Phone, UserInfo.Password, lgb);
+            }
         }
         bool LoginOnDeviceConnected = false;
         #endregion

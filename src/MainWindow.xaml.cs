@@ -1090,6 +1090,43 @@ namespace PCB_Client
         }
         #endregion
 
+        #region 文件列表
+        private void mediaList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            MainViewModel dataContext = this.DataContext as MainViewModel;
+            FileViewModel fvm = mediaList.SelectedItem as FileViewModel;
+            if (dataContext == null || fvm == null) { return; }
+            dataContext.MediaVM.FileDoubleClick(fvm);
+        }
+
+        private void mediaBack_Click(object sender, RoutedEventArgs e)
+        {
+            MainViewModel dataContext = this.DataContext as MainViewModel;
+            if (dataContext == null) { return; }
+            dataContext.MediaVM.BackFolder();
+        }
+
+        private void fileList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            (fileList.SelectedItem as FileViewModel)?.DoubleClick();
+        }
+
+        private void searchBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            GlobalStaticModel.IsTextBoxEditing = false;
+        }
+        #endregion
+
+        #region 语言选择
+        private void lng_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // 只响应用户的选择；启动时绑定设置的初始值不切换语言
+            MainViewModel dataContext = this.DataContext as MainViewModel;
+            if (dataContext == null || e.RemovedItems.Count == 0) { return; }
+            dataContext.SetLanguage.Execute((lng.SelectedItem as ComboBoxItem)?.Tag);
+        }
+        #endregion
+
         #region 文件列表回调
         private void OnFileDoubleClick(FileViewModel fvm)
         {
@@ -1203,7 +1240,12 @@ namespace PCB_Client
         /// <param name="e"></param>
         private void VersionPushBackgroundWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-
+            ret r = Singleton<JsonHelper>.Instance().GetRetByJstring(WebServiceModel.businessws.getLastVision(System.Configuration.ConfigurationManager.AppSettings["VersionLine"]));
+            if (r != null && r.code == "200")
+            {
+                versions = Singleton<JsonHelper>.Instance().GetObjectByJstring<ret_data_getLastestVersion>(r.data);
+                e.Result = versions?.softVision != null ? 1 : 0;
+            }
         }
 
         private void VersionPushBackgroundWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)

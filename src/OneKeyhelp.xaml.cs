@@ -30,6 +30,10 @@ namespace PCB_Client
                 result.SetVisible(false, App.GetDynamicString("LoginFirstStr"), 2000);
                 return;
             }
+            loading.SetVisible(true, App.GetDynamicString("LoginingStr"));
+            WebServiceModel.userws.leaveAMessageCompleted -= new UserService.leaveAMessageCompletedEventHandler(Userws_leaveAMessageCompleted);
+            WebServiceModel.userws.leaveAMessageCompleted += new UserService.leaveAMessageCompletedEventHandler(Userws_leaveAMessageCompleted);
+            WebServiceModel.userws.leaveAMessageAsync(Singleton<WebClientModel>.Instance().token, phoneTxt.Text, subTxt.Text);
         }
         void Userws_leaveAMessageCompleted(object sender, leaveAMessageCompletedEventArgs e)
         {

@@ -802,7 +802,8 @@ namespace PCB_Client
             ServerAccessor.SetTempShow(hHandle);
 
             WHOLEPARAM m_wholeparam = new WHOLEPARAM();
-            if (ServerAccessor.GetWholeParam(ref m_wholeparam))
+            // The command channel opens in the background (ClientMessageOpen), so wait for it.
+            if (SpinWait.SpinUntil(() => ServerAccessor.GetWholeParam(ref m_wholeparam), 5000))
             {
                 Device.MAC = SystemHelper.byte6ToMac(m_wholeparam.m_phyAddr, "-");
             }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Media;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
 using PCB_Client.WebService;
 
 namespace PCB_Client.ViewModels
@@ -29,7 +28,6 @@ namespace PCB_Client.ViewModels
         private bool isSelected;
         private bool isContrastEnable;
         private volatile bool stopLoad;
-        private RelayCommand doubleClickCommand;
 
         public event EventHandler OnFileDoubleClick;
 
@@ -100,14 +98,11 @@ namespace PCB_Client.ViewModels
         public string CloudPath { get; set; }
 
         /// <summary>
-        /// 双击打开，由列表项的双击手势执行
+        /// 列表中双击了此项
         /// </summary>
-        public RelayCommand DoubleClickCommand
+        public void DoubleClick()
         {
-            get
-            {
-                return doubleClickCommand ?? (doubleClickCommand = new RelayCommand(() => OnFileDoubleClick?.Invoke(this, EventArgs.Empty)));
-            }
+            OnFileDoubleClick?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>

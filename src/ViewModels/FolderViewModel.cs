@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
 
 namespace PCB_Client.ViewModels
 {
@@ -24,7 +23,6 @@ namespace PCB_Client.ViewModels
         private string folderPath;
         private double folderSize;
         private int fileCounts;
-        private RelayCommand doubleClickCommand;
 
         public event EventHandler OnFolderDoubleClick;
 
@@ -68,16 +66,5 @@ namespace PCB_Client.ViewModels
         }
 
         public FolderViewModel Parent { get; set; }
-
-        /// <summary>
-        /// 双击进入，由列表项的双击手势执行
-        /// </summary>
-        public RelayCommand DoubleClickCommand
-        {
-            get
-            {
-                return doubleClickCommand ?? (doubleClickCommand = new RelayCommand(() => OnFolderDoubleClick?.Invoke(this, EventArgs.Empty)));
-            }
-        }
     }
 }
