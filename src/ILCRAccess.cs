@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Media.Imaging;
 
 namespace PCB_Client
@@ -15,9 +16,11 @@ namespace PCB_Client
         double WideLowerTemp { get; }
         double WideUpperTemp { get; }
         float ZoomFactor { get; }
+        IntPtr FrameHandle { get; }
 
         bool IsCanLoad();
         bool LoadLcrFile();
+        bool DetoryLcrFile();
         bool InitIrImageInfo();
         bool InitVisibleImageResolution();
         void GetAGCInfo();

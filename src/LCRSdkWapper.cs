@@ -35,6 +35,14 @@ namespace PCB_Client
         private ushort extImageWidth = 0;
         private ushort extImageHeight = 0;
 
+        /// <summary>
+        /// 当前帧的句柄
+        /// </summary>
+        public IntPtr FrameHandle
+        {
+            get { return phLFFHandle; }
+        }
+
         public string FileName
         {
             get

@@ -381,6 +381,7 @@ namespace PCB_Client
                     {
                         if (_lCRAccess.LoadLcrFile())
                         {
+                            _lffHandle = _lCRAccess.FrameHandle;
                             _lCRAccess.InitIrImageInfo();
                             _lCRAccess.InitVisibleImageResolution();
                             IrRawArray = _lCRAccess.IRRaw;
@@ -646,12 +647,7 @@ namespace PCB_Client
             FileInfo fileInfo = new FileInfo(_fileName);
             PicInfo.CreationTime = fileInfo.CreationTime;
             PicInfo.LastWriteTime = fileInfo.LastWriteTime;
-            OnClearCommandExecute();
-            if (LCRSdkDll.IR_SDK_Read(_fileName, ref _lffHandle) == 0)
-            {
-                InitLCRImageInfo(true);
-                IsLoadPic = true;
-            }
+            ExeLoadImage(_fileName);
             StringWindow.Show(App.GetDynamicString("SaveJpgSuccessStr"), null);
         }
         bool isContrast;
@@ -879,22 +875,7 @@ namespace PCB_Client
                 PicInfo.Resolution = string.Format("{0} * {1}", width, height);
                 PicInfo.CreationTime = fileInfo.CreationTime;
                 PicInfo.LastWriteTime = fileInfo.LastWriteTime;
-                OnClearCommandExecute();
-                if (LCRSdkDll.IR_SDK_Read(fileDialog.FileName, ref this._lffHandle) == 0)
-                {
-                    if (IrRawWidth == 0 && IrRawHeight == 0)
-                    {
-                        StringWindow.Show(App.GetDynamicString("JpgLoadFailedStr"), null);
-                        return;
-                    }
-                    InitLCRImageInfo(false);
-                    Messenger.Default.Send<object>(true, NotificationMsg.AutoTempSpan);
-                    IsLoadPic = true;
-                }
-                else
-                {
-                    StringWindow.Show(App.GetDynamicString("JpgFormatWrongStr"), null);
-                }
+                ExeLoadImage(fileDialog.FileName);
             }
         }
 
@@ -977,7 +958,7 @@ namespace PCB_Client
                 if (_lffHandle != IntPtr.Zero)
                 {
                     //释放掉先
-                    LCRSdkDll.IR_SDK_Detory(ref _lffHandle);
+                    _lCRAccess.DetoryLcrFile();
                 }
             }
             catch (Exception err)

@@ -3,8 +3,9 @@
  * libIrAnalysisSDK.so): the entry points of LCRSdkDll.cs that ShortCam II calls. It reads the
  * radiometric photo format of pcbcamera.h (the photos NetClient's capture writes, and the files it
  * writes itself): the IR raw data, the visible image (BMP), the picture as shown, and the data
- * blocks IR_SDK_DataOption gets and sets. Temperatures come from the raw apparent temperatures
- * corrected for emissivity and reflected temperature; the IR image is drawn in the chosen palette
+ * blocks IR_SDK_DataOption gets and sets. Temperatures, in kelvin like every temperature the SDK
+ * takes and gives, come from the raw apparent temperatures corrected for emissivity and reflected
+ * temperature; the IR image is drawn in the chosen palette
  * and span; fusion, hot fusion, blend and grey scale are plain pixel operations. Every call returns
  * 0 on success, as the SDK does.
  */
@@ -56,13 +57,11 @@ static void set_block(photo *p, int id, const void *data, uint32_t len)
 
 static photo *read_photo(const char *file, int header_only)
 {
-    FILE *f = file ? fopen(file, "rb") : NULL;
-    char magic[8];
+    FILE *f = pcb_photo_open(file);
     uint32_t version, count, id, len;
     if (!f)
         return NULL;
-    if (fread(magic, 1, 8, f) != 8 || memcmp(magic, PCB_PHOTO_MAGIC, 8) != 0
-        || fread(&version, 4, 1, f) != 1 || fread(&count, 4, 1, f) != 1)
+    if (fread(&version, 4, 1, f) != 1 || fread(&count, 4, 1, f) != 1)
     {
         fclose(f);
         return NULL;
@@ -96,12 +95,13 @@ static photo *read_photo(const char *file, int header_only)
 int IR_SDK_FileFormatValid(const char *file)
 {
     FILE *f = fopen(file, "rb");
-    char magic[8] = { 0 };
     if (!f)
         return -1;
-    size_t n = fread(magic, 1, 8, f);
     fclose(f);
-    return n == 8 && memcmp(magic, PCB_PHOTO_MAGIC, 8) == 0 ? 1 : 0;
+    f = pcb_photo_open(file);
+    if (f)
+        fclose(f);
+    return f ? 1 : 0;
 }
 
 int IR_SDK_Read(const char *file, photo **handle)
@@ -129,13 +129,15 @@ int IR_SDK_Detory(photo **handle)
 
 int IR_SDK_Write(photo *p, const char *file)
 {
-    FILE *f = p ? fopen(file, "wb") : NULL;
+    FILE *f = p && p->block[SDK_DATAID_EXT_IMG] ? fopen(file, "wb") : NULL;
     uint32_t count = 0;
+    uint16_t *dims;
     if (!f)
         return -1;
     for (int i = 0; i < SDK_DATAID_COUNT; i++)
         count += p->block[i] != NULL;
-    pcb_photo_header(f, count);
+    dims = (uint16_t *)p->block[SDK_DATAID_EXT_IMG];
+    pcb_photo_header(f, p->block[SDK_DATAID_EXT_IMG] + 6, dims[0], dims[1], dims[2], count);
     for (int i = 0; i < SDK_DATAID_COUNT; i++)
         if (p->block[i])
             pcb_photo_block(f, (uint32_t)i, p->block[i], p->len[i]);
@@ -186,7 +188,7 @@ static SDK_ENV_INFO env_of(photo *p)
     return env;
 }
 
-/* Temperatures (degrees C) of raw values under the measuring conditions given. */
+/* Temperatures (kelvin) of raw values under the measuring conditions given. */
 static void temperatures(const uint16_t *raw, int n, const SDK_ENV_INFO *env, float *out)
 {
     for (int i = 0; i < n; i++)
@@ -467,7 +469,7 @@ int IR_SDK_ImageGrayScale(SDK_EXT_IMG *in, SDK_GRAY_IMG *out)
 
 /*
  * DL/T 664 export: the picture as a 24-bit BMP, followed by "DLT664", the 14-digit time taken,
- * uint32 width and height of the temperature matrix and its float temperatures.
+ * uint32 width and height of the temperature matrix and its float temperatures in degrees C.
  */
 int IR_SDK_ImageExport2DLT664(photo *p, SDK_EXT_IMG *img, const char *file, const char *taken)
 {
@@ -482,6 +484,8 @@ int IR_SDK_ImageExport2DLT664(photo *p, SDK_EXT_IMG *img, const char *file, cons
     float *t = malloc(sizeof(float) * w * h);
     SDK_ENV_INFO env = env_of(p);
     temperatures(raw_of(p), w * h, &env, t);
+    for (int i = 0; i < w * h; i++)
+        t[i] -= 273.15f;
     fwrite(bmp, 1, len, f);
     fwrite("DLT664", 1, 6, f);
     fwrite(taken, 1, 14, f);

@@ -384,7 +384,7 @@ int VSNET_ClientCapture(int handle, int type, const char *filename)
         bmp = pcb_bmp(vis, W, H, W * 3, &bmp_len);
 
         SDK_PALETTE palette = { (unsigned char)(dev.palette == PALETTE_WHITEHOT ? 0 : dev.palette == PALETTE_FUSION ? 2 : 3) };
-        SDK_AGC agc = { dev.span.fTempMin, dev.span.fTempMax, dev.span.bAuto };
+        SDK_AGC agc = { dev.span.fTempMin + 273.15f, dev.span.fTempMax + 273.15f, dev.span.bAuto };
         SDK_FUSION fusion = { 0 };
         SDK_CALIB_INFO calib = { 0, 0, (float)dev.xoff, (float)dev.yoff };
         fusion.zoomFactor = 1;
@@ -394,7 +394,7 @@ int VSNET_ClientCapture(int handle, int type, const char *filename)
         fusion.bLevel = 50;
         fusion.colorMode = 0x18;
 
-        pcb_photo_header(f, 8);
+        pcb_photo_header(f, s->bgr, W, H, W * 3, 8);
         fwrite((uint32_t[]){ SDK_DATAID_IR_IMG, 6 + W * H * 2 }, 4, 2, f);
         fwrite(ir_dims, 2, 3, f);
         fwrite(raw, 2, (size_t)W * H, f);

@@ -28,7 +28,8 @@ static const unsigned char PCB_CAMERA_MAC[6] = { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0
 #define PCB_IR_HEIGHT 480
 
 /*
- * Radiometric photo: "PCBIRPHO", uint32 version, uint32 block count, then blocks of
+ * Radiometric photo: the picture as shown, as a 24-bit BMP file (so that image viewers and
+ * decoders open it), followed by "PCBIRPHO", uint32 version, uint32 block count, then blocks of
  * { uint32 id, uint32 length, bytes }, little-endian. Block ids are the SDK_DATA_TYPE values.
  * IR_IMG:  uint16 width, height, stride (pixels), then width*height uint16 raw values,
  *          raw = apparent temperature (pcb_apparent) in degrees C * 10 + 1000.
@@ -80,8 +81,8 @@ typedef struct
     unsigned char Reserved2[2];
 } SDK_FUSION;
 
-/* Default measuring conditions of a capture. */
-static const SDK_ENV_INFO PCB_DEFAULT_ENV = { 0.95f, 1.0f, 25.0f, 0.0f, 25.0f, 1.0f, 25.0f, 25.0f, 1.0f, 0.5f, -20.0f, 400.0f };
+/* Default measuring conditions of a capture; like every temperature of the SDK, in kelvin. */
+static const SDK_ENV_INFO PCB_DEFAULT_ENV = { 0.95f, 1.0f, 298.15f, 0.0f, 298.15f, 1.0f, 298.15f, 298.15f, 1.0f, 0.5f, 253.15f, 673.15f };
 
 /* Palettes as both stand-ins draw them: grey level 0-255 to RGB. */
 enum { PCB_PAL_WHITEHOT, PCB_PAL_IRON, PCB_PAL_RAINBOW };
@@ -116,18 +117,20 @@ static inline void pcb_palette(int palette, int g, int *r, int *gr, int *b)
 /*
  * The raw value of a pixel holds its apparent (black-body) temperature. An object of emissivity e
  * in surroundings at the reflected temperature Tr shows Ta^4 = e*T^4 + (1-e)*Tr^4 (kelvin).
+ * pcb_apparent: object temperature (degrees C) to apparent (degrees C);
+ * pcb_object: apparent temperature (degrees C) to object temperature (kelvin).
  */
 static inline float pcb_apparent(float t, const SDK_ENV_INFO *env)
 {
-    double k = t + 273.15, r = env->fReflTemp + 273.15, e = env->fEmissivity;
+    double k = t + 273.15, r = env->fReflTemp, e = env->fEmissivity;
     return (float)(pow(e * k * k * k * k + (1 - e) * r * r * r * r, 0.25) - 273.15);
 }
 
 static inline float pcb_object(float apparent, const SDK_ENV_INFO *env)
 {
-    double a = apparent + 273.15, r = env->fReflTemp + 273.15, e = env->fEmissivity > 0 ? env->fEmissivity : 1;
+    double a = apparent + 273.15, r = env->fReflTemp, e = env->fEmissivity > 0 ? env->fEmissivity : 1;
     double v = (a * a * a * a - (1 - e) * r * r * r * r) / e;
-    return (float)((v > 0 ? pow(v, 0.25) : 0) - 273.15);
+    return (float)(v > 0 ? pow(v, 0.25) : 0);
 }
 
 /* Writes one block. */
@@ -137,15 +140,6 @@ static inline void pcb_photo_block(FILE *f, uint32_t id, const void *data, uint3
     fwrite(&len, 4, 1, f);
     if (len)
         fwrite(data, 1, len, f);
-}
-
-/* Writes the photo header; blocks follow. */
-static inline void pcb_photo_header(FILE *f, uint32_t blocks)
-{
-    uint32_t version = PCB_PHOTO_VERSION;
-    fwrite(PCB_PHOTO_MAGIC, 1, 8, f);
-    fwrite(&version, 4, 1, f);
-    fwrite(&blocks, 4, 1, f);
 }
 
 /* A 24-bit BMP file of a BGR24 image; the caller frees it. */
@@ -166,6 +160,37 @@ static inline unsigned char *pcb_bmp(const unsigned char *bgr, int w, int h, int
         memcpy(b + 54 + (size_t)(h - 1 - y) * row, bgr + (size_t)y * stride, (size_t)w * 3);
     *len = size;
     return b;
+}
+
+/* Writes the picture and the photo header; blocks follow. */
+static inline void pcb_photo_header(FILE *f, const unsigned char *bgr, int w, int h, int stride, uint32_t blocks)
+{
+    uint32_t version = PCB_PHOTO_VERSION, len;
+    unsigned char *bmp = pcb_bmp(bgr, w, h, stride, &len);
+    fwrite(bmp, 1, len, f);
+    free(bmp);
+    fwrite(PCB_PHOTO_MAGIC, 1, 8, f);
+    fwrite(&version, 4, 1, f);
+    fwrite(&blocks, 4, 1, f);
+}
+
+/* Opens a photo and moves past its picture to the "PCBIRPHO" header; NULL when it is none. */
+static inline FILE *pcb_photo_open(const char *file)
+{
+    FILE *f = file ? fopen(file, "rb") : NULL;
+    unsigned char head[14];
+    char magic[8];
+    uint32_t size;
+    if (!f)
+        return NULL;
+    if (fread(head, 1, 14, f) == 14 && head[0] == 'B' && head[1] == 'M')
+    {
+        memcpy(&size, head + 2, 4);
+        if (fseek(f, size, SEEK_SET) == 0 && fread(magic, 1, 8, f) == 8 && memcmp(magic, PCB_PHOTO_MAGIC, 8) == 0)
+            return f;
+    }
+    fclose(f);
+    return NULL;
 }
 
 #endif

@@ -236,7 +236,9 @@ namespace PCB_Client.Tests
 
             Assert.True(accessor.ClientCapture(file));
             byte[] bytes = File.ReadAllBytes(file);
-            Assert.Equal("PCBIRPHO", Encoding.ASCII.GetString(bytes, 0, 8));
+            // the picture as a BMP, then the radiometric blocks
+            Assert.Equal("BM", Encoding.ASCII.GetString(bytes, 0, 2));
+            Assert.Equal("PCBIRPHO", Encoding.ASCII.GetString(bytes, 54 + 640 * 480 * 3, 8));
             Assert.True(bytes.Length > 640 * 480 * 2);
         }
 

@@ -112,8 +112,9 @@ namespace PCB_Client.Tests
             var ir = Get<SDK_IR_IMG>(frame, SDK_DATA_TYPE.SDK_DATAID_IR_IMG);
             Assert.Equal((W, H), (ir.usWidth, ir.usHeight));
             float[] temps = Temperatures(frame);
-            Assert.InRange(temps.Max(), 80f, 92f);
-            Assert.InRange(temps.Min(), 5f, 15f);
+            // the SDK works in kelvin
+            Assert.InRange(temps.Max(), 353.15f, 365.15f);
+            Assert.InRange(temps.Min(), 278.15f, 288.15f);
 
             // GetIrRaw, then GetTemperatureFromRaw with the photo's own conditions and with others.
             var raws = new ushort[W * H];
@@ -158,7 +159,7 @@ namespace PCB_Client.Tests
             Marshal.StructureToPtr(area, objects, false);
             Set(frame, SDK_DATA_TYPE.SDK_DATAID_MEASURE, new SDK_MEASURE { uiNum = 1, pstObject = objects });
             Marshal.FreeHGlobal(objects);
-            Set(frame, SDK_DATA_TYPE.SDK_DATAID_AGC, new SDK_AGC { mintemp = 20, maxtemp = 60, isAuto = 0 });
+            Set(frame, SDK_DATA_TYPE.SDK_DATAID_AGC, new SDK_AGC { mintemp = 293.15f, maxtemp = 333.15f, isAuto = 0 });
             string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".JPG");
             Assert.Equal(0, LCRSdkDll.IR_SDK_Write(frame, saved));
             Close(file);
@@ -174,7 +175,7 @@ namespace PCB_Client.Tests
             Assert.Equal(SDK_SHAPE_TYPE.SDK_SHAPEID_BOX, back.enType);
             Assert.Equal(box, back.stockData.abData);
             Assert.Equal("U3", back.stLabel.acName);
-            Assert.Equal(60f, Get<SDK_AGC>(frame, SDK_DATA_TYPE.SDK_DATAID_AGC).maxtemp);
+            Assert.Equal(333.15f, Get<SDK_AGC>(frame, SDK_DATA_TYPE.SDK_DATAID_AGC).maxtemp);
             Assert.Equal(Temperatures(Open(photo, out IntPtr original)), Temperatures(frame));
             Close(original);
 
@@ -199,7 +200,7 @@ namespace PCB_Client.Tests
             Func<byte[]> irImage = () => Picture(img => { Assert.Equal(0, LCRSdkDll.IR_SDK_GetIRImage(frame, ref img)); return img; });
 
             Set(frame, SDK_DATA_TYPE.SDK_DATAID_PALETTE, new SDK_PALETTE { bMode = 0 });
-            Set(frame, SDK_DATA_TYPE.SDK_DATAID_AGC, new SDK_AGC { mintemp = 0, maxtemp = 30, isAuto = 0 });
+            Set(frame, SDK_DATA_TYPE.SDK_DATAID_AGC, new SDK_AGC { mintemp = 273.15f, maxtemp = 303.15f, isAuto = 0 });
             byte[] grey = irImage();
             Assert.True(Enumerable.Range(0, W * H).All(i => grey[i * 3] == grey[i * 3 + 1] && grey[i * 3] == grey[i * 3 + 2]));
             Assert.True(grey.Count(b => b == 255) > 3000);
@@ -207,8 +208,8 @@ namespace PCB_Client.Tests
             byte[] rainbow = irImage();
             Assert.Contains(Enumerable.Range(0, W * H), i => rainbow[i * 3] != rainbow[i * 3 + 2]);
 
-            // Hot fusion as GetHotFusionImage(0, 50) through ILCRAccess: IR above 50 C, visible below.
-            var threshold = new TEMP_SPAN_THRESHOLD { lower_limit = 0, upper_limit = 50, thres_type = TS_THRESHOLD_TYPE.THRES_TYPE_ABOVE };
+            // Hot fusion as GetHotFusionImage(0, limit) through ILCRAccess: IR above 323.15 K (50 C), visible below.
+            var threshold = new TEMP_SPAN_THRESHOLD { lower_limit = 0, upper_limit = 323.15f, thres_type = TS_THRESHOLD_TYPE.THRES_TYPE_ABOVE };
             byte[] hot = Picture(img => { Assert.Equal(0, LCRSdkDll.IR_SDK_ImageHotFusion(frame, ref threshold, IntPtr.Zero, ref img)); return img; });
             Assert.Equal(new byte[] { 90, 90, 90 }, hot.Skip(coldest * 3).Take(3));
             Assert.Equal(rainbow.Skip(hottest * 3).Take(3), hot.Skip(hottest * 3).Take(3));
