@@ -213,6 +213,11 @@ namespace PCB_Client
                 case Key.C:
                     capture_Click(null, null);
                     return;
+                case Key.M:
+                    dataContext.IsLeakage = !dataContext.IsLeakage;
+                    dataContext.LeakageSwitchFunc(dataContext.IsLeakage);
+                    e.Handled = true;
+                    return;
                 case Key.R:
                     record_Click(null, null);
                     return;
@@ -277,6 +282,11 @@ namespace PCB_Client
         #region MainWindow的PreviewKeyUp
         void MainWindow_PreviewKeyUp(object sender, KeyEventArgs e)
         {
+            // W/A/S/D 微移选中的测温区域(选中区域时其余快捷键不响应)
+            if ((e.Key == Key.W || e.Key == Key.A || e.Key == Key.S || e.Key == Key.D) && !(Keyboard.FocusedElement is System.Windows.Controls.Primitives.TextBoxBase))
+            {
+                Messenger.Default.Send<Key>(e.Key, Token.WASDShortcutKeyToken);
+            }
         }
         #endregion
 
@@ -1205,6 +1215,8 @@ namespace PCB_Client
                 }
             }
             vm.IrParamModel.WideLowerTemp = value;
+            // 与温度条手柄一样：手动设的下限不再被自动宽温改掉
+            vm.DeviceVM.IsAdjustWideTemp = false;
             vm.ExecuteWideTempValueChangedCommand();
         }
         private void SetStrengthValueOffset(bool upOrDown)

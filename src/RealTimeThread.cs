@@ -492,6 +492,12 @@ namespace PCB_Client
                         MinY = fullInfo.MinY,
                         CountGt150 = fullInfo.CountGt150
                     }, NotificationMsg.UpdateImageTemperatureInfoToken);
+                    //center temp
+                    Messenger.Default.Send(new IrTemperatureInfo()
+                    {
+                        Type = IrTempEnum.Center,
+                        Avgtemp = allTemp[(height / 2) * width + width / 2]
+                    }, NotificationMsg.UpdateImageTemperatureInfoToken);
 
                     // The alarm state is sent on every frame. When the alarm is off, false is
                     // sent. When it is on, true is sent only if the frame maximum reaches the

@@ -270,6 +270,8 @@ namespace PCB_Client
             Messenger.Default.Register<IrTemperatureInfo>(this, NotificationMsg.UpdateImageTemperatureInfoToken, OnUpdateTemperatureInfo);
             Messenger.Default.Register<IrTemperatureInfo>(this, NotificationMsg.UpdateMouseTemperatureInfoToken, OnUpdateTemperatureInfo);
             Messenger.Default.Register<object>(this, NotificationMsg.RestartDevice, OnRestartDeviceEvent);
+            // 打开照片后宽温重新自动跟随画面，照片按同一温宽显示
+            Messenger.Default.Register<object>(this, NotificationMsg.AutoTempSpan, o => IsAdjustWideTemp = true);
             Messenger.Default.Register<TempUnitChangeModel>(this, NotificationMsg.TemperatureUnitChanged, OnTemperatureUnitChanged);
         }
         #endregion

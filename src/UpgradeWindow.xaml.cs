@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace PCB_Client
 {
@@ -65,6 +66,8 @@ namespace PCB_Client
             _serverip = ip;
             _port = port;
             _filename = filename;
+            Loaded += FirmwareUpgrade_Loaded;
+            Closed += FirmwareUpgrade_Closed;
             if (ui != null)
             {
                 // Unlike the other constructor, the window's top-left is placed at the element's
@@ -79,6 +82,36 @@ namespace PCB_Client
             {
                 this.Owner = Application.Current.MainWindow;
                 this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            }
+        }
+
+        private IntPtr _upgradeHandle = IntPtr.Zero;
+
+        /// <summary>
+        /// 固件升级：把文件发给设备，设备随后重启；重启后重新连上时(UpgradeResult)升级成功
+        /// </summary>
+        private void FirmwareUpgrade_Loaded(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Register<RealTimeViewModel>(this, NotificationMsg.UpgradeResult, vm => Dispatcher.BeginInvoke(new Action(() =>
+            {
+                Result = true;
+                Close();
+            })));
+            Messenger.Default.Send<object>(null, NotificationMsg.RestartDevice);
+            _upgradeHandle = NetClientSdkDll.VSNET_ClientUpdateStart(_serverip, "888888", "888888", _filename, IntPtr.Zero, _port, "video server");
+            if (_upgradeHandle == IntPtr.Zero)
+            {
+                Result = false;
+                Close();
+            }
+        }
+
+        private void FirmwareUpgrade_Closed(object sender, EventArgs e)
+        {
+            Messenger.Default.Unregister(this);
+            if (_upgradeHandle != IntPtr.Zero)
+            {
+                NetClientSdkDll.VSNET_ClientUpdateStop(_upgradeHandle);
             }
         }
     }
