@@ -14,8 +14,8 @@ namespace PCB_Client
 {
     /// <summary>
     /// DiagnosisAndContrast.xaml 的交互逻辑：实时画面和温度条，对比时右侧并排显示图库中的照片或视频。
-    /// 两边的测温区域成对出现：DeviceVM.AreaList 与 AnalysisVM.AreaList 中同一下标是同一个区域，
-    /// 坐标都是 640x480 的画面坐标。
+    /// 两边的测温区域成对出现：DeviceVM.AreaList 与 AnalysisVM.AreaList 中同一下标是同一个区域；
+    /// 实时画面上的坐标是画面像素，照片上的是照片显示框(ImageBoxWidth x ImageBoxHeight)的坐标。
     /// </summary>
     public partial class DiagnosisAndContrast : UserControl
     {

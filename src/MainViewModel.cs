@@ -351,8 +351,7 @@ namespace PCB_Client
                     if(DiskHelper.GetHardDiskFreeSpace(Path.GetPathRoot(fileInfo.FullName)) * 1024 < ConfigureManage.GetSpace())
                     {
                         IsRecording = false;
-                        _deviceVM.ServerAccessor.StopRecord();
-                        recordTimer.Stop();
+                        Recording(false, "");
                         Messenger.Default.Send<RecordResult>(RecordResult.end, NotificationMsg.RecordResultEvent);
                     }
                 }
@@ -360,8 +359,7 @@ namespace PCB_Client
                 if (minute > 60)//录像存时上限；
                 {
                     IsRecording = false;
-                    _deviceVM.ServerAccessor.StopRecord();
-                    recordTimer.Stop();
+                    Recording(false, "");
                     Messenger.Default.Send<RecordResult>(RecordResult.timeout, NotificationMsg.RecordResultEvent);
                 }
             }
@@ -797,7 +795,7 @@ namespace PCB_Client
             {
                 using (HttpClient req = new HttpClient())
                 {
-                    req.Timeout = new TimeSpan(50);
+                    req.Timeout = new TimeSpan(0, 0, 5);
                     Task<HttpResponseMessage> response = req.GetAsync(Settings.Default.PCB_Client_CommonService_GetIp);
                     if (response != null)
                     {

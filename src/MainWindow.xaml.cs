@@ -782,10 +782,10 @@ namespace PCB_Client
                         return;
                     }
 
+                    if (!Directory.Exists(filepath)) { record.IsChecked = false; return; }
                     dataContext.IsRecording = true;
                     record.IsChecked = true;
 
-                    if (!Directory.Exists(filepath)) { return; }
                     dataContext.Recording(true, filepath, (obj, exp) =>
                     {
                         if (obj is bool)

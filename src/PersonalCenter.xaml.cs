@@ -60,6 +60,8 @@ namespace PCB_Client
                 if (resJo.code == "200")
                 {
                     this.result1.SetVisible(true, App.GetDynamicString("ModifySuccessStr"), 2000);
+                    // The server now holds the edited values; read them back for Cancel.
+                    LoadUserInfo();
                 }
             }
             catch (Exception ex)
@@ -86,9 +88,10 @@ namespace PCB_Client
                 
                 if (resJo.code == "200")
                 {
-                    // Both fields point at one object, so getpage also overwrites user and Cancel
-                    // can no longer restore the values seen before an unsaved edit.
-                    this.cache = this.user = Singleton<JsonHelper>.Instance().GetObjectByJstring<ret_data_user>(resJo.data);
+                    // Two copies: getpage edits cache, and Cancel restores user, the values the
+                    // server holds.
+                    this.user = Singleton<JsonHelper>.Instance().GetObjectByJstring<ret_data_user>(resJo.data);
+                    this.cache = Singleton<JsonHelper>.Instance().GetObjectByJstring<ret_data_user>(resJo.data);
 
                     setpage();
                 }               

@@ -9,7 +9,7 @@ using PCB_Client.Models;
 namespace PCB_Client
 {
     /// <summary>
-    /// RealTimePhotoView.xaml 的交互逻辑：实时红外画面(640x480 坐标)，上面是测温区域和数字变倍的画布
+    /// RealTimePhotoView.xaml 的交互逻辑：实时红外画面(画面像素坐标)，上面是测温区域和数字变倍的画布
     /// </summary>
     public partial class RealTimePhotoView : UserControl
     {
@@ -42,7 +42,7 @@ namespace PCB_Client
         }
 
         /// <summary>
-        /// 数字变倍区域(640x480 坐标)；Item2 为 false 时复原
+        /// 数字变倍区域(画面像素坐标)；Item2 为 false 时复原
         /// </summary>
         public void SetZoom(Tuple<Rect, bool> zoomRect)
         {

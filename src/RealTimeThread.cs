@@ -959,8 +959,7 @@ namespace PCB_Client
                     Thread.Sleep(5);
                     continue;
                 }
-                // Measurement always assumes a 640x480 display image, whatever the grid size.
-                ProcessTemperatureData(tempData.T_Data, tempData.Width, tempData.Height, 640, 480, measurePointX, measurePointY);
+                ProcessTemperatureData(tempData.T_Data, tempData.Width, tempData.Height, tempData.ImgWidth, tempData.ImgHeight, measurePointX, measurePointY);
             }
         }
         #endregion 线程数据处理

@@ -470,6 +470,7 @@ namespace PCB_Client
             }
 
             ServerAccessor.StopHdVideo();
+            ServerAccessor.HdConnected = false;
         }
 
         /// <summary>
@@ -478,9 +479,7 @@ namespace PCB_Client
         /// <returns></returns>
         private bool StartIrService()
         {
-            // This checks HdConnected, not IrConnected, so an HD stream that is already up skips
-            // both starting realTimeThread and connecting the IR stream.
-            if (ServerAccessor.HdConnected == true)
+            if (ServerAccessor.IrConnected == true)
             {
                 return true;
             }
@@ -514,6 +513,7 @@ namespace PCB_Client
             }
 
             ServerAccessor.StopIrVideo();
+            ServerAccessor.IrConnected = false;
             isReload = false;
         }
         #endregion
