@@ -43,5 +43,12 @@ namespace PCB_Client.Properties
         {
             get { return ((string)(this["PCB_Client_BusinessService_BusinessWSImpl"])); }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:5080/oss")]
+        public string PCB_Client_Oss_EndPoint
+        {
+            get { return ((string)(this["PCB_Client_Oss_EndPoint"])); }
+        }
     }
 }

@@ -51,7 +51,7 @@ namespace PCB_Client.WebService
         public bool fileSizeSpecified = true;
 
 
-        public string endPoint = "http://oss-cn-beijing.aliyuncs.com";
+        public string endPoint = Properties.Settings.Default.PCB_Client_Oss_EndPoint;
         public string accessKeyId = "";
         public string accessKeySecret = "";
         public string expiration = "";

@@ -56,6 +56,7 @@ namespace PCB_Client.Tests
             }
             WebServiceModel.userws.Url = BaseUrl + "/UserService";
             WebServiceModel.businessws.Url = BaseUrl + "/BusinessService";
+            PCB_Client.Models.Singleton<WebClientModel>.Instance().endPoint = BaseUrl + "/oss";
         }
 
         public void Dispose()

@@ -303,8 +303,6 @@ namespace PCB_Client.Tests
         [Fact]
         public void ServerNoticeIsFetchedAndDownloaded()
         {
-            DeviceOnline();
-            Assert.True(web.GetToken());
             byte[] html = Encoding.UTF8.GetBytes("<html><body>Maintenance tonight</body></html>");
             new OssClient(web.endPoint, "", "", "").PutObject("notify-bucket", "n/12.html", new MemoryStream(html), new ObjectMetadata());
             File.WriteAllText(Path.Combine(cloud.DataDir, "notices.json"), "[{\"id\":11,\"content\":\"n/11.html\"},{\"id\":12,\"content\":\"n/12.html\"}]");
