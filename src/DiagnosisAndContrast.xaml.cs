@@ -136,6 +136,8 @@ namespace PCB_Client
             realTimePhotoView.zoomCanvas.Visibility = photoZoomCanvas.Visibility = open ? Visibility.Visible : Visibility.Collapsed;
             if (!open)
             {
+                // 关闭变倍后测温区域重新显示、可画
+                realTimePhotoView.areaCanvas.Visibility = photoCanvas.Visibility = Visibility.Visible;
                 realTimePhotoView.zoomCanvas.DigitalZoomCanvas_cancel();
                 photoZoomCanvas.DigitalZoomCanvas_cancel();
             }
@@ -185,6 +187,8 @@ namespace PCB_Client
                 canvas.addRect(rect);
             }
             rect.IdxText = name;
+            // 区域的框可用；删除一个区域时 RemoveRect 只清掉不可用的框
+            rect.IsUsable = true;
             var region = new RegionViewModel
             {
                 Id = Guid.NewGuid().ToString(),

@@ -389,6 +389,8 @@ namespace PCB_Client
 
         private bool isLoadForFirstTime = true;
         private string dMAC = "";
+        // The MACs whose saved parameters were restored; the constructor restores for the empty MAC.
+        private readonly HashSet<string> restoredMACs = new HashSet<string> { "" };
 
         private void OnLoadIrParamFile()
         {
@@ -492,16 +494,17 @@ namespace PCB_Client
                         AlarmTemperature = alarmTemp;
                     }
 
-                    if (dMAC == _deviceVM.Device.MAC)
+                }
+
+                if (dMAC == _deviceVM.Device.MAC)
+                {
+                    var areaModels = Helpers.AreasJsonHelper.GetAreasFromFile();
+                    if (areaModels != null && areaModels.Count > 0)
                     {
-                        var areaModels = Helpers.AreasJsonHelper.GetAreasFromFile();
-                        if (areaModels != null && areaModels.Count > 0)
-                        {
-                            SyncDrawingCanvasMsgModel msg = new SyncDrawingCanvasMsgModel();
-                            msg.Areas = areaModels;
-                            msg.action = SyncAction.AddFromConfig;
-                            Messenger.Default.Send<SyncDrawingCanvasMsgModel>(msg, "SampleRectToReal");
-                        }
+                        SyncDrawingCanvasMsgModel msg = new SyncDrawingCanvasMsgModel();
+                        msg.Areas = areaModels;
+                        msg.action = SyncAction.AddFromConfig;
+                        Messenger.Default.Send<SyncDrawingCanvasMsgModel>(msg, "SampleRectToReal");
                     }
                 }
             }
@@ -696,12 +699,15 @@ namespace PCB_Client
         {
             if (state)
             {
-                // Device.MAC is known now: restore this device's parameters and areas first.
-                try
+                // Device.MAC is known now: restore this device's parameters and areas once, at its first connect.
+                if (restoredMACs.Add(DeviceVM.Device.MAC))
                 {
-                    OnLoadIrParamFile();
+                    try
+                    {
+                        OnLoadIrParamFile();
+                    }
+                    catch (Exception ex) { LogHelper.logerror.Error(ex.Message); }
                 }
-                catch (Exception ex) { LogHelper.logerror.Error(ex.Message); }
                 DeviceVM.ResetIrParam();
                 if (DeviceVM.ServerAccessor.GetWholeParam(ref whole))
                 {
@@ -1150,17 +1156,32 @@ namespace PCB_Client
             }
             if (bo) //ON
             {
-                lastIsChangedAutoWide = _deviceVM.IsAdjustWideTemp;
-                lastWideTempAuto = _irparam.WideTempAuto;
-                lastWideUpperTemp = _irparam.WideUpperTemp;
-                lastWideLowerTemp = _irparam.WideLowerTemp;
+                // 已开启时(如退出对比时再次调用)保留开启前的温宽
+                if (!_deviceVM.IsLeakage)
+                {
+                    lastIsChangedAutoWide = _deviceVM.IsAdjustWideTemp;
+                    lastWideTempAuto = _irparam.WideTempAuto;
+                    lastWideUpperTemp = _irparam.WideUpperTemp;
+                    lastWideLowerTemp = _irparam.WideLowerTemp;
+                }
 
+                _deviceVM.IsLeakage = true;
                 _deviceVM.IsAdjustWideTemp = true;
                 _irparam.WideTempAuto = false;
                 _irparam.WideLowerTemp = _deviceVM.MaxTemperature - 3;
                 _irparam.WideUpperTemp = _deviceVM.MaxTemperature + 3;
                 _irparam.MinTempRange = (int)_deviceVM.MinTemperature - 5;
                 _irparam.MaxTempRange = (int)Math.Max(70, ((int)_deviceVM.MaxTemperature + 5));
+                _deviceVM.ServerAccessor.SetAGCParam(_irparam.WideTempAuto, _irparam.WideUpperTemp, _irparam.WideLowerTemp);
+                _analysisVM.SetWideTemp(_irparam.WideTempAuto, _irparam.WideUpperTemp, _irparam.WideLowerTemp);
+            }
+            else if (_deviceVM.IsLeakage) //OFF: 恢复开启前的温宽
+            {
+                _deviceVM.IsLeakage = false;
+                _deviceVM.IsAdjustWideTemp = lastIsChangedAutoWide;
+                _irparam.WideTempAuto = lastWideTempAuto;
+                _irparam.WideUpperTemp = lastWideUpperTemp;
+                _irparam.WideLowerTemp = lastWideLowerTemp;
                 _deviceVM.ServerAccessor.SetAGCParam(_irparam.WideTempAuto, _irparam.WideUpperTemp, _irparam.WideLowerTemp);
                 _analysisVM.SetWideTemp(_irparam.WideTempAuto, _irparam.WideUpperTemp, _irparam.WideLowerTemp);
             }

@@ -184,7 +184,11 @@ namespace PCB_Client
         public double CenterTemperature
         {
             get { return centerTemperature; }
-            set { Set(ref centerTemperature, value); }
+            set
+            {
+                Set(ref centerTemperature, value);
+                RaisePropertyChanged(() => CenterTemperatureDisplay);
+            }
         }
 
         public string CenterTemperatureDisplay
@@ -208,6 +212,11 @@ namespace PCB_Client
         /// only the upper bound is.
         /// </summary>
         public bool IsAdjustWideTemp { get; set; } = true;
+
+        /// <summary>
+        /// 泄漏溯源开启时保持收窄的温宽和范围，不自动调整
+        /// </summary>
+        public bool IsLeakage { get; set; }
         #region 温宽
         private double irImgWidth = 0;
 
@@ -1003,7 +1012,7 @@ namespace PCB_Client
         {
             //调试返现，融合模式调整宽温会死机出现断层现象
             //原因：融合时取红外数据会超过红外视频区域边界，导致内存访问过界，目前解决是屏蔽了该功能
-            if (irParamInfo.ImagePattern == 1) return;
+            if (irParamInfo.ImagePattern == 1 || IsLeakage) return;
             bool isNeedUpdate = false;
             var displayUpTemp = MaxTemperature;
             var displayLowTemp = MinTemperature;
@@ -1057,6 +1066,7 @@ namespace PCB_Client
         /// </summary>
         private void AutoAdjustWideTempRange()
         {
+            if (IsLeakage) return;
             irParamInfo.MaxTempRange = AppConfig.GetWideTempRangeUpper((float)MaxTemperature);
             // The range floor is always 0, and only the upper limit follows the current maximum
             // temperature.

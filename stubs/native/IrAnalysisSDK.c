@@ -4,10 +4,10 @@
  * radiometric photo format of pcbcamera.h (the photos NetClient's capture writes, and the files it
  * writes itself): the IR raw data, the visible image (BMP), the picture as shown, and the data
  * blocks IR_SDK_DataOption gets and sets. Temperatures, in kelvin like every temperature the SDK
- * takes and gives, come from the raw apparent temperatures corrected for emissivity and reflected
- * temperature; the IR image is drawn in the chosen palette
- * and span; fusion, hot fusion, blend and grey scale are plain pixel operations. Every call returns
- * 0 on success, as the SDK does.
+ * takes and gives but the hot-fusion threshold (degrees C, as its caller gives it), come from the
+ * raw apparent temperatures corrected for emissivity and reflected temperature; the IR image is
+ * drawn in the chosen palette and span; fusion, hot fusion, blend and grey scale are plain pixel
+ * operations. Every call returns 0 on success, as the SDK does.
  */
 #include "pcbcamera.h"
 
@@ -416,7 +416,7 @@ int IR_SDK_ImageFusion(photo *p, SDK_EXT_IMG *out)
 
 int IR_SDK_ImageHotFusion(photo *p, TEMP_SPAN_THRESHOLD *threshold, SDK_EXT_IMG *vis_in, SDK_EXT_IMG *out)
 {
-    /* IR where the temperature meets the threshold, the visible image elsewhere */
+    /* IR where the temperature meets the threshold (degrees C), the visible image elsewhere */
     int w = 0, h = 0;
     unsigned char *vis = NULL;
     if (!p || !threshold || !out || !out->pucData)
@@ -434,7 +434,7 @@ int IR_SDK_ImageHotFusion(photo *p, TEMP_SPAN_THRESHOLD *threshold, SDK_EXT_IMG 
     for (int y = 0; y < out->usHeight; y++)
         for (int x = 0; x < out->usWidth; x++)
         {
-            float v = t[y * out->usWidth + x];
+            float v = t[y * out->usWidth + x] - 273.15f;
             int hot;
             switch (threshold->thres_type)
             {

@@ -208,8 +208,8 @@ namespace PCB_Client.Tests
             byte[] rainbow = irImage();
             Assert.Contains(Enumerable.Range(0, W * H), i => rainbow[i * 3] != rainbow[i * 3 + 2]);
 
-            // Hot fusion as GetHotFusionImage(0, limit) through ILCRAccess: IR above 323.15 K (50 C), visible below.
-            var threshold = new TEMP_SPAN_THRESHOLD { lower_limit = 0, upper_limit = 323.15f, thres_type = TS_THRESHOLD_TYPE.THRES_TYPE_ABOVE };
+            // Hot fusion as GetHotFusionImage(0, limit) through ILCRAccess: IR above 50 C, the span's lower bound as the program gives it, visible below.
+            var threshold = new TEMP_SPAN_THRESHOLD { lower_limit = 0, upper_limit = 50, thres_type = TS_THRESHOLD_TYPE.THRES_TYPE_ABOVE };
             byte[] hot = Picture(img => { Assert.Equal(0, LCRSdkDll.IR_SDK_ImageHotFusion(frame, ref threshold, IntPtr.Zero, ref img)); return img; });
             Assert.Equal(new byte[] { 90, 90, 90 }, hot.Skip(coldest * 3).Take(3));
             Assert.Equal(rainbow.Skip(hottest * 3).Take(3), hot.Skip(hottest * 3).Take(3));
