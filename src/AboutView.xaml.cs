@@ -322,6 +322,12 @@ namespace PCB_Client
                         else if (appTag == "1")
                         {
                             bool? ret = StringWindow.Show(App.GetDynamicString("DownloadedToManualStr"), this);
+                            // 把下载的固件发给连接的设备升级
+                            ConfigurationViewModel pwv = DataContext as ConfigurationViewModel;
+                            if (pwv != null)
+                            {
+                                new UpgradeWindow(pwv.Device.Device.Url, pwv.Device.Device.Port, appPath).ShowDialog();
+                            }
                         }
                     }
                 }));

@@ -1621,7 +1621,8 @@ namespace PCB_Client
                     {
                         nameLike_Clound = name;
                         CurrentFolderPage = 1;
-                        loadFilesFromOss(CurrentFolder, 1, nameLike_Clound);
+                        // 在云文件夹中搜索(与选择云文件夹相同)
+                        SelectFolderBase.Execute(0);
                     }));
             }
         }
@@ -1740,7 +1741,8 @@ namespace PCB_Client
                     {
                         nameLike_Local = name;
                         CurrentFolderPage = 1;
-                        loadFolderFiles(CurrentFolder, 1, nameLike_Local);
+                        // 在本地文件夹中搜索(与选择本地文件夹相同)
+                        SelectFolderBase.Execute(1);
                     }));
             }
         }

@@ -1097,6 +1097,11 @@ namespace PCB_Client
         private void OnUpdateText(bool obj)
         {
             MainViewModel dataContext = this.DataContext as MainViewModel;
+            // 标题栏显示登录的用户；登录时消息先于手机号写入，所以稍后再读
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                loginUserTxt.Text = obj && dataContext != null ? dataContext.UserInfo.Phone : "";
+            }));
         }
         #endregion
 
