@@ -6,7 +6,7 @@
  * blocks IR_SDK_DataOption gets and sets. Temperatures, in kelvin like every temperature the SDK
  * takes and gives but the hot-fusion threshold (degrees C, as its caller gives it), come from the
  * raw apparent temperatures corrected for emissivity and reflected temperature; the IR image is
- * drawn in the chosen palette and span; fusion, hot fusion, blend and grey scale are plain pixel
+ * drawn in the chosen palette and span; the contour picture and hot fusion are plain pixel
  * operations. Every call returns 0 on success, as the SDK does.
  */
 #include "pcbcamera.h"
@@ -14,20 +14,11 @@
 typedef struct { int enType; void *pvData; } SDK_DATA;
 typedef struct { uint16_t usWidth, usHeight, usStride; uint16_t *pusData; } SDK_IR_IMG;
 typedef struct { uint16_t usWidth, usHeight, usStride; unsigned char *pucData; } SDK_EXT_IMG;
-typedef SDK_EXT_IMG SDK_GRAY_IMG;
 typedef struct { int enType; uint32_t uiLen; unsigned char *pucData; } SDK_VIS_IMG;
 typedef struct { uint32_t uiLen; char *pcData; } SDK_CMT;
-typedef struct { uint32_t uiNum; unsigned char *pstObject; } SDK_MEASURE;
-typedef struct { int32_t color_num; unsigned char *color_list; } SDK_CUSTOM_PALETTE;
 typedef struct { uint16_t width, height; uint16_t *data; } SDK_PIXEL;
 typedef struct { float lower_limit, upper_limit; int thres_type; } TEMP_SPAN_THRESHOLD;
 typedef struct { int frame_rate, frame_count; } IR_SEQUENCE_INFO;
-
-/* SDK_PSTOBJECT: 68 bytes, its 32-byte shape data at 16; polygon-like shapes keep
-   { uint32 count, pointer to SDK_VERTEX list } there. */
-#define PSTOBJECT_SIZE 68
-#define SHAPE_OFFSET 16
-#define IS_POLYGON(type) ((type) == 6 || (type) == 16 || (type) == 26)
 
 /* Sizes of the blocks that are plain structs. */
 static const uint32_t plain_size[SDK_DATAID_COUNT] = {
@@ -41,8 +32,7 @@ typedef struct
     unsigned char *block[SDK_DATAID_COUNT]; /* as stored in the file */
     uint32_t len[SDK_DATAID_COUNT];
     /* what IR_SDK_DataOption hands out */
-    union { SDK_IR_IMG ir; SDK_EXT_IMG ext; SDK_VIS_IMG vis; SDK_CMT cmt; SDK_MEASURE measure; SDK_CUSTOM_PALETTE pal; } view[SDK_DATAID_COUNT];
-    unsigned char *measure_objects;
+    union { SDK_IR_IMG ir; SDK_EXT_IMG ext; SDK_VIS_IMG vis; SDK_CMT cmt; } view[SDK_DATAID_COUNT];
 } photo;
 
 static void set_block(photo *p, int id, const void *data, uint32_t len)
@@ -121,7 +111,6 @@ int IR_SDK_Detory(photo **handle)
         return -1;
     for (int i = 0; i < SDK_DATAID_COUNT; i++)
         free(p->block[i]);
-    free(p->measure_objects);
     free(p);
     *handle = NULL;
     return 0;
@@ -329,8 +318,8 @@ int IR_SDK_GetVISImage(photo *p, SDK_EXT_IMG *out)
     return 0;
 }
 
-/* Mixes the visible image into the IR image: alpha of visible, or its edges when contour is set. */
-static int mix(photo *p, SDK_EXT_IMG *out, float alpha, int contour)
+/* Mixes the visible image's edges into the IR image, in white at alpha. */
+static int mix(photo *p, SDK_EXT_IMG *out, float alpha)
 {
     int w, h;
     unsigned char *vis;
@@ -341,16 +330,11 @@ static int mix(photo *p, SDK_EXT_IMG *out, float alpha, int contour)
         {
             unsigned char *px = out->pucData + y * out->usStride + x * 3;
             unsigned char *v = visible_at(vis, w, h, x, y, out->usWidth, out->usHeight);
-            float a = alpha;
-            if (contour)
-            {
-                unsigned char *right = visible_at(vis, w, h, x + 1 < out->usWidth ? x + 1 : x, y, out->usWidth, out->usHeight);
-                unsigned char *below = visible_at(vis, w, h, x, y + 1 < out->usHeight ? y + 1 : y, out->usWidth, out->usHeight);
-                a = abs(right[1] - v[1]) + abs(below[1] - v[1]) > 40 ? alpha : 0;
-                v = (unsigned char[]){ 255, 255, 255 };
-            }
+            unsigned char *right = visible_at(vis, w, h, x + 1 < out->usWidth ? x + 1 : x, y, out->usWidth, out->usHeight);
+            unsigned char *below = visible_at(vis, w, h, x, y + 1 < out->usHeight ? y + 1 : y, out->usWidth, out->usHeight);
+            float a = abs(right[1] - v[1]) + abs(below[1] - v[1]) > 40 ? alpha : 0;
             for (int c = 0; c < 3; c++)
-                px[c] = (unsigned char)(px[c] * (1 - a) + v[c] * a);
+                px[c] = (unsigned char)(px[c] * (1 - a) + 255 * a);
         }
     free(vis);
     return 0;
@@ -368,50 +352,7 @@ int IR_SDK_NewImage(photo *p, SDK_EXT_IMG *out)
 {
     /* the contour fusion picture: IR with the visible outlines at the fusion level */
     SDK_FUSION f = fusion_of(p);
-    return mix(p, out, (f.bLevel > 0 ? f.bLevel : 50) / 100.0f, 1);
-}
-
-int IR_SDK_ImageBlend(photo *p, SDK_EXT_IMG *out)
-{
-    SDK_FUSION f = fusion_of(p);
-    return mix(p, out, f.blend > 0 && f.blend <= 1 ? f.blend : 0.5f, 0);
-}
-
-int IR_SDK_ImageFusion(photo *p, SDK_EXT_IMG *out)
-{
-    /* picture in picture: the visible image, with the IR image over the fusion area */
-    int w, h;
-    unsigned char *vis, *ir;
-    SDK_FUSION f = fusion_of(p);
-    if (!p || !out || !out->pucData || !(vis = visible(p, &w, &h)))
-        return -1;
-    SDK_EXT_IMG full = *out;
-    ir = malloc((size_t)out->usStride * out->usHeight);
-    full.pucData = ir;
-    if (draw_ir(p, &full, NULL) != 0)
-    {
-        free(vis);
-        free(ir);
-        return -1;
-    }
-    int x0 = f.firstFusionX, y0 = f.firstFusionY, x1 = f.lastFusionX, y1 = f.lastFusionY;
-    if (x1 <= x0 || y1 <= y0)
-    {
-        x0 = out->usWidth / 4;
-        y0 = out->usHeight / 4;
-        x1 = out->usWidth * 3 / 4;
-        y1 = out->usHeight * 3 / 4;
-    }
-    for (int y = 0; y < out->usHeight; y++)
-        for (int x = 0; x < out->usWidth; x++)
-        {
-            int inside = x >= x0 && x < x1 && y >= y0 && y < y1;
-            memcpy(out->pucData + y * out->usStride + x * 3,
-                   inside ? ir + y * out->usStride + x * 3 : visible_at(vis, w, h, x, y, out->usWidth, out->usHeight), 3);
-        }
-    free(vis);
-    free(ir);
-    return 0;
+    return mix(p, out, (f.bLevel > 0 ? f.bLevel : 50) / 100.0f);
 }
 
 int IR_SDK_ImageHotFusion(photo *p, TEMP_SPAN_THRESHOLD *threshold, SDK_EXT_IMG *vis_in, SDK_EXT_IMG *out)
@@ -454,48 +395,6 @@ int IR_SDK_ImageHotFusion(photo *p, TEMP_SPAN_THRESHOLD *threshold, SDK_EXT_IMG 
     return 0;
 }
 
-int IR_SDK_ImageGrayScale(SDK_EXT_IMG *in, SDK_GRAY_IMG *out)
-{
-    if (!in || !out || !in->pucData || !out->pucData || in->usWidth != out->usWidth || in->usHeight != out->usHeight)
-        return -1;
-    for (int y = 0; y < in->usHeight; y++)
-        for (int x = 0; x < in->usWidth; x++)
-        {
-            unsigned char *px = in->pucData + y * in->usStride + x * 3;
-            out->pucData[y * out->usStride + x] = (unsigned char)((29 * px[0] + 150 * px[1] + 77 * px[2]) >> 8);
-        }
-    return 0;
-}
-
-/*
- * DL/T 664 export: the picture as a 24-bit BMP, followed by "DLT664", the 14-digit time taken,
- * uint32 width and height of the temperature matrix and its float temperatures in degrees C.
- */
-int IR_SDK_ImageExport2DLT664(photo *p, SDK_EXT_IMG *img, const char *file, const char *taken)
-{
-    int w, h;
-    if (!p || !img || !img->pucData || !ir_size(p, &w, &h) || !taken || strlen(taken) != 14)
-        return -1;
-    FILE *f = fopen(file, "wb");
-    if (!f)
-        return -1;
-    uint32_t len, dims[2] = { (uint32_t)w, (uint32_t)h };
-    unsigned char *bmp = pcb_bmp(img->pucData, img->usWidth, img->usHeight, img->usStride, &len);
-    float *t = malloc(sizeof(float) * w * h);
-    SDK_ENV_INFO env = env_of(p);
-    temperatures(raw_of(p), w * h, &env, t);
-    for (int i = 0; i < w * h; i++)
-        t[i] -= 273.15f;
-    fwrite(bmp, 1, len, f);
-    fwrite("DLT664", 1, 6, f);
-    fwrite(taken, 1, 14, f);
-    fwrite(dims, 4, 2, f);
-    fwrite(t, sizeof(float), (size_t)w * h, f);
-    free(bmp);
-    free(t);
-    return fclose(f) == 0 ? 0 : -1;
-}
-
 /* Hands out a block: a view struct whose pointers lead into the stored data. */
 static void *get_block(photo *p, int id)
 {
@@ -518,37 +417,6 @@ static void *get_block(photo *p, int id)
         p->view[id].cmt.uiLen = len;
         p->view[id].cmt.pcData = (char *)b;
         return &p->view[id];
-    case SDK_DATAID_CUSTOM_PALETTE:
-        memcpy(&p->view[id].pal.color_num, b, 4);
-        p->view[id].pal.color_list = b + 4;
-        return &p->view[id];
-    case SDK_DATAID_MEASURE:
-    {
-        uint32_t n, at = 4;
-        memcpy(&n, b, 4);
-        free(p->measure_objects);
-        p->measure_objects = calloc(n ? n : 1, PSTOBJECT_SIZE);
-        for (uint32_t i = 0; i < n && at + PSTOBJECT_SIZE <= len; i++)
-        {
-            unsigned char *o = p->measure_objects + i * PSTOBJECT_SIZE;
-            int type;
-            memcpy(o, b + at, PSTOBJECT_SIZE);
-            at += PSTOBJECT_SIZE;
-            memcpy(&type, o, 4);
-            if (IS_POLYGON(type))
-            {
-                uint32_t count;
-                memcpy(&count, b + at, 4);
-                unsigned char *vertices = b + at + 4;
-                memcpy(o + SHAPE_OFFSET, &count, 4);
-                memcpy(o + SHAPE_OFFSET + 8, &vertices, sizeof vertices);
-                at += 4 + count * 4;
-            }
-        }
-        p->view[id].measure.uiNum = n;
-        p->view[id].measure.pstObject = p->measure_objects;
-        return &p->view[id];
-    }
     default:
         return b;
     }
@@ -590,53 +458,6 @@ static int set_from(photo *p, int id, void *data)
     {
         SDK_CMT *cmt = data;
         set_block(p, id, cmt->pcData, cmt->pcData ? cmt->uiLen : 0);
-        return 0;
-    }
-    case SDK_DATAID_CUSTOM_PALETTE:
-    {
-        SDK_CUSTOM_PALETTE *pal = data;
-        int n = pal->color_list && pal->color_num > 0 ? pal->color_num : 0;
-        unsigned char *b = malloc(4 + (size_t)n * 3);
-        memcpy(b, &n, 4);
-        if (n)
-            memcpy(b + 4, pal->color_list, (size_t)n * 3);
-        set_block(p, id, b, 4 + (uint32_t)n * 3);
-        free(b);
-        return 0;
-    }
-    case SDK_DATAID_MEASURE:
-    {
-        SDK_MEASURE *m = data;
-        uint32_t n = m->pstObject ? m->uiNum : 0, len = 4;
-        unsigned char *b = malloc(4);
-        memcpy(b, &n, 4);
-        for (uint32_t i = 0; i < n; i++)
-        {
-            unsigned char *o = m->pstObject + i * PSTOBJECT_SIZE;
-            int type;
-            uint32_t count = 0;
-            unsigned char *vertices = NULL;
-            memcpy(&type, o, 4);
-            if (IS_POLYGON(type))
-            {
-                memcpy(&count, o + SHAPE_OFFSET, 4);
-                memcpy(&vertices, o + SHAPE_OFFSET + 8, sizeof vertices);
-                if (!vertices)
-                    count = 0;
-            }
-            b = realloc(b, len + PSTOBJECT_SIZE + 4 + count * 4);
-            memcpy(b + len, o, PSTOBJECT_SIZE);
-            len += PSTOBJECT_SIZE;
-            if (IS_POLYGON(type))
-            {
-                memcpy(b + len, &count, 4);
-                if (count)
-                    memcpy(b + len + 4, vertices, count * 4);
-                len += 4 + count * 4;
-            }
-        }
-        set_block(p, id, b, len);
-        free(b);
         return 0;
     }
     default:

@@ -9,14 +9,14 @@
  *    The scene: a warm gradient, a hot spot (about 85 C) circling the centre, a cold spot (about
  *    10 C) lower left; the visible image is a grey scene with the outline of a board.
  *  - Palette, span, view mode, fusion strength and offsets change the frames as a camera would;
- *    the command channel (VSNET_ClientMessageOpen/Opt/Close) keeps gain mode, FFC, alarm, LED and
- *    the WHOLEPARAM block, and command 4 restarts the camera: every stream reports lParam 1 and
- *    the camera refuses connections for two seconds.
+ *    the command channel (VSNET_ClientMessageOpen/Opt/Close) keeps gain mode, FFC and LED and
+ *    gives the WHOLEPARAM block.
  *  - VSNET_ClientCapture writes a radiometric photo (format in pcbcamera.h);
  *    VSNET_ClientRecordBegin/End write the frames to a file: "PCBREC01", uint32 width, height,
  *    frame rate, frame count, then the I420 frames.
  *  - VSNET_ClientUpdateStart sends a firmware file's progress through the callback given to
- *    VSNET_ClientStartup (wParam 2, lParam percent), then restarts the camera.
+ *    VSNET_ClientStartup (wParam 2, lParam percent), then restarts the camera: every stream
+ *    reports lParam 1 and the camera refuses connections for two seconds.
  */
 #include "pcbcamera.h"
 #include <pthread.h>
@@ -45,7 +45,6 @@ typedef struct
 typedef struct { int bAuto; float fTempMax, fTempMin; } DEV_TEMP_SPAN;
 typedef struct { int m_gaintype, m_gainmode; } VSNETGAINMODE;
 typedef struct { char m_servername[32]; unsigned char m_phyAddr[6]; char m_version[4][50]; } WHOLEPARAM;
-typedef struct { int left, top, right, bottom; } VSNETRECT;
 
 enum { PALETTE_WHITEHOT, PALETTE_FUSION, PALETTE_RAINBOW };
 enum { VIEW_FUSION, VIEW_VIS };
@@ -82,10 +81,9 @@ static double down_until;
 
 static struct
 {
-    int palette, view, image_show, strength, xoff, yoff, effect, alarm, led, ffc_count, zoom_on;
+    int palette, view, image_show, strength, xoff, yoff, effect, led, ffc_count;
     DEV_TEMP_SPAN span;
     VSNETGAINMODE gain;
-    VSNETRECT zoom;
     WHOLEPARAM whole;
 } dev;
 
@@ -363,7 +361,6 @@ int VSNET_ClientSetFusionOffsetVert(int handle, int offset) { SETTER(dev.yoff = 
 int VSNET_ClientSetFusionEffect(int handle, int effect) { SETTER(dev.effect = effect) }
 int VSNET_ClientSetPaletteMode(int handle, int mode) { SETTER(dev.palette = mode) }
 int VSNET_ClientSetTempSpan(int handle, DEV_TEMP_SPAN *span) { SETTER(dev.span = *span) }
-int VSNET_ClientSetZoomRect(int handle, VSNETRECT *rect, int enable) { SETTER(dev.zoom = *rect; dev.zoom_on = enable) }
 
 int VSNET_ClientCapture(int handle, int type, const char *filename)
 {
@@ -410,23 +407,6 @@ int VSNET_ClientCapture(int handle, int type, const char *filename)
         fclose(f);
         free(raw);
         free(vis);
-        free(bmp);
-    }
-    pthread_mutex_unlock(&lock);
-    return f ? 1 : 0;
-}
-
-int VSNET_ClientCapturePicture(int handle, const char *filename)
-{
-    pthread_mutex_lock(&lock);
-    stream *s = find(handle);
-    FILE *f = s ? fopen(filename, "wb") : NULL;
-    if (f)
-    {
-        uint32_t len;
-        unsigned char *bmp = pcb_bmp(s->bgr, W, H, W * 3, &len);
-        fwrite(bmp, 1, len, f);
-        fclose(f);
         free(bmp);
     }
     pthread_mutex_unlock(&lock);
@@ -490,10 +470,7 @@ int VSNET_ClientMessageOpt(int handle, int opt, int ch, void *param1, void *para
     else
         switch (opt)
         {
-        case 4: restart(); break;
         case 6: memcpy(param1, &dev.whole, sizeof dev.whole); break;
-        case 7: memcpy(&dev.whole, param1, sizeof dev.whole); break;
-        case 24: dev.alarm = *(int *)param1; break;
         case 163: dev.ffc_count++; break;
         case 168: memcpy(param1, &dev.gain, sizeof dev.gain); break;
         case 169: memcpy(&dev.gain, param1, sizeof dev.gain); break;
@@ -501,17 +478,6 @@ int VSNET_ClientMessageOpt(int handle, int opt, int ch, void *param1, void *para
         case 203: dev.led = 0; break;
         default: ok = 0; break;
         }
-    pthread_mutex_unlock(&lock);
-    return ok;
-}
-
-int VSNET_ClientDefaultPara(const char *sername, const char *url, const char *user, const char *pass,
-                            unsigned short port)
-{
-    pthread_mutex_lock(&lock);
-    int ok = answers(url, user, pass) && port == PCB_CAMERA_PORT;
-    if (ok)
-        defaults();
     pthread_mutex_unlock(&lock);
     return ok;
 }

@@ -35,9 +35,7 @@ static const unsigned char PCB_CAMERA_MAC[6] = { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0
  *          raw = apparent temperature (pcb_apparent) in degrees C * 10 + 1000.
  * VIS_IMG: the visible image as a 24-bit BMP file.
  * EXT_IMG: uint16 width, height, stride (bytes), then BGR24 rows (the picture as shown).
- * TXTCMT, AUDIOCMT: the bytes. MEASURE: uint32 count, then per object the SDK_PSTOBJECT bytes,
- * followed for polygon-like shapes by uint32 vertex count and the SDK_VERTEX list.
- * CUSTOM_PALETTE: int32 count, then count COLOR_ITEMs. Every other block: the struct's bytes.
+ * TXTCMT, AUDIOCMT: the bytes. Every other block: the struct's bytes.
  */
 #define PCB_PHOTO_MAGIC "PCBIRPHO"
 #define PCB_PHOTO_VERSION 1

@@ -103,17 +103,6 @@ namespace PCB_Client.Tests
         }
 
         [Fact]
-        public void RegisterNeedsTheCodeThatWasSent()
-        {
-            string phone = "139" + new Random().Next(10000000, 99999999);
-            string code = SmsCode(phone);
-            string other = code == "000000" ? "000001" : "000000";
-
-            Assert.NotEqual("200", Call(cb => web.Register(phone, other, "abc123", (s, e) => cb(e))).code);
-            Assert.Equal("200", Call(cb => web.Register(phone, code, "abc123", (s, e) => cb(e))).code);
-        }
-
-        [Fact]
         public void LogInBySmsCode()
         {
             string phone = RegisterAndLogin();

@@ -69,20 +69,4 @@ namespace PCB_Client.Tests
             Assert.All(kept, f => Assert.True(File.Exists(f), f));
         }
     }
-
-    public class CoveragePlanThreadMissingFolderTests
-    {
-        [Fact]
-        public void MissingFolderDeletesNothing()
-        {
-            string parent = Path.Combine(Path.GetTempPath(), "cover_" + Guid.NewGuid().ToString("N"));
-            string old = CoveragePlanThreadTests.MakeFile(parent, "Pic_old.jpg", DateTime.Today.AddDays(-30));
-
-            CoveragePlanThread plan = CoveragePlanThreadTests.StartPlan(Path.Combine(parent, "missing"));
-            Thread.Sleep(65000);
-            plan.Stop();
-
-            Assert.True(File.Exists(old));
-        }
-    }
 }

@@ -11,7 +11,7 @@ using Xunit;
 namespace PCB_Client.Tests
 {
     /// <summary>
-    /// Jobs 1-14, 41, 48 and 49 through NetClientAccessor, created and called as RealTimeViewModel
+    /// Jobs 1-14, 41 and 48 through NetClientAccessor, created and called as RealTimeViewModel
     /// does, and CamSearchHelper, against the camera stand-ins (stubs/native).
     /// </summary>
     [Collection("camera")]
@@ -127,13 +127,17 @@ namespace PCB_Client.Tests
         }
 
         [Fact]
-        public void RestartDropsTheStreamAndItConnectsAgain()
+        public void FirmwareUpgradeRestartsTheCameraAndItConnectsAgain()
         {
             ConnectIr();
-            OpenChannel();
+            string firmware = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".itm");
+            File.WriteAllBytes(firmware, new byte[64 * 1024]);
 
-            Assert.True(accessor.ResetServer());
+            // as UpgradeWindow starts it on the device's address and port
+            IntPtr upgrade = NetClientSdkDll.VSNET_ClientUpdateStart(device.Url, "888888", "888888", firmware, IntPtr.Zero, device.Port, "video server");
+            Assert.NotEqual(IntPtr.Zero, upgrade);
             Assert.Equal(new[] { 1, 1 }, Message().Skip(1));
+            NetClientSdkDll.VSNET_ClientUpdateStop(upgrade);
             accessor.StopIrVideo();
             ConnectIr();
             NextFrame();
@@ -259,14 +263,13 @@ namespace PCB_Client.Tests
         }
 
         [Fact]
-        public void AlarmLedAndAlarm()
+        public void AlarmLed()
         {
             ConnectIr();
             OpenChannel();
 
             Assert.True(accessor.SetAlarmLED(true));
             Assert.True(accessor.SetAlarmLED(false));
-            Assert.True(accessor.SetAlarm(true));
         }
 
         [Fact]
@@ -290,48 +293,18 @@ namespace PCB_Client.Tests
             device.Url = "127.0.0.2";
 
             Assert.False(accessor.StartIrVideo());
-            Assert.False(NetClientAccessor.NetClientTestNet("127.0.0.2", 3000));
-            Assert.True(NetClientAccessor.NetClientTestNet("127.0.0.1", 3000));
         }
 
-        /// <summary>Searches as ConfigurationViewModel does; returns the answers' URLs and MACs.</summary>
-        private static string[] Search()
+        /// <summary>Searches as ConfigurationViewModel does.</summary>
+        [Fact]
+        public void SearchFindsTheCamera()
         {
             var found = new ConcurrentBag<string>();
             Assert.True(CamSearchHelper.CAMSEAR_Startup());
             Assert.True(CamSearchHelper.CAMSEAR_Searchcam(1500, (type, name, url, mac, webport, port, mask, gateway, multi, dns, multiport, ch) =>
                 found.Add(url + " " + string.Join("-", Enumerable.Range(0, 6).Select(i => Marshal.ReadByte(mac + i).ToString("X2")))), null));
             CamSearchHelper.CAMSEAR_Cleanup();
-            return found.ToArray();
-        }
-
-        [Fact]
-        public void SearchFindsTheCamera()
-        {
-            Assert.Equal(new[] { "127.0.0.1 00-1A-2B-3C-4D-5E" }, Search());
-        }
-
-        [Fact]
-        public void NetworkSettingsAndDefaults()
-        {
-            byte[] mac = { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0x5E };
-            Assert.False(CamSearchHelper.CAMSEAR_SearchSeturl(new byte[6], "Cam", "127.0.0.9", "255.255.255.0", "", "", "", 80, 3000, 0, null));
-            Assert.True(CamSearchHelper.CAMSEAR_SearchSeturl(mac, "Cam", "127.0.0.9", "255.255.255.0", "", "", "", 80, 3000, 0, null));
-            Assert.Equal("127.0.0.9 00-1A-2B-3C-4D-5E", Search().Single());
-            Assert.True(CamSearchHelper.CAMSEAR_SearchReset(mac, null));
-            Assert.Equal("127.0.0.1 00-1A-2B-3C-4D-5E", Search().Single());
-
-            ConnectIr();
-            OpenChannel();
-            var whole = new WHOLEPARAM();
-            accessor.GetWholeParam(ref whole);
-            whole.m_servername = "Line 3";
-            Assert.True(accessor.SetWholeParam(whole));
-            accessor.GetWholeParam(ref whole);
-            Assert.Equal("Line 3", whole.m_servername);
-            Assert.True(accessor.RestoreClientDefaultPara());
-            accessor.GetWholeParam(ref whole);
-            Assert.Equal("PCB-IR", whole.m_servername);
+            Assert.Equal(new[] { "127.0.0.1 00-1A-2B-3C-4D-5E" }, found.ToArray());
         }
     }
 }

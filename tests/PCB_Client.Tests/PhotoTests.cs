@@ -146,19 +146,6 @@ namespace PCB_Client.Tests
             var noteHandle = GCHandle.Alloc(note, GCHandleType.Pinned);
             Set(frame, SDK_DATA_TYPE.SDK_DATAID_TXTCMT, new SDK_TXTCMT { uiLen = (uint)note.Length, pcTxtCmt = noteHandle.AddrOfPinnedObject() });
             noteHandle.Free();
-            var box = new byte[32];
-            Buffer.BlockCopy(new ushort[] { 10, 20, 30, 40 }, 0, box, 0, 8);
-            var area = new SDK_PSTOBJECT
-            {
-                enType = SDK_SHAPE_TYPE.SDK_SHAPEID_BOX,
-                emiss = 0.9f,
-                stockData = new SDK_OTHERS { abData = box },
-                stLabel = new SDK_LABEL { acName = "U3", usX = 10, usY = 12 }
-            };
-            IntPtr objects = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_PSTOBJECT)));
-            Marshal.StructureToPtr(area, objects, false);
-            Set(frame, SDK_DATA_TYPE.SDK_DATAID_MEASURE, new SDK_MEASURE { uiNum = 1, pstObject = objects });
-            Marshal.FreeHGlobal(objects);
             Set(frame, SDK_DATA_TYPE.SDK_DATAID_AGC, new SDK_AGC { mintemp = 293.15f, maxtemp = 333.15f, isAuto = 0 });
             string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".JPG");
             Assert.Equal(0, LCRSdkDll.IR_SDK_Write(frame, saved));
@@ -169,25 +156,9 @@ namespace PCB_Client.Tests
             var text = new byte[txt.uiLen];
             Marshal.Copy(txt.pcTxtCmt, text, 0, text.Length);
             Assert.Equal("Solder joint U3 runs hot", Encoding.UTF8.GetString(text));
-            var measure = Get<SDK_MEASURE>(frame, SDK_DATA_TYPE.SDK_DATAID_MEASURE);
-            Assert.Equal(1u, measure.uiNum);
-            var back = (SDK_PSTOBJECT)Marshal.PtrToStructure(measure.pstObject, typeof(SDK_PSTOBJECT));
-            Assert.Equal(SDK_SHAPE_TYPE.SDK_SHAPEID_BOX, back.enType);
-            Assert.Equal(box, back.stockData.abData);
-            Assert.Equal("U3", back.stLabel.acName);
             Assert.Equal(333.15f, Get<SDK_AGC>(frame, SDK_DATA_TYPE.SDK_DATAID_AGC).maxtemp);
             Assert.Equal(Temperatures(Open(photo, out IntPtr original)), Temperatures(frame));
             Close(original);
-
-            string export = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dlt");
-            byte[] picture = Picture(img => { LCRSdkDll.IR_SDK_GetIRImage(frame, ref img); return img; });
-            var pictureHandle = GCHandle.Alloc(picture, GCHandleType.Pinned);
-            var ext = new SDK_EXT_IMG { usWidth = W, usHeight = H, usStride = W * 3, pucData = pictureHandle.AddrOfPinnedObject() };
-            Assert.Equal(0, LCRSdkDll.IR_SDK_ImageExport2DLT664(frame, ref ext, export, "20261213160000"));
-            pictureHandle.Free();
-            byte[] exported = File.ReadAllBytes(export);
-            Assert.Equal("BM", Encoding.ASCII.GetString(exported, 0, 2));
-            Assert.Equal("DLT66420261213160000", Encoding.ASCII.GetString(exported, 54 + W * H * 3, 20));
             Close(file);
         }
 
