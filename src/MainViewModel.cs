@@ -1765,7 +1765,6 @@ namespace PCB_Client
                 if (!Directory.Exists(folderpath))
                 {
                     Directory.CreateDirectory(folderpath);
-                    return;
                 }
                 string[] fullFiles = Directory.GetFiles(folderpath);
                 List<FileInfo> fileList = new List<FileInfo>();
