@@ -138,7 +138,7 @@ namespace PCB_Client
                             {
                                 if (appTag == "0"/*程序升级*/)
                                 {
-                                    if (versions.softVision == null)
+                                    if (versions == null || versions.softVision == null)
                                     {
                                         resulting.SetVisible(true, App.GetDynamicString("LatestAlreadyStr"), 2000);
                                         return;
@@ -205,7 +205,7 @@ namespace PCB_Client
                                 }
                                 else if (appTag == "1")
                                 {
-                                    if (versions.firmVision == null)
+                                    if (versions == null || versions.firmVision == null)
                                     {
                                         resulting.SetVisible(true, App.GetDynamicString("LatestAlreadyStr"), 2000);
                                         return;

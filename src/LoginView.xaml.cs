@@ -125,11 +125,10 @@ namespace PCB_Client
                 }
                 else
                 {
-                    // Service messages have the form "Chinese#English". If a message has no '#',
-                    // strs[1] throws in English mode, and this method then shows the network-error
-                    // text instead.
+                    // Service messages have the form "Chinese#English". A message without '#' is
+                    // shown whole.
                     string[] strs = (retstr.message).Split('#');
-                    str = App.IsChinese() ? strs[0] : strs[1];
+                    str = App.IsChinese() ? strs[0] : strs[strs.Length - 1];
                 }
             }
             catch (Exception)
@@ -221,12 +220,11 @@ namespace PCB_Client
                 }
                 else
                 {
-                    // A message without '#' makes strs[1] throw in English mode. This inner catch
-                    // then leaves the failure with no message shown.
+                    // A message without '#' is shown whole.
                     try
                     {
                         string[] strs = (retstr.message).Split('#');
-                        this.result.SetVisible(false, App.IsChinese() ? strs[0] : strs[1], 2000);
+                        this.result.SetVisible(false, App.IsChinese() ? strs[0] : strs[strs.Length - 1], 2000);
                     }
                     catch (Exception) { }
                 }
@@ -260,7 +258,7 @@ namespace PCB_Client
                     try
                     {
                         string[] strs = (retstr.message).Split('#');
-                        this.result.SetVisible(false, App.IsChinese() ? strs[0] : strs[1], 2000);
+                        this.result.SetVisible(false, App.IsChinese() ? strs[0] : strs[strs.Length - 1], 2000);
                     }
                     catch (Exception) { }
                 }

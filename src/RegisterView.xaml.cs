@@ -180,7 +180,8 @@ namespace PCB_Client
                 else
                 {
                     // Runs asynchronously; the reply arrives in RegisterBack and the loading
-                    // overlay stays up until then.
+                    // overlay stays up until then. Return is ignored while the request is pending.
+                    canRegist = false;
                     Singleton<WebClientModel>.Instance().Register(phoneTxt.Text, codeTxt.Text,passTxt.Password, RegisterBack);
                     loading.SetVisible(true, App.GetDynamicString("RegistringStr"));
                 }
@@ -194,6 +195,7 @@ namespace PCB_Client
         void RegisterBack(object sender, registerByPhoneNumCompletedEventArgs e)
         {
             loading.SetVisible(false, "");
+            canRegist = true;
             try
             {
                 ret tmpRet = Singleton<JsonHelper>.Instance().GetRetByJstring(e.Result);
@@ -212,9 +214,9 @@ namespace PCB_Client
                             try
                             {
                                 // Server errors are "Chinese#English"; a message without '#'
-                                // throws on index 1 in English mode and nothing is shown.
+                                // is shown whole.
                                 string[] resultArr = tmpRet.message.Split('#');
-                                result.SetVisible(false, App.IsChinese() ? resultArr[0] : resultArr[1], 2000);
+                                result.SetVisible(false, App.IsChinese() ? resultArr[0] : resultArr[resultArr.Length - 1], 2000);
                             }
                             catch (Exception ex) { }
                         }
@@ -255,9 +257,8 @@ namespace PCB_Client
                     try
                     {
                         string[] resultArr = tmpRet.message.Split('#');
-                        // Same "Chinese#English" format as registration errors; without '#' in
-                        // English mode resultStr stays empty.
-                        resultStr = App.IsChinese() ? resultArr[0] : resultArr[1];
+                        // Same "Chinese#English" format as registration errors.
+                        resultStr = App.IsChinese() ? resultArr[0] : resultArr[resultArr.Length - 1];
                     }
                     catch (Exception ex)
                     {

@@ -174,9 +174,8 @@ namespace PCB_Client
                     {
                         string[] ss = r.message.Split('#');
                         // The service message holds two languages joined by '#', with Chinese
-                        // first. If there is no '#', the English branch throws, the catch swallows
-                        // it, and str stays empty, so an empty failure banner is shown.
-                        str = App.IsChinese() ? ss[0] : ss[1];
+                        // first. A message without '#' is shown whole in either language.
+                        str = App.IsChinese() ? ss[0] : ss[ss.Length - 1];
                     }
                     catch (Exception)
                     {
@@ -236,9 +235,8 @@ namespace PCB_Client
                     try
                     {
                         string[] ss = r.message.Split('#');
-                        // The same '#' bilingual split as in getCodeBack. A message without '#'
-                        // shows nothing at all here.
-                        result.SetVisible(false, App.IsChinese() ? ss[0] : ss[1], 2000);
+                        // The same '#' bilingual split as in getCodeBack.
+                        result.SetVisible(false, App.IsChinese() ? ss[0] : ss[ss.Length - 1], 2000);
                     }
                     catch (Exception)
                     {

@@ -72,18 +72,18 @@ namespace PCB_Client.Models
         {
             try
             {
-                // Calling ToString on a missing string key throws. Control then jumps to the
-                // catch, and every setting after that line keeps its field default.
-                DeviceIpAddressSegment = !string.IsNullOrWhiteSpace(DeviceIpAddressSegment = ConfigurationManager.AppSettings["DeviceIpAddressSegment"].ToString()) ? DeviceIpAddressSegment : "192.168.10.100";
-                DeviceSubNetMask = !string.IsNullOrWhiteSpace(DeviceSubNetMask = ConfigurationManager.AppSettings["DeviceSubNetMask"].ToString()) ? DeviceSubNetMask : "255.255.255.0";
-                Language = !string.IsNullOrWhiteSpace(Language = ConfigurationManager.AppSettings["Language"].ToString()) ? Language : "en-US";
+                // A missing string key reads as null and falls back to its default like an empty
+                // one.
+                DeviceIpAddressSegment = !string.IsNullOrWhiteSpace(DeviceIpAddressSegment = ConfigurationManager.AppSettings["DeviceIpAddressSegment"]) ? DeviceIpAddressSegment : "192.168.10.100";
+                DeviceSubNetMask = !string.IsNullOrWhiteSpace(DeviceSubNetMask = ConfigurationManager.AppSettings["DeviceSubNetMask"]) ? DeviceSubNetMask : "255.255.255.0";
+                Language = !string.IsNullOrWhiteSpace(Language = ConfigurationManager.AppSettings["Language"]) ? Language : "en-US";
                 int a = 0;
                 // If the key cannot be parsed, the unit becomes centigrade, not the kelvin set in
                 // the field initializer.
                 TemperatureUnit = int.TryParse(ConfigurationManager.AppSettings["TemperatureUnit"], out a) ? (TemperatureUnit)a : TemperatureUnit.centigrade;
                 int b = 0;
                 RecordVideoFPS = int.TryParse(ConfigurationManager.AppSettings["RecordVideoFPS"], out b) ? (b) : 9;
-                VersionPrefix = !string.IsNullOrWhiteSpace(VersionPrefix = ConfigurationManager.AppSettings["VersionPrefix"].ToString()) ? VersionPrefix : "";
+                VersionPrefix = !string.IsNullOrWhiteSpace(VersionPrefix = ConfigurationManager.AppSettings["VersionPrefix"]) ? VersionPrefix : "";
                 AdjustWideTempChangeMinValue = float.TryParse(ConfigurationManager.AppSettings["AdjustWideTempChangeMinValue"], out AdjustWideTempChangeMinValue) ? AdjustWideTempChangeMinValue : 0.5f;
                 ReconnectFailCount = int.TryParse(ConfigurationManager.AppSettings["ReconnectFailCount"], out ReconnectFailCount) ? ReconnectFailCount : 3;
 

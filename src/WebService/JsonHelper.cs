@@ -172,7 +172,7 @@ namespace PCB_Client.WebService
             try
             {
                 List<ret> jsonList = new List<ret>();
-                // Text that is not a JSON array throws here, and null is returned without logging.
+                // Text that is not a JSON array throws here; the error is logged and null returned.
                 JArray jsonAll = JArray.Parse(jstr);
                 for (int i = 0; i < jsonAll.Count; i++)
                 {
@@ -190,6 +190,7 @@ namespace PCB_Client.WebService
             }
             catch (Exception ex)
             {
+                LogHelper.WriteLog("JsonHelper.cs-GetRetListByJstring:", ex);
             }
             return null;
         }
@@ -573,11 +574,10 @@ namespace PCB_Client.WebService
         /// <returns></returns>
         public static long GetTimeStamp(DateTime datetime)
         {
-            // Both operands go through the DateTime subtraction operator, which ignores Kind, so
-            // this counts wall-clock milliseconds from local 1970-01-01 00:00. For example,
-            // 1970-01-01 00:00:01.5 gives 1500. Convert.ToInt64 rounds any fractional millisecond
-            // to the nearest value instead of truncating it.
-            return Convert.ToInt64((datetime - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Local)).TotalMilliseconds);
+            // Unix epoch milliseconds: a local time is taken to UTC first, so 1970-01-01
+            // 00:00:01.5 UTC gives 1500 on any machine. Convert.ToInt64 rounds any fractional
+            // millisecond to the nearest value instead of truncating it.
+            return Convert.ToInt64((datetime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds);
         }
 
         /// <summary>
@@ -586,10 +586,10 @@ namespace PCB_Client.WebService
         /// <param name="int64"></param>
         /// <returns></returns>
         public static DateTime GetDateTime(long int64) {
-            // This is the inverse of GetTimeStamp: 1500 gives 1970-01-01 00:00:01.5 with Kind
-            // Local. Negative values land before 1970, and values past the DateTime range throw
-            // ArgumentOutOfRangeException to the caller.
-            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Local).AddMilliseconds(int64);
+            // This is the inverse of GetTimeStamp: 1500 gives 1970-01-01 00:00:01.5 UTC, shown
+            // as local time. Negative values land before 1970, and values past the DateTime range
+            // throw ArgumentOutOfRangeException to the caller.
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(int64).ToLocalTime();
         }
     }
 

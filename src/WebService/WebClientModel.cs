@@ -236,6 +236,7 @@ namespace PCB_Client.WebService
             }
             catch (Exception ex)
             {
+                LogHelper.WriteLog("WebClientModel.cs-ModifyUserPhone:", ex);
             }
             return false;
         }
@@ -434,9 +435,9 @@ namespace PCB_Client.WebService
                 jpgFileName = staticFileName;
                 ObjectMetadata metadata = new ObjectMetadata();
                 metadata.ContentDisposition = "attachment;filename=" + localFileName;
-                // The file is opened with the default share mode, so opening fails while another
-                // process holds it for writing.
-                using (var fs = File.Open(jpgpath, FileMode.Open))
+                // Opened for reading only, so a read-only file or one that another reader holds
+                // still uploads.
+                using (var fs = File.OpenRead(jpgpath))
                 {
                     var putObjectRequest = new PutObjectRequest(fileBucket, jpgFileName, fs, metadata);
                     // Each request is new, so the removal is a no-op; the handler is attached
@@ -461,14 +462,14 @@ namespace PCB_Client.WebService
             System.Threading.Tasks.Task.Factory.StartNew(() => {
                 try
                 {
-                    // This field is shared; starting two uploads at once lets the later one
-                    // overwrite the name the earlier one set.
+                    // The shared field only records the last name; the request takes this call's
+                    // own name, so two uploads at once keep their keys.
                     mp4FileName = staticFileName;
                     ObjectMetadata metadata = new ObjectMetadata();
                     metadata.ContentDisposition = "attachment;filename=" + localFileName;
-                    using (var fs = File.Open(mp4path, FileMode.Open))
+                    using (var fs = File.OpenRead(mp4path))
                     {
-                        var putObjectRequest = new PutObjectRequest(fileBucket, mp4FileName, fs, metadata);
+                        var putObjectRequest = new PutObjectRequest(fileBucket, staticFileName, fs, metadata);
 
                         putObjectRequest.StreamTransferProgress -= callback;
                         putObjectRequest.StreamTransferProgress += callback;
@@ -534,9 +535,10 @@ namespace PCB_Client.WebService
         //下载文件
         public void DowloadFile(ret_data_listFiles_listitem file, string path, string name, EventHandler<StreamTransferProgressArgs> callback)
         {
-            // The download runs on a pool thread and returns at once; errors are written to the
-            // console, not the log, and a partly written file is left in place on failure.
+            // The download runs on a pool thread and returns at once; errors are logged, and a
+            // partly written file is deleted on failure.
             System.Threading.Tasks.Task.Factory.StartNew(() => {
+                bool created = false;
                 try
                 {
                     // The path and name are joined with a backslash; for example "D:\\pics" and
@@ -551,6 +553,7 @@ namespace PCB_Client.WebService
                     {
                         using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write))
                         {
+                            created = true;
                             // Copies in 1 MB chunks until Read returns 0, so large videos are
                             // never held in memory whole.
                             byte[] buffer = new byte[1024 * 1024];
@@ -564,7 +567,11 @@ namespace PCB_Client.WebService
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine(ex);
+                    LogHelper.WriteLog("WebClientModel.cs-DowloadFile1:", ex);
+                    if (created)
+                    {
+                        File.Delete(path);
+                    }
                 }
             });
 

@@ -222,6 +222,14 @@ namespace PCB_Client.Tests
             Directory.CreateDirectory(dir);
             web.DowloadFile(files.list[0], dir);
             Assert.Equal(File.ReadAllBytes(jpg), File.ReadAllBytes(dir + key.Substring(4)));
+
+            // A picture that another reader holds open still uploads.
+            using (File.OpenRead(jpg))
+            {
+                long sent = 0;
+                web.UploadJPGFile(jpg, key, "Pic_a.jpg", (s, e) => sent = e.TransferredBytes);
+                Assert.Equal(200000, sent);
+            }
         }
 
         [Fact]
@@ -287,6 +295,16 @@ namespace PCB_Client.Tests
             Assert.True(done.Wait(20000));
             Thread.Sleep(500);
             Assert.Equal(File.ReadAllBytes(zip), File.ReadAllBytes(Path.Combine(dir, "ShortCam_7.zip")));
+
+            // A download that breaks off leaves no partial file that looks complete.
+            bool broke = false;
+            web.DowloadFile(item, dir, "broken.zip", (s, e) => { broke = true; throw new IOException("connection lost"); });
+            for (int i = 0; i < 100 && (!broke || File.Exists(Path.Combine(dir, "broken.zip"))); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(broke);
+            Assert.False(File.Exists(Path.Combine(dir, "broken.zip")));
         }
 
         [Fact]
@@ -311,6 +329,40 @@ namespace PCB_Client.Tests
             Assert.True(done.Wait(20000));
             Thread.Sleep(500);
             Assert.Equal(html, File.ReadAllBytes(Path.Combine(dir, "1.html")));
+        }
+    }
+
+    [CollectionDefinition("time zone", DisableParallelization = true)]
+    public class TimeZoneCollection
+    {
+    }
+
+    /// <summary>
+    /// Device logout (job 30) and the cloud list times (job 27) on a machine east of UTC; runs
+    /// alone, as it changes the process's time zone.
+    /// </summary>
+    [Collection("time zone")]
+    public class TimeStampTests
+    {
+        [Fact]
+        public void TimesAreUnixMillisecondsOutsideUtc()
+        {
+            string tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Shanghai");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                WebClientModel web = Singleton<WebClientModel>.Instance();
+                long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                web.DeviceLogout(DateTime.Now);
+                Assert.InRange(web.logoutTime, before, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+                Assert.Equal(new DateTime(1970, 1, 1, 8, 0, 0), TimeHelper.GetDateTime(0));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
     }
 }
