@@ -695,7 +695,6 @@ namespace PCB_Client
             {
                 width = (ushort)width,
                 height = (ushort)height,
-                data = Marshal.UnsafeAddrOfPinnedArrayElement(raws, 0)
             };
 
             // When no parameters are passed, the environment info cached from an earlier call is
@@ -726,7 +725,12 @@ namespace PCB_Client
             pstParameter.fWinRefl = 1.0f - pstParameter.fWinTrans;
             float[] retval = new float[raws.Length];
 
-            if (LCRSdkDll.IR_SDK_GetTempFromPixel(this.phLFFHandle, ref pixel, ref pstParameter, retval) == 0)
+            // The raw array is pinned while the SDK reads it, so the collector cannot move it.
+            GCHandle pin = GCHandle.Alloc(raws, GCHandleType.Pinned);
+            pixel.data = pin.AddrOfPinnedObject();
+            int ret = LCRSdkDll.IR_SDK_GetTempFromPixel(this.phLFFHandle, ref pixel, ref pstParameter, retval);
+            pin.Free();
+            if (ret == 0)
             {
                 return retval;
             }
@@ -784,27 +788,33 @@ namespace PCB_Client
                     }
                 }
 
-                // A factor of zero or below falls back to 1. Only the whole part of the factor is
-                // used, so 2.7 scales by 2.
+                // A factor of zero or below falls back to 1. Above 1 only the whole part is used,
+                // so 2.7 scales by 2; below 1 the image shrinks, so 0.5 halves it.
                 float fFactor = factor;
                 if (fFactor <= 0)
                 {
                     fFactor = 1.0f;
                 }
+                else if (fFactor > 1)
+                {
+                    fFactor = (int)fFactor;
+                }
 
                 var extImg = new SDK_EXT_IMG
                 {
-                    usWidth = (ushort)(this.IrRawImageWidth * (int)fFactor),
-                    usHeight = (ushort)(this.IrRawImageHeight * (int)fFactor),
-                    usStride = (ushort)(this.IrRawImageWidth * 3 * (int)fFactor),
+                    usWidth = (ushort)(this.IrRawImageWidth * fFactor),
+                    usHeight = (ushort)(this.IrRawImageHeight * fFactor),
+                    usStride = (ushort)((ushort)(this.IrRawImageWidth * fFactor) * 3),
                 };
 
                 // The image is BGR with 3 bytes per pixel, scaled on both axes. For 160x120 at
-                // factor 2 the size is 160*120*3*2*2 = 230400 bytes.
-                byte[] image = new byte[this.IrRawImageWidth * this.IrRawImageHeight * 3 * (int)fFactor * (int)fFactor];
-                extImg.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(image, 0);
-
-                if (LCRSdkDll.IR_SDK_GetIRImage(this.phLFFHandle, ref extImg) != 0)
+                // factor 2 the size is 320*3*240 = 230400 bytes.
+                byte[] image = new byte[extImg.usStride * extImg.usHeight];
+                GCHandle pin = GCHandle.Alloc(image, GCHandleType.Pinned);
+                extImg.pucData = pin.AddrOfPinnedObject();
+                int ret = LCRSdkDll.IR_SDK_GetIRImage(this.phLFFHandle, ref extImg);
+                pin.Free();
+                if (ret != 0)
                 {
                     return null;
                 }
@@ -839,11 +849,15 @@ namespace PCB_Client
                 {
                     fFactor = 1.0f;
                 }
+                else if (fFactor > 1)
+                {
+                    fFactor = (int)fFactor;
+                }
 
-                var irImg = new WriteableBitmap(this.IrRawImageWidth * (int)fFactor, this.IrRawImageHeight * (int)fFactor, 96, 96, PixelFormats.Bgr24, null);
+                var irImg = new WriteableBitmap((ushort)(this.IrRawImageWidth * fFactor), (ushort)(this.IrRawImageHeight * fFactor), 96, 96, PixelFormats.Bgr24, null);
                 irImg.Lock();
                 //将图片填充数据区
-                irImg.WritePixels(new Int32Rect(0, 0, irImg.PixelWidth, irImg.PixelHeight), image, irImg.BackBufferStride, 0);
+                irImg.WritePixels(new Int32Rect(0, 0, irImg.PixelWidth, irImg.PixelHeight), image, irImg.PixelWidth * 3, 0);
                 irImg.Unlock();
 
                 return irImg;
@@ -877,9 +891,11 @@ namespace PCB_Client
                 };
 
                 byte[] image = new byte[this.IrRawImageWidth * this.IrRawImageHeight * 3 * (int)fFactor * (int)fFactor];
-                extImg.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(image, 0);
-
-                if (LCRSdkDll.IR_SDK_NewImage(this.phLFFHandle, ref extImg) == 0 && image != null)
+                GCHandle pin = GCHandle.Alloc(image, GCHandleType.Pinned);
+                extImg.pucData = pin.AddrOfPinnedObject();
+                int ret = LCRSdkDll.IR_SDK_NewImage(this.phLFFHandle, ref extImg);
+                pin.Free();
+                if (ret == 0 && image != null)
                 {
                     var irImg = new WriteableBitmap((int)extImg.usWidth, (int)extImg.usHeight, 96, 96, PixelFormats.Bgr24, null);
                     irImg.Lock();
@@ -1001,9 +1017,11 @@ namespace PCB_Client
                 };
 
                 byte[] image = new byte[sdkExtImg.usStride * this.ExtImageHeight];
-                sdkExtImg.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(image, 0);
-
-                if (LCRSdkDll.IR_SDK_GetVISImage(this.phLFFHandle, ref sdkExtImg) == 0
+                GCHandle pin = GCHandle.Alloc(image, GCHandleType.Pinned);
+                sdkExtImg.pucData = pin.AddrOfPinnedObject();
+                int ret = LCRSdkDll.IR_SDK_GetVISImage(this.phLFFHandle, ref sdkExtImg);
+                pin.Free();
+                if (ret == 0
                     && image != null)
                 {
                     var visImg = new WriteableBitmap((int)sdkExtImg.usWidth, (int)sdkExtImg.usHeight, 96, 96, PixelFormats.Bgr24, null);
@@ -1044,8 +1062,11 @@ namespace PCB_Client
                 };
 
                 byte[] image = new byte[this.IrRawImageWidth * this.IrRawImageHeight * 3 * (int)fFactor * (int)fFactor];
-                extImg.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(image, 0);
-                if (LCRSdkDll.IR_SDK_ImageBlend(this.phLFFHandle, ref extImg) == 0 && image != null)
+                GCHandle pin = GCHandle.Alloc(image, GCHandleType.Pinned);
+                extImg.pucData = pin.AddrOfPinnedObject();
+                int ret = LCRSdkDll.IR_SDK_ImageBlend(this.phLFFHandle, ref extImg);
+                pin.Free();
+                if (ret == 0 && image != null)
                 {
                     WriteableBitmap irImg = new WriteableBitmap((int)extImg.usWidth, (int)extImg.usHeight, 96, 96, PixelFormats.Bgr24, null);
                     irImg.Lock();
@@ -1075,25 +1096,31 @@ namespace PCB_Client
             byte[] imgRaws = new byte[fcbVisImg.PixelWidth * fcbVisImg.PixelHeight * 3];
             fcbVisImg.CopyPixels(imgRaws, fcbVisImg.PixelWidth * 3, 0);
 
+            // Sizes are in pixels, as copied above; a bitmap that is not 96 DPI has a different
+            // size in device-independent units.
+            GCHandle pin = GCHandle.Alloc(imgRaws, GCHandleType.Pinned);
             var extImage = new SDK_EXT_IMG
             {
-                usWidth = (ushort)img.Width,
-                usHeight = (ushort)img.Height,
-                usStride = (ushort)((ushort)img.Width * 3),
-                pucData = Marshal.UnsafeAddrOfPinnedArrayElement(imgRaws, 0)
+                usWidth = (ushort)fcbVisImg.PixelWidth,
+                usHeight = (ushort)fcbVisImg.PixelHeight,
+                usStride = (ushort)((ushort)fcbVisImg.PixelWidth * 3),
+                pucData = pin.AddrOfPinnedObject()
             };
 
             var grayImg = new SDK_GRAY_IMG
             {
-                usWidth = (ushort)img.Width,
-                usHeight = (ushort)img.Height,
-                usStride = (ushort)(img.Width),
+                usWidth = (ushort)fcbVisImg.PixelWidth,
+                usHeight = (ushort)fcbVisImg.PixelHeight,
+                usStride = (ushort)(fcbVisImg.PixelWidth),
             };
 
             byte[] grayRaws = new byte[grayImg.usWidth * grayImg.usHeight];
-            grayImg.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(grayRaws, 0);
-
-            if (LCRSdkDll.IR_SDK_ImageGrayScale(ref extImage, ref grayImg) == 0 && grayRaws != null)
+            GCHandle grayPin = GCHandle.Alloc(grayRaws, GCHandleType.Pinned);
+            grayImg.pucData = grayPin.AddrOfPinnedObject();
+            int ret = LCRSdkDll.IR_SDK_ImageGrayScale(ref extImage, ref grayImg);
+            pin.Free();
+            grayPin.Free();
+            if (ret == 0 && grayRaws != null)
             {
                 var grayImage = new WriteableBitmap((int)grayImg.usWidth, (int)grayImg.usHeight, 96, 96, PixelFormats.Gray8, null);
                 grayImage.Lock();
@@ -1171,10 +1198,13 @@ namespace PCB_Client
                 usStride = (ushort)(this.IrRawImageWidth * 3 * (int)fFactor),
             };
             byte[] image = new byte[this.IrRawImageWidth * this.IrRawImageHeight * 3 * (int)fFactor * (int)fFactor];
-            stOutImg.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(image, 0);
+            GCHandle pin = GCHandle.Alloc(image, GCHandleType.Pinned);
+            stOutImg.pucData = pin.AddrOfPinnedObject();
             // IntPtr.Zero means no visible image is supplied, so the SDK uses whatever the file
             // holds.
-            if (LCRSdkDll.IR_SDK_ImageHotFusion(this.phLFFHandle, ref span, IntPtr.Zero, ref stOutImg) == 0)
+            int ret = LCRSdkDll.IR_SDK_ImageHotFusion(this.phLFFHandle, ref span, IntPtr.Zero, ref stOutImg);
+            pin.Free();
+            if (ret == 0)
             {
                 if (image == null)
                 {
@@ -1202,12 +1232,14 @@ namespace PCB_Client
             byte[] visImgRaws = new byte[fcbVisImg.PixelWidth * fcbVisImg.PixelHeight * 3];
             fcbVisImg.CopyPixels(visImgRaws, fcbVisImg.PixelWidth * 3, 0);
 
+            // Sizes are in pixels, as copied above, whatever the bitmap's DPI.
+            GCHandle visPin = GCHandle.Alloc(visImgRaws, GCHandleType.Pinned);
             var extImage = new SDK_EXT_IMG
             {
-                usWidth = (ushort)visImg.Width,
-                usHeight = (ushort)visImg.Height,
-                usStride = (ushort)((ushort)visImg.Width * 3),
-                pucData = Marshal.UnsafeAddrOfPinnedArrayElement(visImgRaws, 0)
+                usWidth = (ushort)fcbVisImg.PixelWidth,
+                usHeight = (ushort)fcbVisImg.PixelHeight,
+                usStride = (ushort)((ushort)fcbVisImg.PixelWidth * 3),
+                pucData = visPin.AddrOfPinnedObject()
             };
 
             TEMP_SPAN_THRESHOLD span = new TEMP_SPAN_THRESHOLD
@@ -1230,8 +1262,12 @@ namespace PCB_Client
                 usStride = (ushort)(this.IrRawImageWidth * 3 * (int)fFactor),
             };
             byte[] image = new byte[this.IrRawImageWidth * this.IrRawImageHeight * 3 * (int)fFactor * (int)fFactor];
-            stOutImg.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(image, 0);
-            if (LCRSdkDll.IR_SDK_ImageHotFusion(this.phLFFHandle, ref span, ref extImage, ref stOutImg) == 0)
+            GCHandle pin = GCHandle.Alloc(image, GCHandleType.Pinned);
+            stOutImg.pucData = pin.AddrOfPinnedObject();
+            int ret = LCRSdkDll.IR_SDK_ImageHotFusion(this.phLFFHandle, ref span, ref extImage, ref stOutImg);
+            pin.Free();
+            visPin.Free();
+            if (ret == 0)
             {
                 if (image == null)
                 {
@@ -1270,8 +1306,11 @@ namespace PCB_Client
 
             byte[] image = new byte[this.IrRawImageWidth * this.IrRawImageHeight * 3 * (int)fFactor * (int)fFactor];
 
-            extImg.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(image, 0);
-            if (LCRSdkDll.IR_SDK_ImageFusion(this.phLFFHandle, ref extImg) == 0)
+            GCHandle pin = GCHandle.Alloc(image, GCHandleType.Pinned);
+            extImg.pucData = pin.AddrOfPinnedObject();
+            int ret = LCRSdkDll.IR_SDK_ImageFusion(this.phLFFHandle, ref extImg);
+            pin.Free();
+            if (ret == 0)
             {
                 if (image == null)
                 {
@@ -1551,10 +1590,13 @@ namespace PCB_Client
                 };
             }
 
-            IntPtr itemIntPtr = Marshal.UnsafeAddrOfPinnedArrayElement(palItems, 0);
+            GCHandle pin = GCHandle.Alloc(palItems, GCHandleType.Pinned);
+            IntPtr itemIntPtr = pin.AddrOfPinnedObject();
 
             customPalette.color_list = itemIntPtr;
-            if (this.SetLcrDataOption<SDK_CUSTOM_PALETTE>(SDK_DATA_TYPE.SDK_DATAID_CUSTOM_PALETTE, customPalette))
+            bool set = this.SetLcrDataOption<SDK_CUSTOM_PALETTE>(SDK_DATA_TYPE.SDK_DATAID_CUSTOM_PALETTE, customPalette);
+            pin.Free();
+            if (set)
             {
                 return true;
             }
@@ -1674,6 +1716,10 @@ namespace PCB_Client
             // Selecting a frame replaces phLFFHandle. If the SDK returns zero here, every later
             // data call on this instance fails until a frame is selected successfully.
             this.phLFFHandle = LCRSdkDll.IR_SDK_IrSequenceHandle(this.phFileHandle, index);
+            // The cached arrays belong to the previous frame, so they are read again.
+            this.allTemperature = null;
+            this.irRaw = null;
+            this.voiceNote = null;
             if (this.phLFFHandle == IntPtr.Zero)
             {
                 return false;
@@ -1697,13 +1743,16 @@ namespace PCB_Client
         /// </summary>
         public bool SetTxtNote(byte[] byteArray)
         {
+            GCHandle pin = GCHandle.Alloc(byteArray, GCHandleType.Pinned);
             SDK_TXTCMT txtCmt = new SDK_TXTCMT
             {
                 uiLen = (uint)byteArray.Length,
-                pcTxtCmt = Marshal.UnsafeAddrOfPinnedArrayElement(byteArray, 0)
+                pcTxtCmt = pin.AddrOfPinnedObject()
             };
 
-            return this.SetLcrDataOption<SDK_TXTCMT>(SDK_DATA_TYPE.SDK_DATAID_TXTCMT, txtCmt);
+            bool set = this.SetLcrDataOption<SDK_TXTCMT>(SDK_DATA_TYPE.SDK_DATAID_TXTCMT, txtCmt);
+            pin.Free();
+            return set;
         }
 
         /// <summary>
@@ -1743,15 +1792,18 @@ namespace PCB_Client
         /// </summary>
         public bool SetIrRawArray(int width, int height, int stride, ushort[] raws)
         {
+            GCHandle pin = GCHandle.Alloc(raws, GCHandleType.Pinned);
             var irImg = new SDK_IR_IMG
             {
                 usWidth = (ushort)width,
                 usHeight = (ushort)height,
                 usStride = (ushort)stride,
-                pusData = Marshal.UnsafeAddrOfPinnedArrayElement(raws, 0)
+                pusData = pin.AddrOfPinnedObject()
             };
 
-            return this.SetLcrDataOption<SDK_IR_IMG>(SDK_DATA_TYPE.SDK_DATAID_IR_IMG, irImg);
+            bool set = this.SetLcrDataOption<SDK_IR_IMG>(SDK_DATA_TYPE.SDK_DATAID_IR_IMG, irImg);
+            pin.Free();
+            return set;
 
         }
 
@@ -1759,7 +1811,8 @@ namespace PCB_Client
         {
             IntPtr imgPtr = IntPtr.Zero;
 
-            imgPtr = Marshal.UnsafeAddrOfPinnedArrayElement(bgrdata, 0);
+            GCHandle pin = GCHandle.Alloc(bgrdata, GCHandleType.Pinned);
+            imgPtr = pin.AddrOfPinnedObject();
 
             var sdkextImg = new SDK_EXT_IMG
             {
@@ -1769,7 +1822,9 @@ namespace PCB_Client
                 pucData = imgPtr
             };
 
-            if (this.SetLcrDataOption<SDK_EXT_IMG>(SDK_DATA_TYPE.SDK_DATAID_EXT_IMG, sdkextImg))
+            bool set = this.SetLcrDataOption<SDK_EXT_IMG>(SDK_DATA_TYPE.SDK_DATAID_EXT_IMG, sdkextImg);
+            pin.Free();
+            if (set)
             {
                 return true;
             }
@@ -1788,7 +1843,8 @@ namespace PCB_Client
                 int nInBytesPerPixel = 3;
                 byte[] raws = new byte[bitmap.PixelWidth * bitmap.PixelHeight * nInBytesPerPixel];
                 bitmap.CopyPixels(raws, bitmap.PixelWidth * nInBytesPerPixel, 0);
-            imgPtr = Marshal.UnsafeAddrOfPinnedArrayElement(raws, 0);
+            GCHandle pin = GCHandle.Alloc(raws, GCHandleType.Pinned);
+            imgPtr = pin.AddrOfPinnedObject();
 
             var sdkextImg = new SDK_EXT_IMG
             {
@@ -1798,7 +1854,9 @@ namespace PCB_Client
                 pucData = imgPtr
             };
 
-            if (this.SetLcrDataOption<SDK_EXT_IMG>(SDK_DATA_TYPE.SDK_DATAID_EXT_IMG, sdkextImg))
+            bool set = this.SetLcrDataOption<SDK_EXT_IMG>(SDK_DATA_TYPE.SDK_DATAID_EXT_IMG, sdkextImg);
+            pin.Free();
+            if (set)
             {
                 return true;
             }
@@ -1820,6 +1878,8 @@ namespace PCB_Client
             {
                 uiNum = (uint)areas.Length
             };
+            // The vertex lists and the area block stay pinned until the SDK has read them.
+            var pins = new List<GCHandle>();
 
             if (areas.Length > 0)
             {
@@ -1909,10 +1969,8 @@ namespace PCB_Client
                                 polygonVs[i].x = (ushort)area.XList[i];
                                 polygonVs[i].y = (ushort)area.YList[i];
                             }
-                            fixed (SDK_VERTEX* vertextPtr = polygonVs)
-                            {
-                                polygon.pData = (IntPtr)vertextPtr;
-                            }
+                            pins.Add(GCHandle.Alloc(polygonVs, GCHandleType.Pinned));
+                            polygon.pData = pins[pins.Count - 1].AddrOfPinnedObject();
 
                             objectBytes = this.StructToBytes(polygon);
 
@@ -1936,14 +1994,17 @@ namespace PCB_Client
                     Array.Copy(bytes, 0, others, n * size, bytes.Length);
                 }
 
-               measure.pstObject = Marshal.UnsafeAddrOfPinnedArrayElement(others, 0);
+               pins.Add(GCHandle.Alloc(others, GCHandleType.Pinned));
+               measure.pstObject = pins[pins.Count - 1].AddrOfPinnedObject();
             }
             else
             {
                 measure.pstObject = IntPtr.Zero;
             }
 
-            if (this.SetLcrDataOption<SDK_MEASURE>(SDK_DATA_TYPE.SDK_DATAID_MEASURE, measure))
+            bool set = this.SetLcrDataOption<SDK_MEASURE>(SDK_DATA_TYPE.SDK_DATAID_MEASURE, measure);
+            pins.ForEach(pin => pin.Free());
+            if (set)
             {
                 return true;
             }
@@ -2210,7 +2271,8 @@ namespace PCB_Client
 
             byte[] bgrRaws = this.GetIrImageData(factor);
 
-            return this.Export2DLT664(saveFileName, takeTime, bgrRaws, (int)this.IrRawImageWidth, (int)this.IrRawImageHeight, (int)this.IrRawImageStride);
+            // The BGR image is scaled by the factor, 3 bytes per pixel.
+            return this.Export2DLT664(saveFileName, takeTime, bgrRaws, (int)this.IrRawImageWidth * factor, (int)this.IrRawImageHeight * factor, (int)this.IrRawImageWidth * factor * 3);
         }
 
         /// <summary>
@@ -2223,16 +2285,19 @@ namespace PCB_Client
                 return false;
             }
 
+            GCHandle pin = GCHandle.Alloc(imgData, GCHandleType.Pinned);
             var extImg = new SDK_EXT_IMG
             {
                 usWidth = (ushort)imgWidth,
                 usHeight = (ushort)imgHeight,
                 usStride = (ushort)imgStride,
-                pucData = Marshal.UnsafeAddrOfPinnedArrayElement(imgData, 0)
+                pucData = pin.AddrOfPinnedObject()
             };
 
             // The capture time is passed as a 14-digit yyyyMMddHHmmss string.
-            if (LCRSdkDll.IR_SDK_ImageExport2DLT664(this.phLFFHandle, ref extImg, saveFileName, takeTime.ToString("yyyyMMddHHmmss")) != 0)
+            int ret = LCRSdkDll.IR_SDK_ImageExport2DLT664(this.phLFFHandle, ref extImg, saveFileName, takeTime.ToString("yyyyMMddHHmmss"));
+            pin.Free();
+            if (ret != 0)
             {
                 return false;
             }
@@ -2268,6 +2333,7 @@ namespace PCB_Client
 
                     return i_raw_data_type;
                 }
+                LCRSdkDll.IR_SDK_Detory(ref phFileHandle);
             }
 
             return -1;

@@ -344,11 +344,11 @@ namespace PCB_Client
                                     {
                                         areaPoints.Add(checkPoint);
                                     }
-                                    // While no inside pixel has been found yet, each
+                                    // When the whole scan has found no inside pixel, each
                                     // vertex-to-vertex segment is traced as a line. A thin or
                                     // degenerate outline therefore still yields points along its
                                     // edges.
-                                    if (areaPoints.Count <= 0)
+                                    if (areaPoints.Count <= 0 && i == endX && j == endY)
                                     {
                                         if (areaInfo.XList.Count < 2)
                                         {

@@ -648,7 +648,7 @@ namespace PCB_Client
             PicInfo.CreationTime = fileInfo.CreationTime;
             PicInfo.LastWriteTime = fileInfo.LastWriteTime;
             ExeLoadImage(_fileName);
-            StringWindow.Show(App.GetDynamicString("SaveJpgSuccessStr"), null);
+            StringWindow.Show(App.GetDynamicString(saveSucceeded ? "SaveJpgSuccessStr" : "SaveFailedStr"), null);
         }
         bool isContrast;
         /// <summary>
@@ -658,7 +658,7 @@ namespace PCB_Client
         /// <param name="ptY"></param>
         public void Point2Temperature(double ptX, double ptY)
         {
-            if (_lCRAccess == null || this.IrRawWidth == 0)
+            if (_lCRAccess == null || IrRawArray == null || this.IrRawWidth == 0)
             {
                 return;
             }
@@ -879,11 +879,18 @@ namespace PCB_Client
             }
         }
 
+        /// <summary>
+        /// Whether the last write of the photo file succeeded; SaveExtImage reports it.
+        /// </summary>
+        private bool saveSucceeded;
+
         private void OnSaveCommandExecute()
         {
+                saveSucceeded = false;
                 try
                 {
                     var saveResult = LCRSdkDll.IR_SDK_Write(_lffHandle, _fileName);
+                    saveSucceeded = saveResult == 0;
                     if (saveResult == 0)
                     {
                         Task testTask = Task.Factory.StartNew(() =>
@@ -1577,6 +1584,8 @@ namespace PCB_Client
             }
             FormatConvertedBitmap newFormatedBitmapSource = null;
             IntPtr ucIntImg = IntPtr.Zero;
+            // Keeps the pixel array in place until the SDK has copied it.
+            GCHandle pin = default(GCHandle);
             try
             {
                 // The watermark is loaded from a path relative to the application.
@@ -1603,7 +1612,8 @@ namespace PCB_Client
                 var stride = width * 3;
                 byte[] imageBytes = new byte[height * stride];
                 newFormatedBitmapSource.CopyPixels(imageBytes, width * 3, 0);
-                ucIntImg = Marshal.UnsafeAddrOfPinnedArrayElement(imageBytes, 0);
+                pin = GCHandle.Alloc(imageBytes, GCHandleType.Pinned);
+                ucIntImg = pin.AddrOfPinnedObject();
             }
             catch (Exception)
             {
@@ -1627,6 +1637,7 @@ namespace PCB_Client
             IntPtr ptr2 = Marshal.AllocHGlobal(size2);
             Marshal.StructureToPtr(sdkData, ptr2, false);
             var result = LCRSdkDll.IR_SDK_DataOption(this._lffHandle, ref sdkData, 1);
+            pin.Free();
             bool isOption = false;
             if (result == 0)
             {

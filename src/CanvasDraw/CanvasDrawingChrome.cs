@@ -71,42 +71,42 @@ namespace CanvasDraw
         {
             PART_TopLeft = this.GetTemplateChild("PART_TopLeft") as CanvasDrawingThumb;
             AddDragEvent(PART_TopLeft);
-            PART_TopLeft.Tag = ThumbLocation.TopLeft;
+            if (PART_TopLeft != null) PART_TopLeft.Tag = ThumbLocation.TopLeft;
 
             PART_TopCenter = this.GetTemplateChild("PART_TopCenter") as CanvasDrawingThumb;
             AddDragEvent(PART_TopCenter);
-            PART_TopCenter.Tag = ThumbLocation.TopCenter;
+            if (PART_TopCenter != null) PART_TopCenter.Tag = ThumbLocation.TopCenter;
 
             PART_TopRight = this.GetTemplateChild("PART_TopRight") as CanvasDrawingThumb;
             AddDragEvent(PART_TopRight);
-            PART_TopRight.Tag = ThumbLocation.TopRight;
+            if (PART_TopRight != null) PART_TopRight.Tag = ThumbLocation.TopRight;
 
 
             PART_CenterRight = this.GetTemplateChild("PART_CenterRight") as CanvasDrawingThumb;
             AddDragEvent(PART_CenterRight);
-            PART_CenterRight.Tag = ThumbLocation.CenterRight;
+            if (PART_CenterRight != null) PART_CenterRight.Tag = ThumbLocation.CenterRight;
 
             PART_BottomRight = this.GetTemplateChild("PART_BottomRight") as CanvasDrawingThumb;
             AddDragEvent(PART_BottomRight);
-            PART_BottomRight.Tag = ThumbLocation.BottomRight;
+            if (PART_BottomRight != null) PART_BottomRight.Tag = ThumbLocation.BottomRight;
 
 
             PART_BottomCenter = this.GetTemplateChild("PART_BottomCenter") as CanvasDrawingThumb;
             AddDragEvent(PART_BottomCenter);
-            PART_BottomCenter.Tag = ThumbLocation.BottomCenter;
+            if (PART_BottomCenter != null) PART_BottomCenter.Tag = ThumbLocation.BottomCenter;
 
             PART_BottomLeft = this.GetTemplateChild("PART_BottomLeft") as CanvasDrawingThumb;
             AddDragEvent(PART_BottomLeft);
-            PART_BottomLeft.Tag = ThumbLocation.BottomLeft;
+            if (PART_BottomLeft != null) PART_BottomLeft.Tag = ThumbLocation.BottomLeft;
 
 
             PART_CenterLeft = this.GetTemplateChild("PART_CenterLeft") as CanvasDrawingThumb;
             AddDragEvent(PART_CenterLeft);
-            PART_CenterLeft.Tag = ThumbLocation.CenterLeft;
+            if (PART_CenterLeft != null) PART_CenterLeft.Tag = ThumbLocation.CenterLeft;
 
             PART_Move = this.GetTemplateChild("PART_Move") as CanvasDrawingThumb;
             AddDragEvent(PART_Move);
-            PART_Move.Tag = ThumbLocation.CenterCenter;
+            if (PART_Move != null) PART_Move.Tag = ThumbLocation.CenterCenter;
 
             Close = this.GetTemplateChild("PART_close") as Canvas;
             if (Close != null)

@@ -509,6 +509,8 @@ namespace CanvasDraw
 
         public void RefreshCanvas(Brush rectBrush, double rectFontSize)
         {
+            // The brush colours the existing boxes and the ones drawn later.
+            RectBrush = rectBrush;
             // -1 means keep the current font size and only re-lay out the text.
             if (rectFontSize != -1)
             {
@@ -521,6 +523,7 @@ namespace CanvasDraw
                     if (rect is InformationRectangle)
                     {
                         var cRect = (InformationRectangle)rect;
+                        cRect.Foreground = rectBrush;
                         if (rectFontSize != -1)
                         {
                             cRect.FontSize = rectFontSize;
