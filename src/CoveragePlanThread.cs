@@ -120,13 +120,13 @@ namespace PCB_Client
             try
             {
                 DirectoryInfo TheFolder = new DirectoryInfo(strPath);
-                // The bounds are exclusive, so a file created exactly at the start or end instant
-                // is kept. Files are listed once here and the query is run again for Count and for
-                // the loop.
+                // The start is included and the end excluded, so a whole day is covered. Files are
+                // listed once here and the query is run again for Count and for the loop; a file
+                // that cannot be deleted is logged, not counted, and the rest go on.
                 var files = from f in Directory.GetFiles(strPath)
                             select new { path = f, fi = new FileInfo(f) } into a
                             where (a.fi.Extension.ToLower() == ".jpg" || a.fi.Extension.ToLower() == ".mp4")
-                            && a.fi.CreationTime > start
+                            && a.fi.CreationTime >= start
                             && a.fi.CreationTime < end
                             select a.fi;
                 result = result + files.Count();
@@ -134,7 +134,15 @@ namespace PCB_Client
                 {
                     foreach (var f in files)
                     {
-                        File.Delete(f.FullName);
+                        try
+                        {
+                            File.Delete(f.FullName);
+                        }
+                        catch (Exception ex)
+                        {
+                            result--;
+                            LogHelper.WriteLog("CoveragePlanThread-deleteFiles", ex);
+                        }
                     }
                 }
 
@@ -188,7 +196,7 @@ namespace PCB_Client
                     {
                         // One calendar day of files, the day of the oldest file, is deleted per
                         // minute. For example, an oldest file at 2:10 pm gives a window from
-                        // 00:00:00 to 23:59:59 of that date.
+                        // 00:00:00 of that date up to 00:00:00 of the next.
                         DateTime dt = findFileCreationTime(dirPath);
                         LogHelper.loginfo.Debug("delete time:" + dt.ToString("yyyy-MM-dd HH:mm:ss"));
                         // Nothing is left to delete, so wait another full minute.
@@ -199,7 +207,7 @@ namespace PCB_Client
                         }
 
                         DateTime start = new DateTime(dt.Year, dt.Month, dt.Day, 0, 0, 0);
-                        DateTime end = new DateTime(dt.Year, dt.Month, dt.Day, 23, 59, 59);
+                        DateTime end = start.AddDays(1);
                         int count = deleteFiles(start, end, dirPath);
                         Console.WriteLine("Delete count = {0}", count);
                         LogHelper.loginfo.Debug(string.Format("Delete count ={0}", count));
@@ -293,8 +301,6 @@ namespace PCB_Client
                         && DiskHelper.GetHardDiskFreeSpace(rootPath) * 1024 > this.space)
                     {
                         path = rootPath + dirName;
-                        // Through the fallback to the application folder, totalspace stays 0,
-                        // which turns off deletion in ThreadProc.
                         totalspace = DiskHelper.GetHardDiskSpace(rootPath) * 1024;
                         f = true;
                     }
@@ -334,6 +340,9 @@ namespace PCB_Client
                 {
                     dirPath = System.AppDomain.CurrentDomain.BaseDirectory + dirName;
                 }
+                // As in Start, the threshold is compared with the size of the disk that holds the
+                // folder, whichever way the folder was chosen.
+                totalspace = DiskHelper.GetHardDiskSpace(System.IO.Path.GetPathRoot(dirPath)) * 1024;
                 workerThread.Start();
             }
         }

@@ -66,9 +66,8 @@ namespace PCB_Client
             get { return PCB_Client.Helpers.UnitHelper.ConvertValue(this.wideLowerTemp, Common.TemperatureUnit.centigrade, Models.AppConfig.TemperatureUnit); }
             set
             {
-                // This writes the Celsius field directly, so no change event is raised for either
-                // property.
-                this.wideLowerTemp = PCB_Client.Helpers.UnitHelper.ConvertValue(value, Models.AppConfig.TemperatureUnit, Common.TemperatureUnit.centigrade);
+                // Goes through the Celsius property, so bindings to both names are told.
+                this.WideLowerTemp = PCB_Client.Helpers.UnitHelper.ConvertValue(value, Models.AppConfig.TemperatureUnit, Common.TemperatureUnit.centigrade);
             }
         }
         /// <summary>
@@ -91,7 +90,7 @@ namespace PCB_Client
             get { return PCB_Client.Helpers.UnitHelper.ConvertValue(this.wideUpperTemp, Common.TemperatureUnit.centigrade, Models.AppConfig.TemperatureUnit); }
             set
             {
-                this.wideUpperTemp = PCB_Client.Helpers.UnitHelper.ConvertValue(value, Models.AppConfig.TemperatureUnit, Common.TemperatureUnit.centigrade);
+                this.WideUpperTemp = PCB_Client.Helpers.UnitHelper.ConvertValue(value, Models.AppConfig.TemperatureUnit, Common.TemperatureUnit.centigrade);
             }
         }
         private double maxTempRange = 400d;
@@ -132,7 +131,7 @@ namespace PCB_Client
             get { return PCB_Client.Helpers.UnitHelper.ConvertValue(this.minTempRange, Common.TemperatureUnit.centigrade, Models.AppConfig.TemperatureUnit); }
             set
             {
-                this.minTempRange = PCB_Client.Helpers.UnitHelper.ConvertValue(value, Models.AppConfig.TemperatureUnit, Common.TemperatureUnit.centigrade);
+                this.MinTempRange = PCB_Client.Helpers.UnitHelper.ConvertValue(value, Models.AppConfig.TemperatureUnit, Common.TemperatureUnit.centigrade);
             }
         }
         /// <summary>

@@ -55,8 +55,7 @@ namespace PCB_Client
             return true;
         }
         /// <summary>
-        /// Only probes whether a message channel can be opened. The returned handle is not closed
-        /// here.
+        /// Only probes whether a message channel can be opened; the channel is closed again.
         /// </summary>
         public static bool NetClientTestNet(string ip, UInt16 port)
         {
@@ -70,6 +69,7 @@ namespace PCB_Client
             {
                 return false;
             }
+            NetClientSdkDll.VSNET_ClientMessageClose(handle);
             return true;
         }
         /// <summary>

@@ -36,27 +36,28 @@ namespace PCB_Client
         /// </summary>
         private void Infrared_Checked(object sender, RoutedEventArgs e)
         {
-            PatternCheckedIndex = 0;
-            // The old value is hard-coded rather than read from the property, so listeners get a
-            // fixed old value, not the previous mode. The event is raised even when the index was
+            // The old value is the previous mode. The event is raised even when the index was
             // already 0.
-            OnPatternIndexChanged(1, 0);
+            int old = PatternCheckedIndex;
+            PatternCheckedIndex = 0;
+            OnPatternIndexChanged(old, 0);
         }
 
 
 
         private void Visible_Checked(object sender, RoutedEventArgs e)
         {
+            int old = PatternCheckedIndex;
             PatternCheckedIndex = 1;
-            // The old value is fixed at 0, not taken from the previous mode.
-            OnPatternIndexChanged(0, 1);
+            OnPatternIndexChanged(old, 1);
             
         }
 
         private void HalfInfared_Checked(object sender, RoutedEventArgs e)
         {
+            int old = PatternCheckedIndex;
             PatternCheckedIndex = 2;
-            OnPatternIndexChanged(0, 2);
+            OnPatternIndexChanged(old, 2);
         }
 
         /// <summary>

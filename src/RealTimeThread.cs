@@ -83,20 +83,23 @@ namespace PCB_Client
 
         #region 开始停止
         /// <summary>
-        /// Cancels any previous run before creating a fresh token source, so old loops see
-        /// cancellation and exit. The render source must exist before the image task starts,
-        /// because that loop returns when wbSource is null.
+        /// Cancels any previous run before creating a fresh token source. Each run's loops keep
+        /// their own token source and render source, so old loops see their cancellation and exit
+        /// without touching the new run's. The render source must exist before the image task
+        /// starts, because that loop returns when its source is null.
         /// </summary>
         public void Start()
         {
             Cts?.Cancel();
             Cts = new CancellationTokenSource();
             InitIrImageRenderSource();
+            var runCts = Cts;
+            var runSource = wbSource;
 
             // The tasks are created unstarted so the running flags can be set first. Otherwise a
             // loop could test the flag before it is true and exit at once.
-            irImageDataProcessTask = new Task(() => IrImageDataProcess(), Cts.Token, TaskCreationOptions.LongRunning);
-            irTempDataProcessTask = new Task(() => IrTempDataProcess(), Cts.Token, TaskCreationOptions.LongRunning);
+            irImageDataProcessTask = new Task(() => IrImageDataProcess(runCts, runSource), Cts.Token, TaskCreationOptions.LongRunning);
+            irTempDataProcessTask = new Task(() => IrTempDataProcess(runCts), Cts.Token, TaskCreationOptions.LongRunning);
 
             runingIrImageDataProcess = true;
             runingIrTempDataProcess = true;
@@ -706,9 +709,11 @@ namespace PCB_Client
                 // when auto gain is off.
                 fullInfo.CountGt150 = cntGt150;
             }
-            catch
+            catch (Exception ex)
             {
-
+                // The frame's statistics are incomplete, so the caller sends nothing for it.
+                LogHelper.WriteLog("RealTimeThread-GetAreasTemperatureByFrame:", ex);
+                throw;
             }
         }
 
@@ -822,19 +827,22 @@ namespace PCB_Client
 
         }
         #region 线程数据处理
-        private void IrImageDataProcess()
+        /// <summary>
+        /// Cts and wbSource are this run's, handed in by Start.
+        /// </summary>
+        private void IrImageDataProcess(CancellationTokenSource Cts, WriteableBitmapSource wbSource)
         {
 
 
             while (runingIrImageDataProcess)
             {
-                // Cancellation here also tears down the render source and resets the frame size,
-                // so the next Start rebuilds the surface.
+                // Cancellation here also tears down this run's render source and resets the frame
+                // size, so the next Start rebuilds the surface.
                 lock (Cts)
                 {
                     if (Cts.IsCancellationRequested)
                     {
-                        DeInitIrImageRenderSource();
+                        wbSource?.Dispose();
                         isSetupWBSSurface = false;
                         irFrameWidth = 0;
                         irFrameHeight = 0;
@@ -932,7 +940,7 @@ namespace PCB_Client
             }
         }
 
-        private void IrTempDataProcess()
+        private void IrTempDataProcess(CancellationTokenSource Cts)
         {
             while (runingIrTempDataProcess)
             {

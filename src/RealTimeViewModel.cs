@@ -323,12 +323,12 @@ namespace PCB_Client
                 return false;
             }
 
-            // capfilename is a shared field that HdJpegDataCallBack writes to, so overlapping
-            // captures share it.
+            // capfilename is a shared field that HdJpegDataCallBack writes to; the capture itself
+            // takes this call's own file name, so overlapping captures keep their files.
             capfilename = filename;
             Task.Factory.StartNew(() =>
             {
-                if (ServerAccessor.ClientCapture(capfilename))
+                if (ServerAccessor.ClientCapture(filename))
                 {
                     if (addmark) AddWatermark(filename);
                     if (callback != null) callback(filename);
@@ -429,15 +429,16 @@ namespace PCB_Client
         }
 
         /// <summary>
-        /// Messages are unregistered by type and token, so a registration whose type differs from
-        /// the one registered here is not removed.
+        /// Messages are unregistered by type and token, so each line names the type its
+        /// registration in the constructor uses.
         /// </summary>
         public override void Cleanup()
         {
             Messenger.Default.Unregister<IrTemperatureInfo>(this, NotificationMsg.UpdateImageTemperatureInfoToken);
             Messenger.Default.Unregister<IrTemperatureInfo>(this, NotificationMsg.UpdateMouseTemperatureInfoToken);
             Messenger.Default.Unregister<object>(this, NotificationMsg.AutoTempSpan);
-            Messenger.Default.Unregister<bool>(this, NotificationMsg.RestartDevice);
+            Messenger.Default.Unregister<object>(this, NotificationMsg.RestartDevice);
+            Messenger.Default.Unregister<TempUnitChangeModel>(this, NotificationMsg.TemperatureUnitChanged);
             base.Cleanup();
         }
         #endregion
@@ -736,16 +737,17 @@ namespace PCB_Client
 
                 try
                 {
-                    // OpenOrCreate does not truncate, so a shorter JPEG written over a longer
-                    // existing file leaves the old bytes at the end.
-                    using (FileStream fs = new FileStream(capfilename, FileMode.OpenOrCreate))
+                    // Create truncates, so a shorter JPEG written over a longer existing file
+                    // leaves no old bytes at the end.
+                    using (FileStream fs = new FileStream(capfilename, FileMode.Create))
                     {
                         fs.Write(m_buffer, 0, size);
                     }
 
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogHelper.WriteLog("RealTimeViewModel.cs-HdJpegDataCallBack:", ex);
                 }
             }
         }
@@ -1196,6 +1198,7 @@ namespace PCB_Client
                 FormatConvertedBitmap fcb = null;
                 IntPtr srcPtr = IntPtr.Zero;
                 IntPtr handle = IntPtr.Zero;
+                GCHandle pin = default(GCHandle);
                 try
                 {
                     //只能从图片读取，注意步骤不能少了
@@ -1245,9 +1248,10 @@ namespace PCB_Client
                                 fcb.CopyPixels(pixels, fcb.PixelWidth * 3, 0);
 
                                 // The SDK reads pixels through this pointer, so the pixels array
-                                // must stay reachable until IR_SDK_DataOption and IR_SDK_Write
-                                // have returned.
-                                srcPtr = System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(pixels, 0);
+                                // stays pinned until IR_SDK_DataOption and IR_SDK_Write have
+                                // returned.
+                                pin = GCHandle.Alloc(pixels, GCHandleType.Pinned);
+                                srcPtr = pin.AddrOfPinnedObject();
 
                                 image.usWidth = (ushort)result.PixelWidth;
                                 image.usHeight = (ushort)result.PixelHeight;
@@ -1286,10 +1290,20 @@ namespace PCB_Client
                 }
                 catch (Exception ex)
                 {
-                   // Any exception gives false; in that path the SDK handle and HGlobal blocks are
-                   // not released.
+                   // Any exception gives false; the pixels and the SDK handle are released below.
                    LogHelper.WriteLog("DeviceViewModel.cs-AddWatermark:", ex);
                     return false;
+                }
+                finally
+                {
+                    if (pin.IsAllocated)
+                    {
+                        pin.Free();
+                    }
+                    if (handle != IntPtr.Zero)
+                    {
+                        LCRSdkDll.IR_SDK_Detory(ref handle);
+                    }
                 }
                 return false;
             }

@@ -240,9 +240,9 @@ namespace PCB_Client
 
         /// <summary>
         /// Raw per-frame samples as float; they are public fields with no change notification, and
-        /// only RefreshTemp publishes them.
+        /// only RefreshTemp publishes them. They start at the reset markers, as after a refresh.
         /// </summary>
-        public float maxtemp;
-        public float mintemp;
+        public float maxtemp = AppConfig.RangeMin;
+        public float mintemp = AppConfig.RangeMax;
     }
 }

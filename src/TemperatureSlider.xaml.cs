@@ -379,10 +379,9 @@ namespace PCB_Client
                         // Assigning Index triggers OnIndexChanged, which calls UpdatePath again
                         // with the same tag; WPF raises the callback only when the value changes,
                         // so the loop ends after one extra pass.
+                        int old = this.Index;
                         this.Index = number;
-                        // Index was just set to number, so old and new values in the event are
-                        // both the new index.
-                        OnSelectedIndexChanged(number, this.Index);
+                        OnSelectedIndexChanged(old, this.Index);
                     }
                 }
             }
@@ -404,8 +403,12 @@ namespace PCB_Client
 
             // Heights are measured down from the top of the palette, which shows maxBox.Value, in
             // proportion to the box range. Example: range 0..200 on a 200 px palette, a reading of
-            // 150 sits 50 px down. A zero range divides by zero, giving infinity or NaN.
+            // 150 sits 50 px down. A zero range has no scale, so the pointers stay where they are.
             var totalValue = Math.Abs(maxBox.Value - minBox.Value);
+            if (totalValue == 0)
+            {
+                return;
+            }
             var maxHeight = Math.Abs(maxBox.Value - maxValue) / totalValue * ColorPalette.ActualHeight;
             var minHeight = Math.Abs(maxBox.Value - minValue) / totalValue * ColorPalette.ActualHeight;
 

@@ -44,6 +44,8 @@ namespace PCB_Client.Tests
                 MakeFile(dir, "Pic_a.JPG", oldest.AddHours(9)),
                 MakeFile(dir, "Rec_b.mp4", oldest.AddHours(18)),
                 MakeFile(Path.Combine(dir, "sub"), "Pic_c.jpg", oldest.AddHours(12)),
+                MakeFile(dir, "Pic_f.jpg", oldest),
+                MakeFile(dir, "Rec_g.mp4", oldest.AddDays(1).AddMilliseconds(-500)),
             };
             string[] kept =
             {
@@ -52,10 +54,44 @@ namespace PCB_Client.Tests
                 MakeFile(dir, "notes.txt", oldest.AddDays(-3)),
             };
 
+            // Start1 with the storage folder named in the settings file, at the path it reads (the
+            // test host's base directory may lack the trailing separator).
+            string dir1 = Path.Combine(Path.GetTempPath(), "cover_" + Guid.NewGuid().ToString("N"));
+            string old1 = MakeFile(dir1, "Pic_h.jpg", oldest.AddHours(9));
+            string kept1 = MakeFile(dir1, "Pic_i.jpg", DateTime.Now);
+            string configDir = AppDomain.CurrentDomain.BaseDirectory + "ConfigureFile";
+            string config = configDir + "\\ConfigureFile.xml";
+            string shipped = File.Exists(config) ? File.ReadAllText(config) : null;
+            bool madeDir = !Directory.Exists(configDir);
+            Directory.CreateDirectory(configDir);
+            File.WriteAllText(config, "<Configuration><StorageSetting><Path>" + dir1 + "</Path><Size>5000</Size></StorageSetting></Configuration>");
+            var plan1 = new CoveragePlanThread();
+            try
+            {
+                plan1.Start1();
+            }
+            finally
+            {
+                if (shipped != null)
+                {
+                    File.WriteAllText(config, shipped);
+                }
+                else
+                {
+                    File.Delete(config);
+                }
+                if (madeDir)
+                {
+                    Directory.Delete(configDir);
+                }
+            }
+            var drive = new DriveInfo(Path.GetPathRoot(dir1));
+            plan1.SetSpace((drive.AvailableFreeSpace + drive.TotalSize) / 2.0 / 1024 / 1024);
+
             CoveragePlanThread plan = StartPlan(dir);
             try
             {
-                for (int i = 0; i < 90 && File.Exists(oldDay[0]); i++)
+                for (int i = 0; i < 90 && (File.Exists(oldDay[0]) || File.Exists(old1)); i++)
                 {
                     Thread.Sleep(1000);
                 }
@@ -63,10 +99,13 @@ namespace PCB_Client.Tests
             finally
             {
                 plan.Stop();
+                plan1.Stop();
             }
 
             Assert.All(oldDay, f => Assert.False(File.Exists(f), f));
             Assert.All(kept, f => Assert.True(File.Exists(f), f));
+            Assert.False(File.Exists(old1));
+            Assert.True(File.Exists(kept1));
         }
     }
 }

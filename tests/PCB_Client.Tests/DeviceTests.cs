@@ -305,6 +305,9 @@ namespace PCB_Client.Tests
                 found.Add(url + " " + string.Join("-", Enumerable.Range(0, 6).Select(i => Marshal.ReadByte(mac + i).ToString("X2")))), null));
             CamSearchHelper.CAMSEAR_Cleanup();
             Assert.Equal(new[] { "127.0.0.1 00-1A-2B-3C-4D-5E" }, found.ToArray());
+
+            // Probing the camera leaves no channel open: more probes than it has channels all pass.
+            Assert.All(Enumerable.Range(0, 70), i => Assert.True(NetClientAccessor.NetClientTestNet("127.0.0.1", 3000)));
         }
     }
 }
