@@ -259,7 +259,8 @@ namespace PCB_Client
 
         private bool IsNumberStrCheck(string txt, out double val)
         {
-            if (double.TryParse(txt, out val))
+            // The not-a-number word parses too, but is no number for the box.
+            if (double.TryParse(txt, out val) && !double.IsNaN(val))
             {
                 return true;
             }

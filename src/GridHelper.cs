@@ -29,16 +29,23 @@ namespace PCB_Client
             Grid grid = d as Grid;
             if ((bool)e.OldValue)
             {
-                // This unsubscribes a fresh empty lambda, so it never removes the handler added
-                // below. Turning the property off does not undo the wrapping.
+                // This unsubscribes a fresh empty lambda, so it removes nothing; the handler below
+                // checks the property itself. Turning the property off does not undo the wrapping.
                 grid.Loaded -= (s, arg) => { };
             }
             if ((bool)e.NewValue)
             {
-                // Wrapping waits until Loaded, when the children exist. A Grid that loads again
-                // would wrap the already wrapped Borders once more.
-                grid.Loaded += (s, arg) =>
+                // Wrapping waits until Loaded, when the children exist. The handler removes itself,
+                // so a Grid that loads again keeps its Borders, and it wraps nothing once the
+                // property is off.
+                RoutedEventHandler wrap = null;
+                wrap = (s, arg) =>
                                    {
+                                       grid.Loaded -= wrap;
+                                       if (!GetShowBorder(grid))
+                                       {
+                                           return;
+                                       }
                                        UIElementCollection childrens = grid.Children;
                                        int count = childrens.Count;
 
@@ -71,6 +78,7 @@ namespace PCB_Client
                                            grid.Children.Insert(i, bor);
                                        }
                                    };
+                grid.Loaded += wrap;
             }
         }
         

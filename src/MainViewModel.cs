@@ -878,10 +878,10 @@ namespace PCB_Client
                             LoginCachedUser();
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception ex) { LogHelper.WriteLog("MainViewModel.cs-onDeviceLogin1:", ex); }
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex) { LogHelper.WriteLog("MainViewModel.cs-onDeviceLogin2:", ex); }
         }
         /// <summary>
         /// 登录在线客户端钱，必须要有自动登录设备的设定；
@@ -1620,7 +1620,8 @@ namespace PCB_Client
                     name =>
                     {
                         nameLike_Clound = name;
-                        CurrentFolderPage = 1;
+                        // Only the page number is reset here; the load below reads page 1.
+                        Set<int>("CurrentFolderPage", ref currentFolderPage, 1);
                         // 在云文件夹中搜索(与选择云文件夹相同)
                         SelectFolderBase.Execute(0);
                     }));
@@ -1740,7 +1741,8 @@ namespace PCB_Client
                     name =>
                     {
                         nameLike_Local = name;
-                        CurrentFolderPage = 1;
+                        // Only the page number is reset here; the load below reads page 1.
+                        Set<int>("CurrentFolderPage", ref currentFolderPage, 1);
                         // 在本地文件夹中搜索(与选择本地文件夹相同)
                         SelectFolderBase.Execute(1);
                     }));
@@ -1811,6 +1813,7 @@ namespace PCB_Client
                             {
                                 MemoryStream ms = new MemoryStream();
                                 tp.Save(ms, ImageFormat.Png);
+                                ms.Seek(0, SeekOrigin.Begin);
                                 BitmapFrame bf = BitmapFrame.Create(ms);
                                 fvm.ThumbNail = bf;
                             }

@@ -240,6 +240,7 @@ namespace PCB_Client
                     {
                         if (dataContext.IrParamModel.WideTempAuto) { return; }
                         SetWideTempLowerOffset(false);
+                        e.Handled = true;
                     }
                     else
                     {
@@ -1321,6 +1322,12 @@ namespace PCB_Client
                     PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().expiration = tokenWeb.authInfo.expiration;
                     PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().securityToken = tokenWeb.authInfo.securityToken;
                 }
+                else
+                {
+                    // Without fresh credentials the download cannot succeed.
+                    LogHelper.WriteLog("MainWindow.xaml.cs-tokenBack: token refused, code " + retWeb.code);
+                    return;
+                }
                 PCB_Client.WebService.ret_data_listFiles_listitem item = new PCB_Client.WebService.ret_data_listFiles_listitem();
                 item.fileBucket = versions.softVision.fileBucket;
                 item.fileName = versions.softVision.filePath;
@@ -1381,8 +1388,9 @@ namespace PCB_Client
                                     }
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                LogHelper.WriteLog("MainWindow.xaml.cs-DownloadFileProgressCallback:", ex);
                             }
                         }
                     }

@@ -36,6 +36,10 @@ namespace PCB_Client.ViewModels
 
         private int currentTotalFiles;
         private bool pageButtonEnable = true;
+        /// <summary>
+        /// One scan or page build at a time: they share the cached lists.
+        /// </summary>
+        private readonly object loadLock = new object();
         private int currentFolderPage = 1;
 
         private FolderViewModel currentFolder;
@@ -319,13 +323,16 @@ namespace PCB_Client.ViewModels
 
             Task.Factory.StartNew(() =>
             {
-                LoadFolderAndFileInfos(folder);
-                // The total counts folders and files together, since paging treats them as one
-                // list with folders in front.
-                CurrentTotalFiles = _rootFolderInfoList.Count + _fileInfoList.Count;
+                lock (loadLock)
+                {
+                    LoadFolderAndFileInfos(folder);
+                    // The total counts folders and files together, since paging treats them as one
+                    // list with folders in front.
+                    CurrentTotalFiles = _rootFolderInfoList.Count + _fileInfoList.Count;
 
-                LoadFoldersAndFiles(page);
-            });
+                    LoadFoldersAndFiles(page);
+                }
+            }).ContinueWith(LoadFailed, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -351,9 +358,12 @@ namespace PCB_Client.ViewModels
 
             Task.Factory.StartNew(() =>
             {
-                CurrentTotalFiles = _rootFolderInfoList.Count + _fileInfoList.Count;
-                LoadFoldersAndFiles(page);
-            });
+                lock (loadLock)
+                {
+                    CurrentTotalFiles = _rootFolderInfoList.Count + _fileInfoList.Count;
+                    LoadFoldersAndFiles(page);
+                }
+            }).ContinueWith(LoadFailed, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -378,9 +388,23 @@ namespace PCB_Client.ViewModels
 
             Task.Factory.StartNew(() =>
             {
-                CurrentTotalFiles = _rootFolderInfoList.Count + _fileInfoList.Count;
-                LoadFoldersAndFiles(CurrentFolderPage);
-            });
+                lock (loadLock)
+                {
+                    CurrentTotalFiles = _rootFolderInfoList.Count + _fileInfoList.Count;
+                    LoadFoldersAndFiles(CurrentFolderPage);
+                }
+            }).ContinueWith(LoadFailed, TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        /// <summary>
+        /// A scan or page build that threw: the error is logged, and the overlay and paging are
+        /// given back so another page or folder can be chosen.
+        /// </summary>
+        private void LoadFailed(Task load)
+        {
+            LogHelper.WriteLog("MediaViewModel.cs-Load:", load.Exception);
+            SetLoadingCircle();
+            PageButtonEnable = true;
         }
 
         public List<DirectoryInfo> _rootFolderInfoList = new List<DirectoryInfo>();
@@ -432,13 +456,13 @@ namespace PCB_Client.ViewModels
         /// <param name="curpage"></param>
         private void LoadFoldersAndFiles(int curpage)
         {
-            // Guards against starting a second page load while one is still building.
+            // Guards against starting a second page load while one is still building. Loads run
+            // one at a time under loadLock, and the flag changes on the UI thread before the
+            // worker goes on, so the next load sees it.
             if (!PageButtonEnable) return;
 
-            Application.Current.Dispatcher?.BeginInvoke(new Action(() =>
+            Application.Current.Dispatcher?.Invoke(new Action(() =>
             {
-                // The flag is cleared asynchronously, so a second call made right after this one
-                // can still pass the guard above.
                 PageButtonEnable = false;
             }), null);
 
@@ -520,14 +544,13 @@ namespace PCB_Client.ViewModels
             LoadFolderFiles(startIndex, endIndex);
             CurrentFolderPage = curpage;
 
-            Application.Current.Dispatcher?.BeginInvoke(new Action(() =>
+            Application.Current.Dispatcher?.Invoke(new Action(() =>
             {
                 AddToFolderEnable = folderVMList.Count > 0;
                 PageButtonEnable = true;
             }), null);
 
-            // Runs on the worker thread, so the overlay flags change before the queued BeginInvoke
-            // that re-enables paging.
+            // Runs on the worker thread, after paging is enabled again.
             SetLoadingCircle();
 
         }
@@ -586,16 +609,17 @@ namespace PCB_Client.ViewModels
                 // by comparing against the non-folder count only.
                 int count = fileVMList.Where(p => p.IsSelected == true).Count();
                 int allCount = fileVMList.Where(p => p.FileTp != FileViewModel.FileType.folder).Count();
+                int fileCount = fileVMList.Where(p => p.IsSelected == true && p.FileTp != FileViewModel.FileType.folder).Count();
 
                 if (count > 0)
                 {
                     IsBatchSelected = true;
-                    if (count < allCount)
+                    if (fileCount < allCount)
                     {
                         IsAllowSelectAll = true;
                         IsAllowCancelAll = false;
                     }
-                    else if(count == allCount)
+                    else if(fileCount == allCount)
                     {
                         IsAllowSelectAll = false;
                         IsAllowCancelAll = true;
@@ -624,6 +648,8 @@ namespace PCB_Client.ViewModels
         /// <param name="endIndex"></param>
         private void LoadFolderFiles(int startIndex, int endIndex)
         {
+            CurrentFolder.FileCounts = 0;
+            CurrentFolder.FolderSize = 0;
             // endIndex may go past the end of the list; the check below stops at the last file.
             for (int i = startIndex; i < endIndex; i++)
             {
@@ -632,9 +658,10 @@ namespace PCB_Client.ViewModels
                 FileInfo file = _fileInfoList[i];
                 if (!file.Exists)
                 {
-                    // A file deleted on disk is removed without stepping i back. The next file
-                    // moves into this index and is skipped on this page.
+                    // A file deleted on disk is dropped from the cache. i is stepped back so that the
+                    // next file, which moves into this index, is not skipped.
                     _fileInfoList.Remove(file);
+                    i--;
                     continue;
                 }
 
@@ -651,11 +678,12 @@ namespace PCB_Client.ViewModels
                 {
                     MemoryStream stream = new MemoryStream();
                     bmp.Save(stream, ImageFormat.Png);
+                    stream.Seek(0, SeekOrigin.Begin);
                     BitmapFrame bf = BitmapFrame.Create(stream);
                     fvm.ThumbNail = bf;
                 }
 
-                // Adds to the folder's count and size each time a page is built.
+                // Adds to the count and size of the page being built, which start at 0.
                 CurrentFolder.FileCounts++;
                 CurrentFolder.FolderSize += fvm.Size;
 
@@ -705,7 +733,7 @@ namespace PCB_Client.ViewModels
                 FileViewModel fvm = new FileViewModel(FileViewModel.FileType.folder, dir.FullName);
                 fvm.Time = dir.CreationTime;
                 fvm.Parent = currentFolder;
-                fvm.OnFileDoubleClick += Fvm_OnFileDoubleClick;
+                fvm.OnFileDoubleClick += Fvm_OnFolderDoubleClick;
                 var folderVM = new FolderViewModel(dir.FullName);
                 folderVM.Parent = currentFolder;
                 folderVM.OnFolderDoubleClick += Fvm_OnFolderDoubleClick;
@@ -778,7 +806,7 @@ namespace PCB_Client.ViewModels
                     RefreshLoad(fvm);
                 }
             }
-            else
+            else if (file != null)
             {
                 file.CheckFileDeviceType();
                 if (file.IsContrastEnable)
