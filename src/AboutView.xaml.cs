@@ -40,19 +40,19 @@ namespace PCB_Client
                 return;
             }
 
-            var credentialsWorker = new BackgroundWorker
+            var versionWorker = new BackgroundWorker
             {
                 WorkerReportsProgress = false,
                 WorkerSupportsCancellation = false,
             };
 
-            credentialsWorker.DoWork += backgroundWorker_DoWork;
-            credentialsWorker.RunWorkerCompleted += backgroundWorker_RunWorkerCompleted;
+            versionWorker.DoWork += backgroundWorker_DoWork;
+            versionWorker.RunWorkerCompleted += backgroundWorker_RunWorkerCompleted;
             // The device query blocks, so it runs off the UI thread; the result is written into
             // the info field.
-            credentialsWorker.RunWorkerAsync(pwvm);
-            string orVer = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
-            svlbl.Text = string.Format("{0}{1}", AppConfig.VersionPrefix, orVer);
+            versionWorker.RunWorkerAsync(pwvm);
+            string appVersion = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
+            softwareVersionLabel.Text = string.Format("{0}{1}", AppConfig.VersionPrefix, appVersion);
         }
         /// <summary>
         /// Runs on a worker thread and must not touch controls. It only fills info, which
@@ -183,7 +183,7 @@ namespace PCB_Client
                                                         EventHandler<StreamTransferProgressArgs> progressCallback = streamDownloadProgressCallback;
                                                         // Returns with the overlay still shown; the progress
                                                         // callback closes it at 100%.
-                                                        Singleton<WebClientModel>.Instance().DowloadFile(app, dirPath, name, progressCallback);
+                                                        Singleton<WebClientModel>.Instance().DownloadFile(app, dirPath, name, progressCallback);
                                                         return;
                                                     }
                                                     else
@@ -244,7 +244,7 @@ namespace PCB_Client
                                                         name = names[0] + "_" + names[1] +".itm";
                                                         appPath = dirPath + "\\" + name;
                                                         EventHandler<StreamTransferProgressArgs> progressCallback = streamDownloadProgressCallback;
-                                                        Singleton<WebClientModel>.Instance().DowloadFile(app, dirPath, name, progressCallback);
+                                                        Singleton<WebClientModel>.Instance().DownloadFile(app, dirPath, name, progressCallback);
                                                         return;
                                                     }
                                                     else

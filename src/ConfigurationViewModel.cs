@@ -243,7 +243,7 @@ namespace PCB_Client
 
             // The search callback runs off the UI thread, and the ObservableCollection bound to
             // the view must only change on the dispatcher.
-            DispatcherHelper.CheckBeginInvokeOnUI((() =>
+            DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 try
                 {
@@ -260,7 +260,7 @@ namespace PCB_Client
                 {
                     // ignored
                 }
-            }));
+            });
         }
 
         /// <summary>
@@ -524,19 +524,19 @@ namespace PCB_Client
         /// <summary>
         /// 设置升级状态栏是否显示
         /// </summary>
-        /// <param name="sbo">软件升级是否选择,null为不动</param>
-        /// <param name="fbo">固件升级是否选择,null为不动</param>
-        public void SetUpgrade(bool? sbo, bool? fbo)
+        /// <param name="softUpgrade">软件升级是否选择,null为不动</param>
+        /// <param name="firmUpgrade">固件升级是否选择,null为不动</param>
+        public void SetUpgrade(bool? softUpgrade, bool? firmUpgrade)
         {
-            if (sbo.HasValue)
+            if (softUpgrade.HasValue)
             {
                 // Only an explicit true shows the status marker; false hides it, and null leaves
                 // it as it is.
-                IsSoftUpgrade = (bool)sbo == true ? Visibility.Visible : Visibility.Hidden;
+                IsSoftUpgrade = softUpgrade.Value ? Visibility.Visible : Visibility.Hidden;
             }
-            if (fbo.HasValue)
+            if (firmUpgrade.HasValue)
             {
-                IsFirmUpgrade = (bool)fbo == true ? Visibility.Visible : Visibility.Hidden;
+                IsFirmUpgrade = firmUpgrade.Value ? Visibility.Visible : Visibility.Hidden;
             }
         }
 

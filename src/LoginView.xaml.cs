@@ -86,10 +86,10 @@ namespace PCB_Client
             catch (Exception) { }
             // Only digit keys get through. Number-pad digits are accepted whatever the modifiers
             // are.
-            if ((int)e.Key >= (int)Key.NumPad0 && (int)e.Key <= (int)Key.NumPad9) { e.Handled = false; return; }//小键盘上的数字键
+            if (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) { e.Handled = false; return; }//小键盘上的数字键
             // Top-row digits are rejected while Shift is held, because Shift turns them into
             // symbols.
-            if ((int)e.Key >= (int)Key.D0 && (int)e.Key <= (int)Key.D9 && e.KeyboardDevice.Modifiers != ModifierKeys.Shift) { e.Handled = false; return; }//大键盘上的数字键
+            if (e.Key >= Key.D0 && e.Key <= Key.D9 && e.KeyboardDevice.Modifiers != ModifierKeys.Shift) { e.Handled = false; return; }//大键盘上的数字键
             // Any key not matched above is swallowed, so the box receives only digits.
             e.Handled = true;
         }
@@ -100,14 +100,13 @@ namespace PCB_Client
             // further key passes.
             if (passBox.Password.Length >= 6) { e.Handled = true; return; }
             // Number-pad digits and letters A to Z are accepted here.
-            if ((int)e.Key >= (int)Key.NumPad0 && (int)e.Key <= (int)Key.NumPad9 || (int)e.Key >= (int)Key.A && (int)e.Key <= (int)Key.Z) { e.Handled = false; return; }//小键盘上的数字键,字母
-            if ((int)e.Key >= (int)Key.D0 && (int)e.Key <= (int)Key.D9 && e.KeyboardDevice.Modifiers != ModifierKeys.Shift) { e.Handled = false; return; }//大键盘上的数字键
+            if (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9 || e.Key >= Key.A && e.Key <= Key.Z) { e.Handled = false; return; }//小键盘上的数字键,字母
+            if (e.Key >= Key.D0 && e.Key <= Key.D9 && e.KeyboardDevice.Modifiers != ModifierKeys.Shift) { e.Handled = false; return; }//大键盘上的数字键
             e.Handled = true;
         }
         private void getCodeButton_Click(object sender, RoutedEventArgs e)
         {
-            PCB_Client.UserService.getSmsCodeCompletedEventHandler retMethod = new UserService.getSmsCodeCompletedEventHandler(this.getCodeBack);
-            Singleton<WebClientModel>.Instance().GetCode(phoneTxt.Text, retMethod);
+            Singleton<WebClientModel>.Instance().GetCode(phoneTxt.Text, this.getCodeBack);
         }
         private void getCodeBack(object sender, UserService.getSmsCodeCompletedEventArgs e)
         {
@@ -164,10 +163,9 @@ namespace PCB_Client
                         this.result.SetVisible(false, App.GetDynamicString("LackInformationStr"), 2000);
                         return;
                     }
-                    PCB_Client.UserService.loginBySmsCompletedEventHandler retMethod = new UserService.loginBySmsCompletedEventHandler(this.loginSmsBack);
                     // A false return means no request was sent. In that case the NoDeviceStr
                     // message is shown and no loading view appears.
-                    if (Singleton<WebClientModel>.Instance().LoginByCode(this.phoneTxt.Text, this.codeTxt.Text, retMethod))
+                    if (Singleton<WebClientModel>.Instance().LoginByCode(this.phoneTxt.Text, this.codeTxt.Text, this.loginSmsBack))
                     {
                         this.loading.SetVisible(true, App.GetDynamicString("LoginingStr"));
                         // The phone and code are copied only after the request has been sent. The
@@ -188,8 +186,7 @@ namespace PCB_Client
                     this.result.SetVisible(false, App.GetDynamicString("LackInformationStr"), 2000);
                     return;
                 }
-                PCB_Client.UserService.loginByPwdCompletedEventHandler retMethod = new UserService.loginByPwdCompletedEventHandler(this.loginPassBack);
-                if (Singleton<WebClientModel>.Instance().LoginByPass(this.phoneTxt2.Text, this.passBox.Password, retMethod))
+                if (Singleton<WebClientModel>.Instance().LoginByPass(this.phoneTxt2.Text, this.passBox.Password, this.loginPassBack))
                 {
                     this.loading.SetVisible(true, App.GetDynamicString("LoginingStr"));
                     // The phone and password saved here are handed to WebClientModel in
@@ -233,7 +230,7 @@ namespace PCB_Client
             {
                 // Parse or network failures are logged, and a generic network-error message is
                 // shown.
-                LogHelper.WriteLog("BackpassWindow.xaml.cs-loginSmsBack:", ex);
+                LogHelper.WriteLog("LoginWindow.xaml.cs-loginSmsBack:", ex);
                 this.result.SetVisible(false, App.GetDynamicString("NetErrorStr"), 2000);
             }
         }
@@ -248,8 +245,8 @@ namespace PCB_Client
                     Singleton<WebClientModel>.Instance().token = retstr.data;
                     // Only password login stores the phone and password in WebClientModel. SMS
                     // login stores only the token.
-                    Singleton<WebClientModel>.Instance().phstr = this.phone;
-                    Singleton<WebClientModel>.Instance().psstr = this.pass;
+                    Singleton<WebClientModel>.Instance().userPhone = this.phone;
+                    Singleton<WebClientModel>.Instance().userPass = this.pass;
                     this.result.SetVisible(true, App.GetDynamicString("LoginSuccessStr"), 2000);
                     this.Login(null);
                 }

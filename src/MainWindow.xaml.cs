@@ -595,8 +595,8 @@ namespace PCB_Client
             if (dataContext == null) { return; }
 
             dataContext.IsUserLogin = true;
-            dataContext.UserInfo.Phone = PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().phstr;
-            dataContext.UserInfo.Password = PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().psstr;
+            dataContext.UserInfo.Phone = PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().userPhone;
+            dataContext.UserInfo.Password = PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().userPass;
 
             loginppp.IsOpen = false;
             GlobalStaticModel.IsTextBoxEditing = false;
@@ -1022,7 +1022,7 @@ namespace PCB_Client
                                 Models.Singleton<WebService.WebClientModel>.Instance().accessKeyId = "YOUR_OSS_ACCESS_KEY_ID";
                                 Models.Singleton<WebService.WebClientModel>.Instance().accessKeySecret = "YOUR_OSS_ACCESS_KEY_SECRET";
                                 EventHandler<StreamTransferProgressArgs> motifyDLHandle = new EventHandler<StreamTransferProgressArgs>(htmlDownloadProgressCallback); //设置文件下载回调
-                                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().DowloadFile(item, spath, "1.html", motifyDLHandle);
+                                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().DownloadFile(item, spath, "1.html", motifyDLHandle);
                             }
                         }
                     }
@@ -1341,7 +1341,7 @@ namespace PCB_Client
                 }
                 appPath = dpath + "\\" + filenane;
                 System.EventHandler<Aliyun.OSS.StreamTransferProgressArgs> motifyDLHandle = new System.EventHandler<Aliyun.OSS.StreamTransferProgressArgs>(DownloadFileProgressCallback); //设置文件下载回调
-                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().DowloadFile(item, dpath, filenane, motifyDLHandle);
+                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().DownloadFile(item, dpath, filenane, motifyDLHandle);
             }
             catch (Exception exc)
             {

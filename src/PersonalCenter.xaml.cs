@@ -40,8 +40,7 @@ namespace PCB_Client
                 // Copy the text boxes into cache first, because ModifyUserInfo sends cache as it
                 // stands.
                 getpage();
-                modifyUserInfoCompletedEventHandler handler = new modifyUserInfoCompletedEventHandler(onModifyUserInfo);
-                Singleton<WebClientModel>.Instance().ModifyUserInfo(cache, handler);
+                Singleton<WebClientModel>.Instance().ModifyUserInfo(cache, onModifyUserInfo);
             }
             catch (Exception ex)
             {
@@ -76,8 +75,7 @@ namespace PCB_Client
         /// </summary>
         public void LoadUserInfo()
         {
-            getUserInfoCompletedEventHandler handler = new getUserInfoCompletedEventHandler(OnGetUserInfo);
-            Singleton<WebClientModel>.Instance().GetUserInfo(handler);
+            Singleton<WebClientModel>.Instance().GetUserInfo(OnGetUserInfo);
         }
 
         private void OnGetUserInfo(object sender, getUserInfoCompletedEventArgs e)

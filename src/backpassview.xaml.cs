@@ -146,10 +146,9 @@ namespace PCB_Client
 
         private void GetCodeBtn_Click(object sender, RoutedEventArgs e)
         {
-            getSmsCodeCompletedEventHandler hand = new getSmsCodeCompletedEventHandler(getCodeBack);
             // The phone text is sent as typed, with no length or emptiness check. The reply
             // arrives in getCodeBack.
-            Singleton<WebClientModel>.Instance().GetCode(phoneTxt.Text, hand);
+            Singleton<WebClientModel>.Instance().GetCode(phoneTxt.Text, getCodeBack);
         }
 
         /// <summary>
@@ -202,8 +201,7 @@ namespace PCB_Client
                     result.SetVisible(false, App.GetDynamicString("LackInformationStr"), 2000);
                     return;
                 }
-                modifyPwdCompletedEventHandler hand = new modifyPwdCompletedEventHandler(onModifyPass);
-                Singleton<WebClientModel>.Instance().ModifyPass(phoneTxt.Text, codeTxt.Text, passTxt.Password, hand);
+                Singleton<WebClientModel>.Instance().ModifyPass(phoneTxt.Text, codeTxt.Text, passTxt.Password, onModifyPass);
                 // The loading overlay is shown after the call is started. It relies on
                 // onModifyPass running later to hide it.
                 loading.SetVisible(true, App.GetDynamicString("LoginingStr"));

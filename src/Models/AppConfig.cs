@@ -12,7 +12,7 @@ namespace PCB_Client.Models
     {
         public static string DeviceIpAddressSegment = "192.168.10.100";
         public static string DeviceSubNetMask = "255.255.255.0";
-        public static bool FristRestartDevice = true;
+        public static bool FirstRestartDevice = true;
         public static bool AutoGain = true;
         public static bool EnableFFC = true;
         public static float FFCDownGainValue = 145;
@@ -77,20 +77,20 @@ namespace PCB_Client.Models
                 DeviceIpAddressSegment = !string.IsNullOrWhiteSpace(DeviceIpAddressSegment = ConfigurationManager.AppSettings["DeviceIpAddressSegment"]) ? DeviceIpAddressSegment : "192.168.10.100";
                 DeviceSubNetMask = !string.IsNullOrWhiteSpace(DeviceSubNetMask = ConfigurationManager.AppSettings["DeviceSubNetMask"]) ? DeviceSubNetMask : "255.255.255.0";
                 Language = !string.IsNullOrWhiteSpace(Language = ConfigurationManager.AppSettings["Language"]) ? Language : "en-US";
-                int a = 0;
+                int unit = 0;
                 // If the key cannot be parsed, the unit becomes centigrade, not the kelvin set in
                 // the field initializer.
-                TemperatureUnit = int.TryParse(ConfigurationManager.AppSettings["TemperatureUnit"], out a) ? (TemperatureUnit)a : TemperatureUnit.centigrade;
-                int b = 0;
-                RecordVideoFPS = int.TryParse(ConfigurationManager.AppSettings["RecordVideoFPS"], out b) ? (b) : 9;
+                TemperatureUnit = int.TryParse(ConfigurationManager.AppSettings["TemperatureUnit"], out unit) ? (TemperatureUnit)unit : TemperatureUnit.centigrade;
+                int fps = 0;
+                RecordVideoFPS = int.TryParse(ConfigurationManager.AppSettings["RecordVideoFPS"], out fps) ? fps : 9;
                 VersionPrefix = !string.IsNullOrWhiteSpace(VersionPrefix = ConfigurationManager.AppSettings["VersionPrefix"]) ? VersionPrefix : "";
                 AdjustWideTempChangeMinValue = float.TryParse(ConfigurationManager.AppSettings["AdjustWideTempChangeMinValue"], out AdjustWideTempChangeMinValue) ? AdjustWideTempChangeMinValue : 0.5f;
                 ReconnectFailCount = int.TryParse(ConfigurationManager.AppSettings["ReconnectFailCount"], out ReconnectFailCount) ? ReconnectFailCount : 3;
 
-                FristRestartDevice = bool.TryParse(ConfigurationManager.AppSettings["FristRestartDevice"], out FristRestartDevice) ? (FristRestartDevice) : true;
-                AutoGain = bool.TryParse(ConfigurationManager.AppSettings["AutoGain"], out AutoGain) ? (AutoGain) : true;
-                EnableFFC = bool.TryParse(ConfigurationManager.AppSettings["EnableFFC"], out EnableFFC) ? (EnableFFC) : true;
-                SecondsBeforeFFC = int.TryParse(ConfigurationManager.AppSettings["SecondsBeforeFFC"], out SecondsBeforeFFC) ? (SecondsBeforeFFC) : 10;
+                FirstRestartDevice = bool.TryParse(ConfigurationManager.AppSettings["FristRestartDevice"], out FirstRestartDevice) ? FirstRestartDevice : true;
+                AutoGain = bool.TryParse(ConfigurationManager.AppSettings["AutoGain"], out AutoGain) ? AutoGain : true;
+                EnableFFC = bool.TryParse(ConfigurationManager.AppSettings["EnableFFC"], out EnableFFC) ? EnableFFC : true;
+                SecondsBeforeFFC = int.TryParse(ConfigurationManager.AppSettings["SecondsBeforeFFC"], out SecondsBeforeFFC) ? SecondsBeforeFFC : 10;
                 FFCDownGainValue = float.TryParse(ConfigurationManager.AppSettings["FFCDownGainValue"], out FFCDownGainValue) ? FFCDownGainValue : 145f;
                 FFCUpGainValue = float.TryParse(ConfigurationManager.AppSettings["FFCUpGainValue"], out FFCUpGainValue) ? FFCUpGainValue : 155f;
                 int gainMinPointCount = 0;

@@ -1,7 +1,4 @@
-using GalaSoft.MvvmLight.Messaging;
 using System;
-using System.Windows;
-using System.Windows.Controls;
 
 namespace PCB_Client.Models
 {

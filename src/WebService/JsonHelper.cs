@@ -217,7 +217,7 @@ namespace PCB_Client.WebService
                 {
                     // Each element is re-parsed as an object, so a single non-object element
                     // aborts the whole list and the method returns null.
-                    JObject tret = JObject.Parse(jsonAll[i].ToString());//将JSON对象序列化
+                    JObject item = JObject.Parse(jsonAll[i].ToString());//将JSON对象序列化
 
                     T r = new T();
 
@@ -228,7 +228,7 @@ namespace PCB_Client.WebService
                             // The JObject indexer returns null for a missing name, so ToString
                             // throws and only this property stays at its default. The other
                             // properties and elements are still filled.
-                            p.SetValue(r, tret[p.Name].ToString(), null);
+                            p.SetValue(r, item[p.Name].ToString(), null);
                         }
                         catch (Exception ex)
                         {

@@ -27,9 +27,9 @@ namespace PCB_Client.WebService
         public bool onlineIdSpecified = true;
         public long logoutTime = 0;
         public bool logoutTimeSpecified = true;
-        public string phstr = "10000000000";
-        public string cdstr = "1234";
-        public string psstr = "123456";
+        public string userPhone = "10000000000";
+        public string smsCode = "1234";
+        public string userPass = "123456";
 
         public string token = "";
 
@@ -134,7 +134,7 @@ namespace PCB_Client.WebService
         {
             try
             {
-                phstr = phoneNum;
+                userPhone = phoneNum;
                 WebServiceModel.userws.getSmsCodeCompleted -= callback;
                 WebServiceModel.userws.getSmsCodeCompleted += callback;
                 WebServiceModel.userws.getSmsCodeAsync(phoneNum);
@@ -152,15 +152,15 @@ namespace PCB_Client.WebService
         {
             try
             {
-                phstr = phone;
-                cdstr = code;
-                psstr = pass;
+                userPhone = phone;
+                smsCode = code;
+                userPass = pass;
 
-                if (!string.IsNullOrWhiteSpace(phstr))
+                if (!string.IsNullOrWhiteSpace(userPhone))
                 {
                     WebServiceModel.userws.registerByPhoneNumCompleted -= callback;
                     WebServiceModel.userws.registerByPhoneNumCompleted += callback;
-                    WebServiceModel.userws.registerByPhoneNumAsync(phstr, psstr, cdstr);
+                    WebServiceModel.userws.registerByPhoneNumAsync(userPhone, userPass, smsCode);
                 }
             }
             catch (Exception ex)
@@ -176,8 +176,8 @@ namespace PCB_Client.WebService
         {
             try
             {
-                phstr = phone;
-                psstr = pass;
+                userPhone = phone;
+                userPass = pass;
                 // Login needs the device identity; without a mac set by DeviceLogin no request is
                 // sent and false is returned.
                 if (!string.IsNullOrWhiteSpace(mac))
@@ -204,8 +204,8 @@ namespace PCB_Client.WebService
         {
             try
             {
-                phstr = phone;
-                cdstr = code;
+                userPhone = phone;
+                smsCode = code;
                 if (!string.IsNullOrWhiteSpace(mac))
                 {
                     WebServiceModel.userws.loginBySmsCompleted -= callback;
@@ -247,15 +247,15 @@ namespace PCB_Client.WebService
         {
             try
             {
-                phstr = phone;
-                cdstr = code;
-                psstr = pass;
+                userPhone = phone;
+                smsCode = code;
+                userPass = pass;
 
-                if (!string.IsNullOrWhiteSpace(phstr))
+                if (!string.IsNullOrWhiteSpace(userPhone))
                 {
                     WebServiceModel.userws.modifyPwdCompleted -= callback;
                     WebServiceModel.userws.modifyPwdCompleted += callback;
-                    WebServiceModel.userws.modifyPwdAsync(phstr, psstr, cdstr);
+                    WebServiceModel.userws.modifyPwdAsync(userPhone, userPass, smsCode);
                 }
             }
             catch (Exception ex)
@@ -509,14 +509,14 @@ namespace PCB_Client.WebService
             {
                 // Unlike uploads, the mac is sent here unencrypted.
                 string json = WebServiceModel.businessws.listFiles(this.token, this.mac, type, nameLike, size, no);
-                ret tryret = Singleton<JsonHelper>.Instance().GetRetByJstring(json);
-                if (tryret.code == "200")
+                ret listRet = Singleton<JsonHelper>.Instance().GetRetByJstring(json);
+                if (listRet.code == "200")
                 {
                     try
                     {
                         // A parse failure of the data part is logged separately and falls through
                         // to return null, the same as a non-"200" code.
-                        return Singleton<JsonHelper>.Instance().GetObjectByJstring<ret_data_listFiles>(tryret.data);
+                        return Singleton<JsonHelper>.Instance().GetObjectByJstring<ret_data_listFiles>(listRet.data);
                     }
                     catch(Exception ex)
                     {
@@ -533,7 +533,7 @@ namespace PCB_Client.WebService
             return null;
         }
         //下载文件
-        public void DowloadFile(ret_data_listFiles_listitem file, string path, string name, EventHandler<StreamTransferProgressArgs> callback)
+        public void DownloadFile(ret_data_listFiles_listitem file, string path, string name, EventHandler<StreamTransferProgressArgs> callback)
         {
             // The download runs on a pool thread and returns at once; errors are logged, and a
             // partly written file is deleted on failure.
@@ -567,7 +567,7 @@ namespace PCB_Client.WebService
                 }
                 catch (Exception ex)
                 {
-                    LogHelper.WriteLog("WebClientModel.cs-DowloadFile1:", ex);
+                    LogHelper.WriteLog("WebClientModel.cs-DownloadFile1:", ex);
                     if (created)
                     {
                         File.Delete(path);
@@ -578,7 +578,7 @@ namespace PCB_Client.WebService
 
         }
 
-        public void DowloadFile(ret_data_listFiles_listitem file, string path)
+        public void DownloadFile(ret_data_listFiles_listitem file, string path)
         {
             try
             {
@@ -603,7 +603,7 @@ namespace PCB_Client.WebService
             }
             catch (Exception ex)
             {
-                LogHelper.WriteLog("WebClientModel.cs-DowloadFile:", ex);
+                LogHelper.WriteLog("WebClientModel.cs-DownloadFile:", ex);
             }
 
         }

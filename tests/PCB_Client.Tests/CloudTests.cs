@@ -220,7 +220,7 @@ namespace PCB_Client.Tests
 
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(dir);
-            web.DowloadFile(files.list[0], dir);
+            web.DownloadFile(files.list[0], dir);
             Assert.Equal(File.ReadAllBytes(jpg), File.ReadAllBytes(dir + key.Substring(4)));
 
             // A picture that another reader holds open still uploads.
@@ -291,14 +291,14 @@ namespace PCB_Client.Tests
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var done = new ManualResetEventSlim();
-            web.DowloadFile(item, dir, "ShortCam_7.zip", (s, e) => { if (e.PercentDone == 100) done.Set(); });
+            web.DownloadFile(item, dir, "ShortCam_7.zip", (s, e) => { if (e.PercentDone == 100) done.Set(); });
             Assert.True(done.Wait(20000));
             Thread.Sleep(500);
             Assert.Equal(File.ReadAllBytes(zip), File.ReadAllBytes(Path.Combine(dir, "ShortCam_7.zip")));
 
             // A download that breaks off leaves no partial file that looks complete.
             bool broke = false;
-            web.DowloadFile(item, dir, "broken.zip", (s, e) => { broke = true; throw new IOException("connection lost"); });
+            web.DownloadFile(item, dir, "broken.zip", (s, e) => { broke = true; throw new IOException("connection lost"); });
             for (int i = 0; i < 100 && (!broke || File.Exists(Path.Combine(dir, "broken.zip"))); i++)
             {
                 Thread.Sleep(100);
@@ -325,7 +325,7 @@ namespace PCB_Client.Tests
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var done = new ManualResetEventSlim();
-            web.DowloadFile(item, dir, "1.html", (s, e) => { if (e.PercentDone == 100) done.Set(); });
+            web.DownloadFile(item, dir, "1.html", (s, e) => { if (e.PercentDone == 100) done.Set(); });
             Assert.True(done.Wait(20000));
             Thread.Sleep(500);
             Assert.Equal(html, File.ReadAllBytes(Path.Combine(dir, "1.html")));
