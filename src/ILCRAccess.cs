@@ -20,13 +20,13 @@ namespace PCB_Client
 
         bool IsCanLoad();
         bool LoadLcrFile();
-        bool DetoryLcrFile();
+        bool DestroyLcrFile();
         bool InitIrImageInfo();
         bool InitVisibleImageResolution();
         void GetAGCInfo();
         bool SetAGCInfo(float lower, float upper, bool auto);
-        int GetColorPaleteIndex();
-        bool SetColorPaleteIndex(int paletteIdx);
+        int GetColorPaletteIndex();
+        bool SetColorPaletteIndex(int paletteIdx);
         bool GetFusionInfo();
 
         /// <summary>

@@ -256,7 +256,7 @@ namespace PCB_Client
         {
             get
             {
-                // Read from the SDK once and kept until DetoryLcrFile clears it.
+                // Read from the SDK once and kept until DestroyLcrFile clears it.
                 return irRaw ?? (irRaw = this.GetIrRaw());
             }
         }
@@ -348,7 +348,7 @@ namespace PCB_Client
 
         public LCRSdkWapper(string fileName)
         {
-            // Order matters: ConvertIsColor returns the first entry that matches.
+            // Order matters: SnapToIsothermColor returns the first entry that matches.
             _isothermColors.AddRange(new Color[] { Colors.Red, Colors.Yellow, Colors.Blue, Colors.Green, Colors.Purple, Colors.Black, Colors.White });
             this.fileName = fileName;
             this.isCanLoad = false;
@@ -500,7 +500,7 @@ namespace PCB_Client
         /// <summary>
         /// 关闭之前打开的文件
         /// </summary>
-        public bool DetoryLcrFile()
+        public bool DestroyLcrFile()
         {
             // The cached arrays and frame counts are cleared even when no file is open. This keeps
             // data from a previous file from leaking into the next one.
@@ -1536,7 +1536,7 @@ namespace PCB_Client
             return null;
         }
 
-        public int GetColorPaleteIndex()
+        public int GetColorPaletteIndex()
         {
             SDK_PALETTE paleteInfo = new SDK_PALETTE();
             if (this.GetLcrDataOption<SDK_PALETTE>(SDK_DATA_TYPE.SDK_DATAID_PALETTE, ref paleteInfo))
@@ -1553,7 +1553,7 @@ namespace PCB_Client
             return 2;
         }
 
-        public bool SetColorPaleteIndex(int paletteIdx)
+        public bool SetColorPaletteIndex(int paletteIdx)
         {
             SDK_PALETTE paleteInfo = new SDK_PALETTE
             {
@@ -2072,18 +2072,18 @@ namespace PCB_Client
 
             // 等温线报警颜色，FF0000, FFFF00, 0000FF, 00FF00, A020F0, 000000
             //如果设置了色彩，那么用户编辑的时候，就根据数据将颜色进行匹配出自定义的超温颜色
-            SDK_ISOTHERM_ALARM_INFO isAlermInfo = new SDK_ISOTHERM_ALARM_INFO();
-            if (!this.GetLcrDataOption<SDK_ISOTHERM_ALARM_INFO>(SDK_DATA_TYPE.SDK_DATAID_ISOTHERM_ALARM, ref isAlermInfo))
+            SDK_ISOTHERM_ALARM_INFO isothermAlarmInfo = new SDK_ISOTHERM_ALARM_INFO();
+            if (!this.GetLcrDataOption<SDK_ISOTHERM_ALARM_INFO>(SDK_DATA_TYPE.SDK_DATAID_ISOTHERM_ALARM, ref isothermAlarmInfo))
             {
                 return isotherm;
             }
 
             IsothermType isothermType;
             // An alarm type that does not map to IsothermType falls back to ABOVE.
-            isotherm.IsothermType = Enum.TryParse<IsothermType>(isAlermInfo.IsothermAlarmTpye.ToString(), out isothermType) ? isothermType : IsothermType.ABOVE;
+            isotherm.IsothermType = Enum.TryParse<IsothermType>(isothermAlarmInfo.IsothermAlarmTpye.ToString(), out isothermType) ? isothermType : IsothermType.ABOVE;
 
-            isotherm.HighTempThres = isAlermInfo.HighTempThres;
-            isotherm.LowTempThres = isAlermInfo.LowTempThres;
+            isotherm.HighTempThres = isothermAlarmInfo.HighTempThres;
+            isotherm.LowTempThres = isothermAlarmInfo.LowTempThres;
 
             SDK_ISOTHERM_COLOR colorInfo = new SDK_ISOTHERM_COLOR();
             if (!this.GetLcrDataOption<SDK_ISOTHERM_COLOR>(SDK_DATA_TYPE.SDK_DATAID_ISOTHERM_COLOR, ref colorInfo))
@@ -2096,24 +2096,24 @@ namespace PCB_Client
             {
                 // The stored colour is snapped to the nearest entry in the fixed isotherm colour
                 // list.
-                isotherm.Color = this.ConvertIsColor((Color)isotherm.Color);
+                isotherm.Color = this.SnapToIsothermColor((Color)isotherm.Color);
             }
 
             return isotherm;
         }
 
-        public Color ConvertIsColor(System.Windows.Media.Color color1)
+        public Color SnapToIsothermColor(System.Windows.Media.Color color)
         {
             for (int i = 0; i < _isothermColors.Count; i++)
             {
-                Color color2 = _isothermColors[i];
+                Color listColor = _isothermColors[i];
                 // A match needs each channel to be within 4 of the list colour. When no entry
                 // matches, the result is red.
-                if (Math.Abs(color1.R - color2.R) < 5 &&
-                    Math.Abs(color1.G - color2.G) < 5 &&
-                    Math.Abs(color1.B - color2.B) < 5)
+                if (Math.Abs(color.R - listColor.R) < 5 &&
+                    Math.Abs(color.G - listColor.G) < 5 &&
+                    Math.Abs(color.B - listColor.B) < 5)
                 {
-                    return color2;
+                    return listColor;
                 }
             }
 
@@ -2130,14 +2130,14 @@ namespace PCB_Client
                 return false;
             }
 
-            SDK_ISOTHERM_ALARM_INFO isAlermInfo = new SDK_ISOTHERM_ALARM_INFO
+            SDK_ISOTHERM_ALARM_INFO isothermAlarmInfo = new SDK_ISOTHERM_ALARM_INFO
             {
                 IsothermAlarmTpye = (uint)info.IsothermType,
                 HighTempThres = info.HighTempThres,
                 LowTempThres = info.LowTempThres
             };
 
-            bool setRes = this.SetLcrDataOption<SDK_ISOTHERM_ALARM_INFO>(SDK_DATA_TYPE.SDK_DATAID_ISOTHERM_ALARM, isAlermInfo);
+            bool setRes = this.SetLcrDataOption<SDK_ISOTHERM_ALARM_INFO>(SDK_DATA_TYPE.SDK_DATAID_ISOTHERM_ALARM, isothermAlarmInfo);
             if (!setRes)
             {
                 return setRes;
@@ -2322,8 +2322,8 @@ namespace PCB_Client
 
             if (LCRSdkDll.IR_SDK_ReadHeader(file_name, ref phFileHandle) == 0)
             {
-                int i_raw_data_type = -1;
-                if (LCRSdkDll.IR_SDK_GetRawDataType(phFileHandle, ref i_raw_data_type) == 0)
+                int rawDataType = -1;
+                if (LCRSdkDll.IR_SDK_GetRawDataType(phFileHandle, ref rawDataType) == 0)
                 {
                     if (phFileHandle != IntPtr.Zero)
                     {
@@ -2331,7 +2331,7 @@ namespace PCB_Client
                         phFileHandle = IntPtr.Zero;
                     }
 
-                    return i_raw_data_type;
+                    return rawDataType;
                 }
                 LCRSdkDll.IR_SDK_Detory(ref phFileHandle);
             }

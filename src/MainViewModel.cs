@@ -1987,7 +1987,7 @@ namespace PCB_Client
             lock (imagePaletteUpdateLock)
             {
                 _deviceVM.ServerAccessor.SetColorPalette(_irparam.Palette);
-                _analysisVM.SetColorPalete(_irparam.Palette);
+                _analysisVM.SetColorPalette(_irparam.Palette);
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
                     Messenger.Default.Send<object>(null, Token.RefreshCanvasToken);

@@ -323,7 +323,7 @@ namespace PCB_Client
                                         // Within the line's bounding box, only pixels whose corner
                                         // lies within half a pixel of the segment, measured at
                                         // right angles, are kept.
-                                        if (CheckPointContains2(checkPoint, startPoint, endPoint))
+                                        if (CheckPointOnLine(checkPoint, startPoint, endPoint))
                                         {
                                             areaPoints.Add(checkPoint);
                                         }
@@ -454,7 +454,7 @@ namespace PCB_Client
         /// <param name="startPoint"></param>
         /// <param name="endPoint"></param>
         /// <returns></returns>
-        private Boolean CheckPointContains2(Point targetPoint, Point startPoint, Point endPoint)
+        private Boolean CheckPointOnLine(Point targetPoint, Point startPoint, Point endPoint)
         {
             LineGeometry lineGeometry = new LineGeometry(startPoint, endPoint);
             // A line geometry has no area, so the fill test is expected to fail. The stroke test

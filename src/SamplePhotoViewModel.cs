@@ -355,7 +355,7 @@ namespace PCB_Client
              });
             Messenger.Default.Register<TempUnitChangeModel>(this, NotificationMsg.TemperatureUnitChanged, OnTemperatureUnitChanged);
             Messenger.Default.Register<InfraredParamModel>(this, NotificationMsg.UpdateAutoAdjustTempWideToken, OnAutoWideAdjustChanged);
-            // This background loop is never stopped. It keeps a thread parked on wideObj for as
+            // This background loop is never stopped. It keeps a thread parked on wideTempLock for as
             // long as the process runs.
             Task.Factory.StartNew(() =>
             {
@@ -437,7 +437,7 @@ namespace PCB_Client
             if (IsContrast)
             {
                 SetAGCInfo(true, (float)_baseModel.WideUpperTemp, (float)_baseModel.WideLowerTemp);
-                SetColorPaleteIndex(_baseModel.Palette);
+                SetColorPaletteIndex(_baseModel.Palette);
                 ImageSourceUpdated();
             }
         }
@@ -548,14 +548,14 @@ namespace PCB_Client
             {
                 return;
             }
-            lock (wideObj)
+            lock (wideTempLock)
             {
                 // The pulse is sent before the push, but the lock is still held. The waiting
                 // worker can only wake after this block releases the lock, and by then the new
                 // item is already on the stack.
                 if (_wideTempStack.Count <= 0)
                 {
-                    Monitor.Pulse(wideObj);
+                    Monitor.Pulse(wideTempLock);
                 }
                 // A Stack is used so that Pop returns the most recent request. DoUpdateImg then
                 // clears whatever is left underneath.
@@ -563,9 +563,9 @@ namespace PCB_Client
                 Console.WriteLine(string.Format("wide changed********{0}", _wideTempStack.Count));
             }
         }
-        object wideObj = new object();
+        object wideTempLock = new object();
         Stack<WideTempItem> _wideTempStack = new Stack<WideTempItem>();
-        public void SetWideTemp1(bool auto, double max, double min)
+        public void ApplyWideTemp(bool auto, double max, double min)
         {
             if (IsContrast == false)
             {
@@ -581,7 +581,7 @@ namespace PCB_Client
         /// <summary>
         /// Runs forever on the worker thread started by the constructor. Each pass takes only the
         /// newest wide-temperature request and throws away older ones, so a burst of slider moves
-        /// ends in one redraw with the last values. When no request is queued, it blocks on wideObj
+        /// ends in one redraw with the last values. When no request is queued, it blocks on wideTempLock
         /// until SetWideTemp pulses it.
         /// </summary>
         private void DoUpdateImg()
@@ -589,7 +589,7 @@ namespace PCB_Client
             while (true)
             {
                 WideTempItem wideP = null;
-                lock (wideObj)
+                lock (wideTempLock)
                 {
                     if (_wideTempStack.Count > 0)
                     {
@@ -599,12 +599,12 @@ namespace PCB_Client
                     }
                     else
                     {
-                        Monitor.Wait(wideObj);
+                        Monitor.Wait(wideTempLock);
                     }
                 }
                 if (wideP != null)
                 {
-                    SetWideTemp1(wideP.auto, wideP.max, wideP.min);
+                    ApplyWideTemp(wideP.auto, wideP.max, wideP.min);
                 }
                 Thread.Sleep(1);
             }
@@ -616,13 +616,13 @@ namespace PCB_Client
         {
             SetFusionInfo(level);
         }
-        public void SetColorPalete(int paletteIdx)
+        public void SetColorPalette(int paletteIdx)
         {
             if (this.IsContrast == false)
             {
                 return;
             }
-            SetColorPaleteIndex(paletteIdx);
+            SetColorPaletteIndex(paletteIdx);
             if (_baseModel.ImagePattern != 1)
             {
                 ImageSourceUpdated();
@@ -965,7 +965,7 @@ namespace PCB_Client
                 if (_lffHandle != IntPtr.Zero)
                 {
                     //释放掉先
-                    _lCRAccess.DetoryLcrFile();
+                    _lCRAccess.DestroyLcrFile();
                 }
             }
             catch (Exception err)
@@ -1032,7 +1032,7 @@ namespace PCB_Client
             UpdateAreaTemperatureInfo();
 
             SetAGCInfo(true, (float)_baseModel.WideUpperTemp, (float)_baseModel.WideLowerTemp);
-            SetColorPalete(_baseModel.Palette);
+            SetColorPalette(_baseModel.Palette);
             SetFusionInfo(_baseModel.StrengthValue);
             ImageSourceUpdated();
         }
@@ -1390,14 +1390,14 @@ namespace PCB_Client
             {
                 return;
             }
-            SDK_TXTCMT testInfo = default(SDK_TXTCMT);
-            if (_lCRAccess.GetLcrDataOption<SDK_TXTCMT>(SDK_DATA_TYPE.SDK_DATAID_TXTCMT, ref testInfo))
+            SDK_TXTCMT txtInfo = default(SDK_TXTCMT);
+            if (_lCRAccess.GetLcrDataOption<SDK_TXTCMT>(SDK_DATA_TYPE.SDK_DATAID_TXTCMT, ref txtInfo))
             {
                 // A zero-length comment means the photo carries no sample notes, so every field is
                 // reset to empty or zero rather than keeping values from the last photo.
-                if (testInfo.uiLen > 0)
+                if (txtInfo.uiLen > 0)
                 {
-                    PHOTO_TXT ptxt = (PHOTO_TXT)Marshal.PtrToStructure(testInfo.pcTxtCmt, typeof(PHOTO_TXT));
+                    PHOTO_TXT ptxt = (PHOTO_TXT)Marshal.PtrToStructure(txtInfo.pcTxtCmt, typeof(PHOTO_TXT));
                     PicInfo.FileName = ptxt.filename;
                     PicInfo.Version = ptxt.version;
                     PicInfo.FileSide = ptxt.side;
@@ -1427,42 +1427,42 @@ namespace PCB_Client
             }
             // The notes go in as a PHOTO_TXT block wrapped in SDK_TXTCMT, whose length is the
             // block's marshalled size. GetSamplePhotoData reads them back in the same layout.
-            PHOTO_TXT testInfo = default(PHOTO_TXT);
-            testInfo.filename = PicInfo.FileName;
-            testInfo.version = PicInfo.Version;
-            testInfo.side = PicInfo.FileSide;
-            testInfo.distance = PicInfo.Distance;
-            testInfo.current = PicInfo.Current;
-            testInfo.voltage = PicInfo.Voltage;
-            testInfo.ambtemp = PicInfo.AmbientTemperature;
+            PHOTO_TXT txtInfo = default(PHOTO_TXT);
+            txtInfo.filename = PicInfo.FileName;
+            txtInfo.version = PicInfo.Version;
+            txtInfo.side = PicInfo.FileSide;
+            txtInfo.distance = PicInfo.Distance;
+            txtInfo.current = PicInfo.Current;
+            txtInfo.voltage = PicInfo.Voltage;
+            txtInfo.ambtemp = PicInfo.AmbientTemperature;
 
-            int size1 = Marshal.SizeOf(typeof(PHOTO_TXT));
-            IntPtr ptr1 = Marshal.AllocHGlobal(size1);
-            Marshal.StructureToPtr(testInfo, ptr1, false);
+            int txtSize = Marshal.SizeOf(typeof(PHOTO_TXT));
+            IntPtr txtPtr = Marshal.AllocHGlobal(txtSize);
+            Marshal.StructureToPtr(txtInfo, txtPtr, false);
 
-            var sdkTest = default(SDK_TXTCMT);
-            sdkTest.uiLen = (uint)size1;
-            sdkTest.pcTxtCmt = ptr1;
+            var sdkTxt = default(SDK_TXTCMT);
+            sdkTxt.uiLen = (uint)txtSize;
+            sdkTxt.pcTxtCmt = txtPtr;
 
-            int size2 = Marshal.SizeOf(typeof(SDK_TXTCMT));
+            int cmtSize = Marshal.SizeOf(typeof(SDK_TXTCMT));
             //申请内存
-            var ptr2 = Marshal.AllocHGlobal(size2);
-            Marshal.StructureToPtr(sdkTest, ptr2, false);
+            var cmtPtr = Marshal.AllocHGlobal(cmtSize);
+            Marshal.StructureToPtr(sdkTxt, cmtPtr, false);
 
             var sdkData = default(SDK_DATA);
             sdkData.enType = SDK_DATA_TYPE.SDK_DATAID_TXTCMT;
-            sdkData.pvData = ptr2;
+            sdkData.pvData = cmtPtr;
 
             LCRSdkDll.IR_SDK_DataOption(this._lffHandle, ref sdkData, 1);
-            Marshal.FreeHGlobal(ptr2);
-            Marshal.FreeHGlobal(ptr1);
+            Marshal.FreeHGlobal(cmtPtr);
+            Marshal.FreeHGlobal(txtPtr);
         }
 
         /// <summary>
         /// 获取调色板颜色索引
         /// </summary>
         /// <returns></returns>
-        private int GetColorPaleteIndex()
+        private int GetColorPaletteIndex()
         {
             // Maps the SDK palette code to the UI index: 0 to 0, 3 to 2, and 2 or anything else to
             // 1. It returns 2 when no photo is open.
@@ -1470,7 +1470,7 @@ namespace PCB_Client
             {
                 return 2;
             }
-            var result = _lCRAccess.GetColorPaleteIndex();
+            var result = _lCRAccess.GetColorPaletteIndex();
             var mode = 1;
             switch (result)
             {
@@ -1493,7 +1493,7 @@ namespace PCB_Client
         /// 设置调色板颜色索引
         /// </summary>
         /// <param name="paletteIdx"></param>
-        private void SetColorPaleteIndex(int paletteIdx)
+        private void SetColorPaletteIndex(int paletteIdx)
         {
             if (_lCRAccess == null)
             {
@@ -1517,7 +1517,7 @@ namespace PCB_Client
                     mode = 3;
                     break;
             }
-            _lCRAccess.SetColorPaleteIndex(mode);
+            _lCRAccess.SetColorPaletteIndex(mode);
         }
         /// <summary>
         /// 获取设置宽温让
@@ -1669,7 +1669,7 @@ namespace PCB_Client
         /// <summary>
         /// 字节数组转换成T型数组
         /// </summary>
-        private static T2[] Arr2Arr4<T1, T2>(T1[] from)
+        private static T2[] ReinterpretArray<T1, T2>(T1[] from)
             where T1 : struct
             where T2 : struct
         {

@@ -222,18 +222,18 @@ namespace CanvasDraw
                                 // The flag lets the snap add canLeft only once. After that, deltas
                                 // still past the edge change nothing until a delta lands inside
                                 // the bounds again, which sets the flag back to true.
-                                if (centerleftbo)
+                                if (canSnapLeft)
                                 {
                                     finalLeft = 0;
                                     finalWidth += canLeft;
-                                    centerleftbo = false;
+                                    canSnapLeft = false;
                                 }
                             }
                             else
                             {
                                 finalLeft = finalLeft + e.HorizontalChange;
                                 finalWidth = finalWidth - e.HorizontalChange;
-                                centerleftbo = true;
+                                canSnapLeft = true;
                             }
                         }
                         #endregion
@@ -261,18 +261,18 @@ namespace CanvasDraw
                         {
                             if (finalTop + e.VerticalChange < 0)
                             {
-                                if (topcenterbo)
+                                if (canSnapTop)
                                 {
                                     finalTop = 0;
                                     finalHeight = finalHeight + canTop;
-                                    topcenterbo = false;
+                                    canSnapTop = false;
                                 }
                             }
                             else
                             {
                                 finalTop = finalTop + e.VerticalChange;
                                 finalHeight = finalHeight - e.VerticalChange;
-                                topcenterbo = true;
+                                canSnapTop = true;
                             }
                         }
                         #endregion
@@ -351,7 +351,7 @@ namespace CanvasDraw
             }
         }
         /// <summary>
-        /// Shares centerleftbo with the CenterLeft handle, so a snap made by one left-side handle
+        /// Shares canSnapLeft with the CenterLeft handle, so a snap made by one left-side handle
         /// blocks further growth from another until a delta lands inside the bounds again.
         /// </summary>
         private void DealDeltaLeft(ref double finalWidth, ref double finalLeft, double horizontalChange, double canWidth, double canLeft)
@@ -360,18 +360,18 @@ namespace CanvasDraw
             {
                 if (finalLeft + horizontalChange < 0)
                 {
-                    if (centerleftbo)
+                    if (canSnapLeft)
                     {
                         finalLeft = 0;
                         finalWidth = finalWidth + canLeft;
-                        centerleftbo = false;
+                        canSnapLeft = false;
                     }
                 }
                 else
                 {
                     finalLeft = finalLeft + horizontalChange;
                     finalWidth = finalWidth - horizontalChange;
-                    centerleftbo = true;
+                    canSnapLeft = true;
                 }
             }
         }
@@ -385,7 +385,7 @@ namespace CanvasDraw
             }
         }
         /// <summary>
-        /// Shares topcenterbo with the TopCenter handle, following the same once-only snap rule as
+        /// Shares canSnapTop with the TopCenter handle, following the same once-only snap rule as
         /// DealDeltaLeft.
         /// </summary>
         private void DealDeltaTop(ref double finalHeight, ref double finalTop, double verticalChange, double canHeight, double canTop)
@@ -394,18 +394,18 @@ namespace CanvasDraw
             {
                 if (finalTop + verticalChange < 0)
                 {
-                    if (topcenterbo)
+                    if (canSnapTop)
                     {
                         finalTop = 0;
                         finalHeight = finalHeight + canTop;
-                        topcenterbo = false;
+                        canSnapTop = false;
                     }
                 }
                 else
                 {
                     finalTop = finalTop + verticalChange;
                     finalHeight = finalHeight - verticalChange;
-                    topcenterbo = true;
+                    canSnapTop = true;
                 }
             }
         }
@@ -480,8 +480,8 @@ namespace CanvasDraw
         /// Both flags start false, so the first drag past the left or top edge does not snap until
         /// a delta has first landed inside the bounds.
         /// </summary>
-        private bool centerleftbo = false;
-        private bool topcenterbo = false;
+        private bool canSnapLeft = false;
+        private bool canSnapTop = false;
 
     }
 }

@@ -32,7 +32,7 @@ namespace CanvasDraw
         /// </summary>
         int MOVEMENT = 2;
 
-        bool dmu = false;//Drawing前鼠标是否按下，down 为 Mouse down
+        bool mouseDownToDraw = false;//Drawing前鼠标是否按下，down 为 Mouse down
         bool Rotated = false; //旋转
 
         Point startPoint;
@@ -184,7 +184,7 @@ namespace CanvasDraw
             {
                 this.CaptureMouse();
 
-                dmu = true;
+                mouseDownToDraw = true;
 
                 startPoint = e.GetPosition(sender as Canvas);//在Canvas控件上的所有位置
 
@@ -215,8 +215,8 @@ namespace CanvasDraw
                 // New boxes follow the current rotation so they match boxes already on the canvas.
                 if (Rotated)
                 {
-                    RotateTransform rotateTransform1 = new RotateTransform(180);
-                    infoRect.LayoutTransform = rotateTransform1;
+                    RotateTransform rotateTransform = new RotateTransform(180);
+                    infoRect.LayoutTransform = rotateTransform;
                 }
             }
         }
@@ -399,7 +399,7 @@ namespace CanvasDraw
                 return;
             }
 
-            if (dmu)
+            if (mouseDownToDraw)
             {
                 // Clamped to the actual rendered size, so the box can't be dragged beyond the
                 // visible canvas.
@@ -445,7 +445,7 @@ namespace CanvasDraw
                 return;
             }
 
-            if (dmu)
+            if (mouseDownToDraw)
             {
                 // Enlarging can push the box past the right or bottom edge, so it is shifted back
                 // inside afterwards. Example: a box started 10 from the right edge grows to 35 and
@@ -469,13 +469,13 @@ namespace CanvasDraw
                 // RotateRects call.
                 if (Rotated)
                 {
-                    RotateTransform rotateTransform1 = new RotateTransform(180);
-                    infoRect.LayoutTransform = rotateTransform1;
+                    RotateTransform rotateTransform = new RotateTransform(180);
+                    infoRect.LayoutTransform = rotateTransform;
                 }
 
                 // Cleared before raising OnDrawUp so stray moves during handlers don't resize the
                 // finished box.
-                dmu = false;
+                mouseDownToDraw = false;
 
                 DrawUp(infoRect);
             }
@@ -537,14 +537,14 @@ namespace CanvasDraw
         {
             Rotated = rotated;
             // One transform instance is shared by every box. The angle is always either 0 or 180.
-            RotateTransform rotateTransform1 = new RotateTransform();
+            RotateTransform rotateTransform = new RotateTransform();
             if (rotated)
             {
-                rotateTransform1.Angle = 180;
+                rotateTransform.Angle = 180;
             }
             else
             {
-                rotateTransform1.Angle = 0;
+                rotateTransform.Angle = 0;
             }
             if (this.Children != null)
             {
@@ -553,7 +553,7 @@ namespace CanvasDraw
                     if (rect is InformationRectangle)
                     {
                         var cRect = (InformationRectangle)rect;
-                        cRect.LayoutTransform = rotateTransform1;
+                        cRect.LayoutTransform = rotateTransform;
                     }
                 }
             }

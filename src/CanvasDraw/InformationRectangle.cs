@@ -288,15 +288,15 @@ namespace CanvasDraw
                 // Shifts the stack left by the amount the widest label would run past the canvas
                 // right edge. For example, a canvas 500 wide, a box left at 450 and a label 80
                 // wide give -30. The shift is never to the right.
-                double maxmaxwidth = Math.Max(Math.Max(maxTextWidth, minTextWidth), idxTextWidth);
+                double widestTextWidth = Math.Max(Math.Max(maxTextWidth, minTextWidth), idxTextWidth);
                 //如果超出右边就左移
-                double selfleft = canvas.ActualWidth - selfLeft - maxmaxwidth;
-                if (selfleft > 0)
-                    selfleft = 0;
+                double overflowLeft = canvas.ActualWidth - selfLeft - widestTextWidth;
+                if (overflowLeft > 0)
+                    overflowLeft = 0;
 
-                Canvas.SetLeft(idx_Text, selfleft);
-                Canvas.SetLeft(max_Text, selfleft);
-                Canvas.SetLeft(min_Text, selfleft);
+                Canvas.SetLeft(idx_Text, overflowLeft);
+                Canvas.SetLeft(max_Text, overflowLeft);
+                Canvas.SetLeft(min_Text, overflowLeft);
             }
 
 
