@@ -256,10 +256,10 @@ namespace PCB_Client
                     path = System.AppDomain.CurrentDomain.BaseDirectory + dirName;
                 }
 
-                string pn = System.IO.Path.GetPathRoot(path);
+                string root = System.IO.Path.GetPathRoot(path);
                 // totalspace is read once here; after SetDirectoryPath points to another drive, it
                 // still describes the old one.
-                totalspace = DiskHelper.GetHardDiskSpace(pn) * 1024;
+                totalspace = DiskHelper.GetHardDiskSpace(root) * 1024;
                 this.dirPath = path;
                 workerThread.Start();
             }
@@ -270,7 +270,7 @@ namespace PCB_Client
         /// not C: and has room above the threshold. Otherwise it picks the first non-A/B/C drive
         /// with enough room, and otherwise uses the application folder.
         /// </summary>
-        public void Start1()
+        public void StartOnSpareDrive()
         {
             if (workerThread.ThreadState == System.Threading.ThreadState.Unstarted)
             {
@@ -295,30 +295,30 @@ namespace PCB_Client
 
                 if (string.IsNullOrEmpty(path))
                 {
-                    bool f = false;
+                    bool found = false;
                     string rootPath = System.IO.Path.GetPathRoot(System.AppDomain.CurrentDomain.BaseDirectory);
                     if (!rootPath.Equals("C:\\")
                         && DiskHelper.GetHardDiskFreeSpace(rootPath) * 1024 > this.space)
                     {
                         path = rootPath + dirName;
                         totalspace = DiskHelper.GetHardDiskSpace(rootPath) * 1024;
-                        f = true;
+                        found = true;
                     }
 
-                    if (!f)
+                    if (!found)
                     {
-                        foreach (string i in Directory.GetLogicalDrives())
+                        foreach (string drive in Directory.GetLogicalDrives())
                         {
-                            if (!i.Equals("A:\\") && !i.Equals("B:\\") && !i.Equals("C:\\"))
+                            if (!drive.Equals("A:\\") && !drive.Equals("B:\\") && !drive.Equals("C:\\"))
                             {
                                 try
                                 {
                                     // A drive that cannot be queried, such as an empty optical
                                     // drive, is logged and skipped.
-                                    if (DiskHelper.GetHardDiskFreeSpace(i) * 1024 > this.space)
+                                    if (DiskHelper.GetHardDiskFreeSpace(drive) * 1024 > this.space)
                                     {
-                                        path = i + dirName;
-                                        totalspace = DiskHelper.GetHardDiskSpace(i) * 1024;
+                                        path = drive + dirName;
+                                        totalspace = DiskHelper.GetHardDiskSpace(drive) * 1024;
                                         break;
                                     }
                                 }

@@ -314,9 +314,9 @@ namespace PCB_Client
         /// </summary>
         public bool ResetServer()
         {
-            // Command-channel operations report success only as a return of exactly 1. Command 4
-            // is sent with no payload.
-            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, 4, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+            // Command-channel operations report success only as a return of exactly 1. The reset
+            // command is sent with no payload.
+            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, (int)OPTION_COMMAND.MESSAGE_CMD_RESET, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
             if (ret == 1)
                 return true;
             else
@@ -327,7 +327,7 @@ namespace PCB_Client
             // The native side fills an unmanaged WHOLEPARAM buffer. The buffer is freed on both
             // the success and the failure path.
             IntPtr ptrobj = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WHOLEPARAM)));
-            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, 6, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
+            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, (int)OPTION_COMMAND.MESSAGE_CMD_GETGLOBALPARAM, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
             if (ret == 1)
             {
                 info = (WHOLEPARAM)Marshal.PtrToStructure(ptrobj, typeof(WHOLEPARAM));
@@ -341,7 +341,7 @@ namespace PCB_Client
         {
             IntPtr ptrobj = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WHOLEPARAM)));
             Marshal.StructureToPtr(info, ptrobj, false);
-            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, 7, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
+            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, (int)OPTION_COMMAND.MESSAGE_CMD_SETGLOBALPARAM, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
             Marshal.FreeHGlobal(ptrobj);
             if (ret != 1)
                 return false;
@@ -560,7 +560,7 @@ namespace PCB_Client
         public bool GetGainMode(ref VSNETGAINMODE info)
         {
             IntPtr ptrobj = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(VSNETGAINMODE)));
-            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, 168, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
+            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, (int)OPTION_COMMAND.MESSAGE_CMD_GET_TAUGAINMODE, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
             if (ret == 1)
             {
                 info = (VSNETGAINMODE)Marshal.PtrToStructure(ptrobj, typeof(VSNETGAINMODE));
@@ -579,7 +579,7 @@ namespace PCB_Client
         {
             IntPtr ptrobj = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(VSNETGAINMODE)));
             Marshal.StructureToPtr(info, ptrobj, false);
-            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, 169, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
+            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, (int)OPTION_COMMAND.MESSAGE_CMD_SET_TAUGAINMODE, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
             bool bres = false;
             if (ret == 1)
             {
@@ -598,7 +598,7 @@ namespace PCB_Client
             {
                 return false;
             }
-            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, 163, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, (int)OPTION_COMMAND.MESSAGE_CMD_SET_FFCCTRL, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
             if (ret != 1)
                 return false;
             return true;
@@ -695,7 +695,7 @@ namespace PCB_Client
             // The alarm flag is sent as a 4-byte int: 1 for on, 0 for off.
             IntPtr ptrobj = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(int)));
             Marshal.StructureToPtr(alarm ? 1 : 0, ptrobj, false);
-            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, 24, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
+            int ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, (int)OPTION_COMMAND.MESSAGE_CMD_OUTPUTCTRL, 0, ptrobj, IntPtr.Zero, IntPtr.Zero);
             Marshal.FreeHGlobal(ptrobj);
             if (ret != 1)
                 return false;
@@ -705,14 +705,14 @@ namespace PCB_Client
         public bool SetAlarmLED(bool alarm)
         {
             int ret = 0;
-            // Commands 202 and 203 turn the LED on and off. Neither carries a payload.
+            // The light-on and light-off commands turn the LED on and off. Neither carries a payload.
             if (alarm)
             {
-                ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, 202, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+                ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, (int)OPTION_COMMAND.MESSAGE_CMD_TEMPALARM_LIGHT_ON, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
             }
             else
             {
-                ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, 203, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+                ret = NetClientSdkDll.VSNET_ClientMessageOpt(optHandle, (int)OPTION_COMMAND.MESSAGE_CMD_TEMPALARM_LIGHT_OFF, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
             }
             if (ret != 1)
                 return false;

@@ -7,7 +7,7 @@ namespace PCB_Client
     {
         /// <summary>
         /// Maps 0 to 1 and any other integer to 0. Null or empty input gives 0, and text that is
-        /// not an integer gives 0 because a failed TryParse sets a to 0.
+        /// not an integer gives 0 because index failed TryParse sets index to 0.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -16,41 +16,41 @@ namespace PCB_Client
                 return 0;
             }
 
-            int a = 0;
-            if (int.TryParse(value.ToString(), out a))
+            int index = 0;
+            if (int.TryParse(value.ToString(), out index))
             {
-                if (a == 0)
+                if (index == 0)
                 {
-                    a = 1;
+                    index = 1;
                 }
                 else
                 {
-                    a = 0;
+                    index = 0;
                 }
             }
              
-            return a;
+            return index;
         }
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            int a = 0;
-            // Only a boxed int is inverted; any other input returns 0.
+            int index = 0;
+            // Only index boxed int is inverted; any other input returns 0.
             if (value != null && value is int)
             {
-                if (int.TryParse(value.ToString(), out a))
+                if (int.TryParse(value.ToString(), out index))
                 {
-                    if (a == 0)
+                    if (index == 0)
                     {
-                        a = 1;
+                        index = 1;
                     }
                     else
                     {
-                        a = 0;
+                        index = 0;
                     }
                 }
             }
 
-            return a;
+            return index;
         }
     }
 }

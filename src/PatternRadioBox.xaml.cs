@@ -28,7 +28,7 @@ namespace PCB_Client
             InitializeComponent();
             visible.Checked += Visible_Checked;
             infrared.Checked += Infrared_Checked;
-            halfInfared.Checked += HalfInfared_Checked;
+            halfInfrared.Checked += HalfInfrared_Checked;
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace PCB_Client
             
         }
 
-        private void HalfInfared_Checked(object sender, RoutedEventArgs e)
+        private void HalfInfrared_Checked(object sender, RoutedEventArgs e)
         {
             int old = PatternCheckedIndex;
             PatternCheckedIndex = 2;
@@ -78,7 +78,7 @@ namespace PCB_Client
             }
             else if (index == 2)
             {
-                halfInfared.IsChecked = true;
+                halfInfrared.IsChecked = true;
             }
         }
 

@@ -259,7 +259,7 @@ namespace PCB_Client
 
             MessageCallBack hdcall = new MessageCallBack(HdMessageCallback);
             MessageCallBack ircall = new MessageCallBack(IrMessageCallback);
-            JpegDataCallBack m_jpegdatacall = new JpegDataCallBack(HdJpegDataCallBack);
+            JpegDataCallBack jpegcall = new JpegDataCallBack(HdJpegDataCallBack);
 
             ShowCallBack hd_show = new ShowCallBack(HdShowCallBack);
             ShowCallBack ir_show = new ShowCallBack(IrShowCallBack);
@@ -269,7 +269,7 @@ namespace PCB_Client
             ServerAccessor = new NetClientAccessor(_device,
                                                             hdcall,
                                                             ircall,
-                                                            m_jpegdatacall,
+                                                            jpegcall,
                                                             hd_show,
                                                             ir_show,
                                                             temp_show);
@@ -814,11 +814,11 @@ namespace PCB_Client
             ServerAccessor.SetIrShow(hHandle);
             ServerAccessor.SetTempShow(hHandle);
 
-            WHOLEPARAM m_wholeparam = new WHOLEPARAM();
+            WHOLEPARAM wholeParam = new WHOLEPARAM();
             // The command channel opens in the background (ClientMessageOpen), so wait for it.
-            if (SpinWait.SpinUntil(() => ServerAccessor.GetWholeParam(ref m_wholeparam), 5000))
+            if (SpinWait.SpinUntil(() => ServerAccessor.GetWholeParam(ref wholeParam), 5000))
             {
-                Device.MAC = SystemHelper.byte6ToMac(m_wholeparam.m_phyAddr, "-");
+                Device.MAC = SystemHelper.byte6ToMac(wholeParam.m_phyAddr, "-");
             }
 
             // 在线状态改变

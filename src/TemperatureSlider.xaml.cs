@@ -190,7 +190,7 @@ namespace PCB_Client
             var hotmetalCenter = hotmetal.TranslatePoint(hotmetal.GetCircleCenterPoint(), rootLayout);
             var rainbowCenter = rainbow.TranslatePoint(rainbow.GetCircleCenterPoint(), rootLayout);
 
-            drawWhitehotPath2(toggleGroupCenter, whitehotCenter, hotmetalCenter);
+            drawWhitehotPath(toggleGroupCenter, whitehotCenter, hotmetalCenter);
 
             drawRainbowPath(toggleGroupCenter, rainbowCenter, hotmetalCenter);
 
@@ -202,44 +202,42 @@ namespace PCB_Client
 
         }
         //白热
-        private void drawWhitehotPath2(Point center, Point baseCenter, Point exCenter)
+        private void drawWhitehotPath(Point center, Point baseCenter, Point exCenter)
         {
             var geometry = new CombinedGeometry();
             geometry.GeometryCombineMode = GeometryCombineMode.Union;
             geometry.Geometry1 = new EllipseGeometry(new Rect(baseCenter.X - radius, baseCenter.Y - radius, diameter, diameter));
 
             // The connector leaves the shared stem at 30 degrees: cos = 0.866, sin = 0.5. With
-            // length 20 and width 9, the outer arc radius is 29, giving offsetX52 = 29 × 0.134 ≈
-            // 3.9 and offsetY52 = 14.5; the inner arc radius is 20, and offsetX50/offsetY50 use
+            // length 20 and width 9, the outer arc radius is 29, giving outerOffsetX = 29 × 0.134 ≈
+            // 3.9 and outerOffsetY = 14.5; the inner arc radius is 20, and midOffsetX/midOffsetY use
             // 24.5, giving about 3.3 and 12.25.
-            var angel = Math.PI / 6;
-            var length = (20);
-            var cosa = Math.Cos(angel);
-            var sina = Math.Sin(angel);
-            var offsetX50 = (length + width / 2) * (1 - Math.Cos(angel));
-            var offsetY50 = (length + width / 2) * (Math.Sin(angel));
+            var angle = Math.PI / 6;
+            var length = 20;
+            var midOffsetX = (length + width / 2) * (1 - Math.Cos(angle));
+            var midOffsetY = (length + width / 2) * (Math.Sin(angle));
 
             // These offsets put the two straight edges half the stroke width (4.5) either side of
             // the button centre, along the 30 degree direction.
-            var offsetX51 = width / 2 * Math.Cos(angel);
-            var offsetY51 = width / 2 * Math.Sin(angel);
-            var offsetX52 = (length + width) * (1 - Math.Cos(angel));
-            var offsetY52 = (length + width) * (Math.Sin(angel));
+            var edgeOffsetX = width / 2 * Math.Cos(angle);
+            var edgeOffsetY = width / 2 * Math.Sin(angle);
+            var outerOffsetX = (length + width) * (1 - Math.Cos(angle));
+            var outerOffsetY = (length + width) * (Math.Sin(angle));
 
-            var geometry2024 = new PathGeometry();
-            var path40 = new PathFigure();
-            path40.StartPoint = new Point(center.X + width / 2, center.Y);
+            var bandGeometry = new PathGeometry();
+            var bandFigure = new PathFigure();
+            bandFigure.StartPoint = new Point(center.X + width / 2, center.Y);
             // The figure runs outer arc, edge to the button, across, edge back, then inner arc,
             // forming a closed band of constant width 9 that curves from the stem toward the left
             // button.
-            var arc20 = new ArcSegment(new Point(center.X + width / 2 - offsetX52, center.Y + offsetY52), new Size(width + length, width + length), 0, false, SweepDirection.Clockwise, true); path40.Segments.Add(arc20);
-            var line20 = new LineSegment(new Point(baseCenter.X + offsetX51, baseCenter.Y + offsetY51), true); path40.Segments.Add(line20);
-            var line21 = new LineSegment(new Point(baseCenter.X - offsetX51, baseCenter.Y - offsetY51), true); path40.Segments.Add(line21);
-            var line22 = new LineSegment(new Point(center.X - width / 2 - offsetX50, center.Y + offsetY50), true); path40.Segments.Add(line22);
-            var arc21 = new ArcSegment(new Point(center.X - width / 2, center.Y), new Size(length, length), 0, false, SweepDirection.Counterclockwise, true); path40.Segments.Add(arc21);
-            geometry2024.Figures.Add(path40);
+            var outerArc = new ArcSegment(new Point(center.X + width / 2 - outerOffsetX, center.Y + outerOffsetY), new Size(width + length, width + length), 0, false, SweepDirection.Clockwise, true); bandFigure.Segments.Add(outerArc);
+            var edgeToButton = new LineSegment(new Point(baseCenter.X + edgeOffsetX, baseCenter.Y + edgeOffsetY), true); bandFigure.Segments.Add(edgeToButton);
+            var edgeAcross = new LineSegment(new Point(baseCenter.X - edgeOffsetX, baseCenter.Y - edgeOffsetY), true); bandFigure.Segments.Add(edgeAcross);
+            var edgeBack = new LineSegment(new Point(center.X - width / 2 - midOffsetX, center.Y + midOffsetY), true); bandFigure.Segments.Add(edgeBack);
+            var innerArc = new ArcSegment(new Point(center.X - width / 2, center.Y), new Size(length, length), 0, false, SweepDirection.Counterclockwise, true); bandFigure.Segments.Add(innerArc);
+            bandGeometry.Figures.Add(bandFigure);
 
-            geometry.Geometry2 = geometry2024;
+            geometry.Geometry2 = bandGeometry;
 
             var combinedGeometry = new CombinedGeometry();
             combinedGeometry.GeometryCombineMode = GeometryCombineMode.Union;
@@ -275,31 +273,29 @@ namespace PCB_Client
             geometry.GeometryCombineMode = GeometryCombineMode.Union;
             geometry.Geometry1 = new EllipseGeometry(new Rect(baseCenter.X - radius, baseCenter.Y - radius, diameter, diameter));
 
-            var angel = Math.PI / 6;
-            var length = (20);  /*第一个点到圆心的长度*/
-            var cosa = Math.Cos(angel);
-            var sina = Math.Sin(angel);
-            var offsetX50 = (length + width / 2) * (1 - Math.Cos(angel));
-            var offsetY50 = (length + width / 2) * (Math.Sin(angel));
+            var angle = Math.PI / 6;
+            var length = 20;  /*第一个点到圆心的长度*/
+            var midOffsetX = (length + width / 2) * (1 - Math.Cos(angle));
+            var midOffsetY = (length + width / 2) * (Math.Sin(angle));
 
-            var offsetX51 = width / 2 * Math.Cos(angel);
-            var offsetY51 = width / 2 * Math.Sin(angel);
-            var offsetX52 = (length + width) * (1 - Math.Cos(angel));
-            var offsetY52 = (length + width) * (Math.Sin(angel));
+            var edgeOffsetX = width / 2 * Math.Cos(angle);
+            var edgeOffsetY = width / 2 * Math.Sin(angle);
+            var outerOffsetX = (length + width) * (1 - Math.Cos(angle));
+            var outerOffsetY = (length + width) * (Math.Sin(angle));
 
-            var geometry2024 = new PathGeometry();
-            var path40 = new PathFigure();
+            var bandGeometry = new PathGeometry();
+            var bandFigure = new PathFigure();
             // Mirror image of the white hot band: start, arc directions and X offsets are flipped
             // so it curves toward the right button.
-            path40.StartPoint = new Point(center.X - width / 2, center.Y);
-            var arc20 = new ArcSegment(new Point(center.X - width / 2 + offsetX52, center.Y + offsetY52), new Size(width + length, width + length), 0, false, SweepDirection.Counterclockwise, true); path40.Segments.Add(arc20);
-            var line20 = new LineSegment(new Point(baseCenter.X - offsetX51, baseCenter.Y + offsetY51), true); path40.Segments.Add(line20);
-            var line21 = new LineSegment(new Point(baseCenter.X + offsetX51, baseCenter.Y - offsetY51), true); path40.Segments.Add(line21);
-            var line22 = new LineSegment(new Point(center.X + width / 2 + offsetX50, center.Y + offsetY50), true); path40.Segments.Add(line22);
-            var arc21 = new ArcSegment(new Point(center.X + width / 2, center.Y), new Size(length, length), 0, false, SweepDirection.Clockwise, true); path40.Segments.Add(arc21);
-            geometry2024.Figures.Add(path40);
+            bandFigure.StartPoint = new Point(center.X - width / 2, center.Y);
+            var outerArc = new ArcSegment(new Point(center.X - width / 2 + outerOffsetX, center.Y + outerOffsetY), new Size(width + length, width + length), 0, false, SweepDirection.Counterclockwise, true); bandFigure.Segments.Add(outerArc);
+            var edgeToButton = new LineSegment(new Point(baseCenter.X - edgeOffsetX, baseCenter.Y + edgeOffsetY), true); bandFigure.Segments.Add(edgeToButton);
+            var edgeAcross = new LineSegment(new Point(baseCenter.X + edgeOffsetX, baseCenter.Y - edgeOffsetY), true); bandFigure.Segments.Add(edgeAcross);
+            var edgeBack = new LineSegment(new Point(center.X + width / 2 + midOffsetX, center.Y + midOffsetY), true); bandFigure.Segments.Add(edgeBack);
+            var innerArc = new ArcSegment(new Point(center.X + width / 2, center.Y), new Size(length, length), 0, false, SweepDirection.Clockwise, true); bandFigure.Segments.Add(innerArc);
+            bandGeometry.Figures.Add(bandFigure);
 
-            geometry.Geometry2 = geometry2024;
+            geometry.Geometry2 = bandGeometry;
 
             var combinedGeometry = new CombinedGeometry();
             combinedGeometry.GeometryCombineMode = GeometryCombineMode.Union;

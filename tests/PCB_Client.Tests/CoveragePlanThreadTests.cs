@@ -54,8 +54,8 @@ namespace PCB_Client.Tests
                 MakeFile(dir, "notes.txt", oldest.AddDays(-3)),
             };
 
-            // Start1 with the storage folder named in the settings file, at the path it reads (the
-            // test host's base directory may lack the trailing separator).
+            // StartOnSpareDrive with the storage folder named in the settings file, at the path it
+            // reads (the test host's base directory may lack the trailing separator).
             string dir1 = Path.Combine(Path.GetTempPath(), "cover_" + Guid.NewGuid().ToString("N"));
             string old1 = MakeFile(dir1, "Pic_h.jpg", oldest.AddHours(9));
             string kept1 = MakeFile(dir1, "Pic_i.jpg", DateTime.Now);
@@ -68,7 +68,7 @@ namespace PCB_Client.Tests
             var plan1 = new CoveragePlanThread();
             try
             {
-                plan1.Start1();
+                plan1.StartOnSpareDrive();
             }
             finally
             {
