@@ -169,10 +169,10 @@ namespace PCB_Client
             {
                 // With Precision 1, a typed 3.14159 becomes "3.1" here, and Value is parsed from
                 // the same string so the text and Value stay the same.
-                string a = handleValue.ToString($"F{Precision}");
-                string b = GetValidValue(a);
-                Text = b;
-                Value = double.Parse(b);
+                string formatted = handleValue.ToString($"F{Precision}");
+                string validText = GetValidValue(formatted);
+                Text = validText;
+                Value = double.Parse(validText);
                 // IsOk is reset so that the next check starts again from BaseCheck.
                 IsOk = false;
                 RaiseValueUpdateEvent();

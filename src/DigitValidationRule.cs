@@ -21,15 +21,15 @@ namespace PCB_Client
                 return ValidationResult.ValidResult;
             }
 
-            double tmpRet;
+            double number;
 
             // The cast throws if the bound value is not a string.
-            if (!Double.TryParse((string)value, out tmpRet))
+            if (!Double.TryParse((string)value, out number))
             {
                 return new ValidationResult(false, "输入的内容必须为数字！");
             }
 
-            if (tmpRet < this.Min || tmpRet > this.Max)
+            if (number < this.Min || number > this.Max)
             {
                 return new ValidationResult(false, "请输入一个值范围在: " + Min.ToString() + " - " + Max.ToString() + ".");
             }

@@ -46,16 +46,16 @@ namespace PCB_Client
                                        {
                                            return;
                                        }
-                                       UIElementCollection childrens = grid.Children;
-                                       int count = childrens.Count;
+                                       UIElementCollection children = grid.Children;
+                                       int count = children.Count;
 
                                        for (int i = 0; i < count; i++)
                                        {
                                            // A child that is not a FrameworkElement gives null
                                            // here, and Grid.GetRow then throws.
-                                           FrameworkElement ele = childrens[i] as FrameworkElement;
+                                           FrameworkElement ele = children[i] as FrameworkElement;
 
-                                           Border bor = new Border
+                                           Border border = new Border
                                                             {
                                                                 BorderBrush = new SolidColorBrush(Colors.Gray),
                                                                 BorderThickness = new Thickness(1)
@@ -65,17 +65,17 @@ namespace PCB_Client
                                            int column = Grid.GetColumn(ele);
                                            int rowSpan = Grid.GetRowSpan(ele);
                                            int columnSpan = Grid.GetColumnSpan(ele);
-                                           Grid.SetRow(bor, row);
-                                           Grid.SetColumn(bor, column);
-                                           Grid.SetRowSpan(bor, rowSpan);
-                                           Grid.SetColumnSpan(bor, columnSpan);
+                                           Grid.SetRow(border, row);
+                                           Grid.SetColumn(border, column);
+                                           Grid.SetRowSpan(border, rowSpan);
+                                           Grid.SetColumnSpan(border, columnSpan);
                                            // The child is removed before it is given to the
                                            // Border, because an element can have only one parent.
                                            // Inserting at the same index keeps the count and the
                                            // z-order unchanged, so the loop index stays valid.
                                            grid.Children.RemoveAt(i);
-                                           bor.Child = ele;
-                                           grid.Children.Insert(i, bor);
+                                           border.Child = ele;
+                                           grid.Children.Insert(i, border);
                                        }
                                    };
                 grid.Loaded += wrap;

@@ -30,8 +30,7 @@ namespace PCB_Client
                 }
             }
 
-            var t = new Thickness(offset, 0, 0, 0);
-            return t;
+            return new Thickness(offset, 0, 0, 0);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -404,7 +404,7 @@ namespace PCB_Client
             if (boxes.Count() > 0)
             {
                 XElement resultEle = boxes.First();
-                dMAC = resultEle.Element("DMAC").Value.ToString();
+                dMAC = resultEle.Element("DMAC").Value;
                 if (dMAC == _deviceVM.Device.MAC)
                 {
                     int viewMode;
@@ -412,10 +412,10 @@ namespace PCB_Client
                     {
                         _irparam.ImagePattern = viewMode;
                     }
-                    int index1;
-                    if (int.TryParse(resultEle.Element("Palette").Value, out index1))
+                    int palette;
+                    if (int.TryParse(resultEle.Element("Palette").Value, out palette))
                     {
-                        _irparam.Palette = index1;
+                        _irparam.Palette = palette;
                     }
 
                     bool wideTempAuto;
@@ -805,7 +805,7 @@ namespace PCB_Client
                     Task<HttpResponseMessage> response = req.GetAsync(Settings.Default.PCB_Client_CommonService_GetIp);
                     if (response != null)
                     {
-                        var res = JsonConvert.DeserializeObject<Result>(response.Result.Content.ReadAsStringAsync().Result.ToString());
+                        var res = JsonConvert.DeserializeObject<Result>(response.Result.Content.ReadAsStringAsync().Result);
                         if (res.code == 200)
                             ip = res.data.ToString();
                     }
@@ -1148,13 +1148,13 @@ namespace PCB_Client
         /// 开启或关闭泄漏溯源
         /// </summary>
         /// <param name="bo"></param>
-        public void LeakageSwitchFunc(bool bo)//为了实时视图和样本分析同步
+        public void LeakageSwitchFunc(bool isOn)//为了实时视图和样本分析同步
         {
             if (!DeviceVM.ConnectState)
             {
                 return;
             }
-            if (bo) //ON
+            if (isOn) //ON
             {
                 // 已开启时(如退出对比时再次调用)保留开启前的温宽
                 if (!_deviceVM.IsLeakage)

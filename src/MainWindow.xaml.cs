@@ -481,26 +481,26 @@ namespace PCB_Client
 
         private void serviceBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (serviceppp.IsOpen)
+            if (servicePopup.IsOpen)
             {
-                serviceppp.IsOpen = false;
+                servicePopup.IsOpen = false;
                 GlobalStaticModel.IsTextBoxEditing = false;
             }
             else
             {
-                serviceppp.IsOpen = true;
+                servicePopup.IsOpen = true;
                 GlobalStaticModel.IsTextBoxEditing = true;
             }
-            settingppp.IsOpen = false;
-            loginppp.IsOpen = false;
-            registerppp.IsOpen = false;
-            backpassppp.IsOpen = false;
+            settingPopup.IsOpen = false;
+            loginPopup.IsOpen = false;
+            registerPopup.IsOpen = false;
+            backpassPopup.IsOpen = false;
         }
 
         #region serviceView的closeServiceButton按钮关闭
         private void closeServiceButton_Click(object sender, RoutedEventArgs e)
         {
-            serviceppp.IsOpen = false;
+            servicePopup.IsOpen = false;
             GlobalStaticModel.IsTextBoxEditing = false;
         }
         #endregion
@@ -512,27 +512,27 @@ namespace PCB_Client
         #region 目录选择窗口的按钮处理
         private void settingBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (settingppp.IsOpen)
+            if (settingPopup.IsOpen)
             {
-                settingppp.IsOpen = false;
+                settingPopup.IsOpen = false;
                 GlobalStaticModel.IsTextBoxEditing = false;
             }
             else
             {
-                settingppp.IsOpen = true;
+                settingPopup.IsOpen = true;
                 GlobalStaticModel.IsTextBoxEditing = true;
             }
-            serviceppp.IsOpen = false;
-            loginppp.IsOpen = false;
-            registerppp.IsOpen = false;
-            backpassppp.IsOpen = false;
+            servicePopup.IsOpen = false;
+            loginPopup.IsOpen = false;
+            registerPopup.IsOpen = false;
+            backpassPopup.IsOpen = false;
         }
         #endregion
 
         #region 目录选择窗口的关闭窗口
         private void closeSettingButton_Click(object sender, RoutedEventArgs e)
         {
-            settingppp.IsOpen = false;
+            settingPopup.IsOpen = false;
             GlobalStaticModel.IsTextBoxEditing = false;
         }
         #endregion
@@ -548,23 +548,23 @@ namespace PCB_Client
         {
             MainViewModel dataContext = this.DataContext as MainViewModel;
             if (dataContext == null) { return; }
-            settingppp.IsOpen = false;
-            serviceppp.IsOpen = false;
-            registerppp.IsOpen = false;
-            backpassppp.IsOpen = false;
-            if (loginppp.IsOpen)
+            settingPopup.IsOpen = false;
+            servicePopup.IsOpen = false;
+            registerPopup.IsOpen = false;
+            backpassPopup.IsOpen = false;
+            if (loginPopup.IsOpen)
             {
-                loginppp.IsOpen = false;
+                loginPopup.IsOpen = false;
                 GlobalStaticModel.IsTextBoxEditing = false;
                 return;
             }
             if (!dataContext.IsUserLogin)
             {
-                loginppp.IsOpen = true;
+                loginPopup.IsOpen = true;
             }
             else
             {
-                settingppp.IsOpen = true;
+                settingPopup.IsOpen = true;
                 configureView.PersonLoad();
             }
             GlobalStaticModel.IsTextBoxEditing = true;
@@ -574,19 +574,19 @@ namespace PCB_Client
         #region 登录视图窗口的按钮处理
         private void closeLoginButton_Click(object sender, RoutedEventArgs e)
         {
-            loginppp.IsOpen = false;
+            loginPopup.IsOpen = false;
             GlobalStaticModel.IsTextBoxEditing = false;
         }
         private void loginView_OnRegister(object sender, EventArgs e)
         {
-            registerppp.IsOpen = true;
-            loginppp.IsOpen = false;
+            registerPopup.IsOpen = true;
+            loginPopup.IsOpen = false;
             GlobalStaticModel.IsTextBoxEditing = true;
         }
         private void loginView_OnBackpass(object sender, EventArgs e)
         {
-            backpassppp.IsOpen = true;
-            loginppp.IsOpen = false;
+            backpassPopup.IsOpen = true;
+            loginPopup.IsOpen = false;
             GlobalStaticModel.IsTextBoxEditing = true;
         }
         private void loginView_OnLogin(object sender, EventArgs e)
@@ -598,7 +598,7 @@ namespace PCB_Client
             dataContext.UserInfo.Phone = PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().userPhone;
             dataContext.UserInfo.Password = PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().userPass;
 
-            loginppp.IsOpen = false;
+            loginPopup.IsOpen = false;
             GlobalStaticModel.IsTextBoxEditing = false;
         }
         #endregion
@@ -608,8 +608,8 @@ namespace PCB_Client
         #region 注册窗口按钮的处理
         private void closeRegisterButton_Click(object sender, RoutedEventArgs e)
         {
-            registerppp.IsOpen = false;
-            loginppp.IsOpen = true;
+            registerPopup.IsOpen = false;
+            loginPopup.IsOpen = true;
             GlobalStaticModel.IsTextBoxEditing = true;
         }
         #endregion
@@ -617,14 +617,14 @@ namespace PCB_Client
         #region 注册窗口的views按钮的处理
         private void registerView_OnGotoLogin(object sender, EventArgs e)
         {
-            registerppp.IsOpen = false;
-            loginppp.IsOpen = true;
+            registerPopup.IsOpen = false;
+            loginPopup.IsOpen = true;
             GlobalStaticModel.IsTextBoxEditing = true;
         }
         private void registerView_OnRegister(object sender, EventArgs e)
         {
-            registerppp.IsOpen = false;
-            loginppp.IsOpen = true;
+            registerPopup.IsOpen = false;
+            loginPopup.IsOpen = true;
             GlobalStaticModel.IsTextBoxEditing = true;
         }
         #endregion
@@ -634,16 +634,16 @@ namespace PCB_Client
         #region 找回密码窗口的按钮处理
         private void closeBackpassButton_Click(object sender, RoutedEventArgs e)
         {
-            backpassppp.IsOpen = false;
-            loginppp.IsOpen = true;
+            backpassPopup.IsOpen = false;
+            loginPopup.IsOpen = true;
             GlobalStaticModel.IsTextBoxEditing = true;
         }
         #endregion
         #region 找回密码窗口的views按钮的处理
         private void backpassView_OnBackpass(object sender, EventArgs e)
         {
-            backpassppp.IsOpen = false;
-            loginppp.IsOpen = true;
+            backpassPopup.IsOpen = false;
+            loginPopup.IsOpen = true;
             GlobalStaticModel.IsTextBoxEditing = true;
         }
         #endregion
@@ -653,7 +653,7 @@ namespace PCB_Client
         #region 通知窗口的按钮处理
         private void closeNotifyViewButton_Click(object sender, RoutedEventArgs e)
         {
-            notifyppp.IsOpen = false;
+            notifyPopup.IsOpen = false;
         }
         #endregion
         #endregion
@@ -852,25 +852,25 @@ namespace PCB_Client
         {
             GlobalStaticModel.IsTextBoxEditing = false;
 
-            MainViewModel datacontext = this.DataContext as MainViewModel;
-            if (datacontext == null)
+            MainViewModel dataContext = this.DataContext as MainViewModel;
+            if (dataContext == null)
             {
                 return;
             }
             string str = alarmText.Text;
-            double temp = UnitHelper.ConvertValue(datacontext.AlarmTemperature, TemperatureUnit.centigrade, AppConfig.TemperatureUnit);
+            double temp = UnitHelper.ConvertValue(dataContext.AlarmTemperature, TemperatureUnit.centigrade, AppConfig.TemperatureUnit);
             double unit_max = UnitHelper.ConvertValue(400, TemperatureUnit.centigrade, AppConfig.TemperatureUnit);
-            double unit_min = UnitHelper.ConvertValue(00, TemperatureUnit.centigrade, AppConfig.TemperatureUnit);
+            double unit_min = UnitHelper.ConvertValue(0, TemperatureUnit.centigrade, AppConfig.TemperatureUnit);
             if (TxtStringHelper.CheckTextValid(ref str, ref temp, 1, unit_min, unit_max, false, false))
             {
-                datacontext.AlarmTemperature = UnitHelper.ConvertValue(temp, AppConfig.TemperatureUnit, TemperatureUnit.centigrade);
+                dataContext.AlarmTemperature = UnitHelper.ConvertValue(temp, AppConfig.TemperatureUnit, TemperatureUnit.centigrade);
             }
 
             //触发ui回调 update textblock
             Task.Factory.StartNew(() =>
             {
                 System.Threading.Thread.Sleep(5);
-                datacontext.UpdateAlarmTemperatureDisplay();
+                dataContext.UpdateAlarmTemperatureDisplay();
             });
 
         }
@@ -997,8 +997,8 @@ namespace PCB_Client
         {
             try
             {
-                int noid = NotifyJsonHelper.GetNotifyIdFromFile();
-                if (noid == -1)
+                int lastNoticeId = NotifyJsonHelper.GetNotifyIdFromFile();
+                if (lastNoticeId == -1)
                 {
                     return;
                 }
@@ -1007,22 +1007,22 @@ namespace PCB_Client
                     var verres = client.GetAsync(PCB_Client.Properties.Settings.Default.PCB_Client_CommonService_GetNotify);
                     if (verres != null)
                     {
-                        string json = verres.Result.Content.ReadAsStringAsync().Result.ToString();
+                        string json = verres.Result.Content.ReadAsStringAsync().Result;
                         Result res = JsonConvert.DeserializeObject<Result>(json);
                         if (res.code == 200)
                         {
-                            MsgContent tb = JsonConvert.DeserializeObject<MsgContent>(res.data.ToString());
-                            if (tb.id > noid)
+                            MsgContent notice = JsonConvert.DeserializeObject<MsgContent>(res.data.ToString());
+                            if (notice.id > lastNoticeId)
                             {
-                                NotifyJsonHelper.SetJfileByObj(tb.id);
+                                NotifyJsonHelper.SetJfileByObj(notice.id);
                                 string spath = System.IO.Path.GetTempPath();
                                 WebService.ret_data_listFiles_listitem item = new WebService.ret_data_listFiles_listitem();
                                 item.fileBucket = "notify-bucket";
-                                item.fileName = tb.content;
+                                item.fileName = notice.content;
                                 Models.Singleton<WebService.WebClientModel>.Instance().accessKeyId = "YOUR_OSS_ACCESS_KEY_ID";
                                 Models.Singleton<WebService.WebClientModel>.Instance().accessKeySecret = "YOUR_OSS_ACCESS_KEY_SECRET";
-                                EventHandler<StreamTransferProgressArgs> motifyDLHandle = new EventHandler<StreamTransferProgressArgs>(htmlDownloadProgressCallback); //设置文件下载回调
-                                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().DownloadFile(item, spath, "1.html", motifyDLHandle);
+                                EventHandler<StreamTransferProgressArgs> progressCallback = new EventHandler<StreamTransferProgressArgs>(htmlDownloadProgressCallback); //设置文件下载回调
+                                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().DownloadFile(item, spath, "1.html", progressCallback);
                             }
                         }
                     }
@@ -1054,10 +1054,10 @@ namespace PCB_Client
                 {
                     if (progressPercentage == 100)
                     {
-                        notifyppp.Visibility = Visibility.Visible;
+                        notifyPopup.Visibility = Visibility.Visible;
                         Uri uri = new Uri(System.IO.Path.GetTempPath() + "1.html");
                         notifyView.Web.Navigate(uri);
-                        notifyppp.IsOpen = true;
+                        notifyPopup.IsOpen = true;
                     }
                 }));
             }
@@ -1289,8 +1289,8 @@ namespace PCB_Client
                             dpath = System.AppDomain.CurrentDomain.BaseDirectory; //获取当前程序运行的路径
                             try
                             {
-                                PCB_Client.BusinessService.getUploadTokenCompletedEventHandler motifyDLHandle = new PCB_Client.BusinessService.getUploadTokenCompletedEventHandler(GetTokenFinishCallBack); //设置文件下载回调
-                                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().GetToken(motifyDLHandle);
+                                PCB_Client.BusinessService.getUploadTokenCompletedEventHandler tokenCallback = new PCB_Client.BusinessService.getUploadTokenCompletedEventHandler(GetTokenFinishCallBack); //设置文件下载回调
+                                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().GetToken(tokenCallback);
                             }
                             catch (Exception exc)
                             {
@@ -1331,17 +1331,17 @@ namespace PCB_Client
                 PCB_Client.WebService.ret_data_listFiles_listitem item = new PCB_Client.WebService.ret_data_listFiles_listitem();
                 item.fileBucket = versions.softVision.fileBucket;
                 item.fileName = versions.softVision.filePath;
-                string[] fe = versions.softVision.filePath.Split('/');
-                string filenane = fe[fe.Length - 1];
-                string[] ge = filenane.Split('@');
-                filenane = ge[0] + "_" + ge[1]+".zip";
-                if (filenane.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+                string[] pathParts = versions.softVision.filePath.Split('/');
+                string fileName = pathParts[pathParts.Length - 1];
+                string[] nameParts = fileName.Split('@');
+                fileName = nameParts[0] + "_" + nameParts[1]+".zip";
+                if (fileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                 {
-                    throw new InvalidDataException("Invalid update file name: " + filenane);
+                    throw new InvalidDataException("Invalid update file name: " + fileName);
                 }
-                appPath = dpath + "\\" + filenane;
-                System.EventHandler<Aliyun.OSS.StreamTransferProgressArgs> motifyDLHandle = new System.EventHandler<Aliyun.OSS.StreamTransferProgressArgs>(DownloadFileProgressCallback); //设置文件下载回调
-                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().DownloadFile(item, dpath, filenane, motifyDLHandle);
+                appPath = dpath + "\\" + fileName;
+                System.EventHandler<Aliyun.OSS.StreamTransferProgressArgs> progressCallback = new System.EventHandler<Aliyun.OSS.StreamTransferProgressArgs>(DownloadFileProgressCallback); //设置文件下载回调
+                PCB_Client.Models.Singleton<PCB_Client.WebService.WebClientModel>.Instance().DownloadFile(item, dpath, fileName, progressCallback);
             }
             catch (Exception exc)
             {
